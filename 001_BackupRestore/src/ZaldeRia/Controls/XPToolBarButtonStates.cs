@@ -1,0 +1,14 @@
+using System.Windows.Forms;
+using System.Drawing.Imaging;
+using System.Media;
+using ZaldeRia.Log;
+namespace ZaldeRia.Controls {
+    /// <summary>
+    /// Visual state of a toolbar button: idle, pressed, or under the mouse.
+    /// </summary>
+    public enum XPToolBarButtonStates {
+        Normal,
+        Pushed,
+        Hover
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+using ZaldeRia.Data;
+
+namespace ZaldeRia.UI.Helpers {
+    /// <summary>
+    /// Forms asked to apply their changes. The bool reports the outcome.
+    /// </summary>
+    public interface IUIApplyForm {
+        bool OnApply();
+    }
+}

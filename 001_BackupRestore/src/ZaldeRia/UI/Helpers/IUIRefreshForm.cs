@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+using ZaldeRia.Data;
+
+namespace ZaldeRia.UI.Helpers {
+    /// <summary>
+    /// Forms that reload their shown data on request. The bool reports the outcome.
+    /// </summary>
+    public interface IUIRefreshForm {
+        bool OnRefresh();
+    }
+}

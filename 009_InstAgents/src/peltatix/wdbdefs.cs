@@ -4,7 +4,7 @@ namespace peltatix
     /// Shared filter constants. The "::NAME::" tokens are compared as literal strings, so changing
     /// a value breaks any stored rule or data that already uses the old token.
     /// </summary>
-    public class wdbdefs
+    public partial class wdbdefs
     {
         // Required action parameters.
         public const string WDBVAL_SMTP_HELO = "::HELO::";                    // the "HELO" or "EHLO" argument in an smtp handshake

@@ -1,13 +1,11 @@
 using System.Runtime.InteropServices;
 
-namespace wdb64net45
+namespace wdbnet20
 {
     /// <summary>
-    /// The TypeIdentifier scope GUID plus this name lets the runtime treat this enum as equivalent
-    /// to other copies carrying the same pair. Keep the attribute, name and every value in step
-    /// with the other copies, or calls that pass these values will see different numbers.
+    /// The one numbering of the WDB vocabulary for every part that uses the engine. Keep every
+    /// value as it is: a caller's other name for a field is an alias with the value it means.
     /// </summary>
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBID")]
     public enum WDBID
     {
         /// <summary>
@@ -631,14 +629,19 @@ namespace wdb64net45
 	    WDBFLD_DNSLIST_TYP_ID       = 0x000107DC,
 	    WDBFLD_DNSLIST_MATCHTYP_ID  = 0x000107DD,
 	    WDBFLD_DNSLIST_SCODES_ID    = 0x010607DE,
-        WDBFLD_DNSLIST_SCODES_OBJ_ID= 0x001107DF
+        WDBFLD_DNSLIST_SCODES_OBJ_ID= 0x001107DF,
+
+        // --- names of the callers outside the installer: aliases of the values above, or new
+        // values with the kind bits that their use needs, grouped by the part that uses them ---
+
+        // engine (wdbnet20)
+        DID_FILEMODIFIED            = 0x00021016, // file property: changes not yet committed
     }
 
     /// <summary>
     /// WDBVAL_OPER_DEF shares 0 with WDBVAL_OPER_SET, so the default operation is a set. Because
     /// the values are equal, ToString and a switch cannot tell the two names apart.
     /// </summary>
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBOperationType")]
     public enum WDBOperationType
     {
         WDBVAL_OPER_SET = 0,        // set a value
@@ -655,7 +658,6 @@ namespace wdb64net45
     /// Real spam-confidence scores run from 0 to WDBVAL_TRUESCL_MAX. The negative values and 999
     /// are markers outside that range, so a range check of 0..9 excludes them.
     /// </summary>
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBSCL")]
     public enum WDBSCL
     {
         /// <summary>
@@ -680,7 +682,6 @@ namespace wdb64net45
     /// WDBFLAG_WRITE | WDBFLAG_TRANSACTED = 6. The enum has no [Flags] attribute, so a combined
     /// value prints as its number.
     /// </summary>
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBInitFlags")]
     public enum WDBInitFlags
     {
         WDBFLAG_READ = 1,            // read only for cabinet
@@ -699,5 +700,19 @@ namespace wdb64net45
         /// existing content is lost.
         /// </summary>
         WDBFLAG_INIT_PURGE = 16,     // purge database first
+        WDBFLAG_CREATE = 32,         // create the file when it does not exist
+        WDBFLAG_EXCLUSIVE = 64,      // fail when another holder has the file exclusively
+        WDBFLAG_AUTOCOMMIT = 128,    // every change is written at once, no Commit needed
+
+        // the callers' names for these flags
+        WDBINIT_DEFAULTS = WDBFLAG_WRITE | WDBFLAG_TRANSACTED,
+        WDBINIT_CREATENEW = WDBFLAG_CREATE,
+        WDBINIT_FILEMUSTEXIST = WDBFLAG_READ,
+        WDBINIT_READWRITE = WDBFLAG_WRITE | WDBFLAG_TRANSACTED,
+        Init_ReadOnly = WDBFLAG_READ,
+        Init_CreateNew = WDBFLAG_CREATE | WDBFLAG_WRITE | WDBFLAG_AUTOCOMMIT,
+        wdbRecursionEnable = WDBFLAG_READ,
+        wdbAutoFlush = WDBFLAG_WRITE,
+        wdbLockExclusive = WDBFLAG_EXCLUSIVE,
     }
 }

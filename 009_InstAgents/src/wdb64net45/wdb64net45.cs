@@ -4,14 +4,8 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-namespace wdb64net45
+namespace wdbnet20
 {
-    /// <summary>
-    /// Enums carrying TypeIdentifier with this scope and name are matched to the COM library's own
-    /// types by that pair, so the scope GUID and identifier strings must stay exactly as they are
-    /// for type equivalence to hold.
-    /// </summary>
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBCommitFail")]
     public enum WDBCommitFail
     {
         WDBCOMM_FAIL_GENER = 0,
@@ -19,7 +13,6 @@ namespace wdb64net45
         WDBCOMM_FAIL_NEWDB = 2,
         WDBCOMM_FAIL_NEWVER = 3,
     }
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBDnsListTyp")]
     public enum WDBDnsListTyp
     {
         WDBVAL_DNSTYP_IPBLOCK = 0,
@@ -31,7 +24,6 @@ namespace wdb64net45
         /// </summary>
         WDBVAL_DNSTYP_DEF = 0,
     }
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBDnsMatch")]
     public enum WDBDnsMatch
     {
         WDBVAL_DNSMATCH_ALL = 0,
@@ -39,7 +31,6 @@ namespace wdb64net45
         WDBVAL_DNSMATCH_EXCEPT = 2,
         WDBVAL_DNSMATCH_DEF = 0,
     }
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBEmailAction")]
     public enum WDBEmailAction
     {
         WDBVAL_EMAIL_ACCEPT = 0,
@@ -48,7 +39,6 @@ namespace wdb64net45
         WDBVAL_EMAIL_REJECT = 3,
         WDBVAL_EMAIL_DEF = 0,
     }
-    [TypeIdentifier("C5306538-5646-459C-BD50-4D7D45624222", "wdb64net45.WDBEmlSubmitType")]
     public enum WDBEmlSubmitType
     {
         WDBVAL_SUBMIT_PICKUPAUTO = 0,
@@ -63,7 +53,6 @@ namespace wdb64net45
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("1DA3AC99-ED28-46E0-97DC-FF64717A3F2E")]
-    [TypeIdentifier()]
     public interface IWDBRecList
     {
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
@@ -74,15 +63,13 @@ namespace wdb64net45
         void Remove([In] WDBID PropID, [In] int index);
     }
     [ComImport]
-    [TypeIdentifier()]
     [Guid("2A84024E-C566-43F4-9CE1-F806AF90CE10")]
     public interface IWDBRec
     {
         /// <summary>
-        /// PropData is exposed as an indexer keyed by WDBID; IndexerName keeps the COM-visible
-        /// member name, and DispId 0 makes it the default member.
+        /// PropData is exposed as an indexer keyed by WDBID, and DispId 0 makes it the default
+        /// member; get_PropDat and set_PropDat below are the same property as plain methods.
         /// </summary>
-        [IndexerName("PropDat")]
         [DispId(0)]
         object this[[In] WDBID PropID]
         {
@@ -96,5 +83,7 @@ namespace wdb64net45
         [DispId(2)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         void Clear();
+        object get_PropDat([In] WDBID PropID);
+        void set_PropDat([In] WDBID PropID, [In] object newVal);
     }
 }

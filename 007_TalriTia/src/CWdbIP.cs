@@ -34,6 +34,9 @@ namespace TalriTia
             m_type = ptype;
             ConstructDisplayPhrase();
         }
+        public CWdbIP(UInt64 dataIP) : this(dataIP, WDBIPPair.IPPR_IPADDR)
+        {
+        }
         public CWdbIP(UInt32 ip1, UInt32 ip2, WDBIPPair ptype):this(IP2COMP(ip1, ip2), ptype)
         {
 

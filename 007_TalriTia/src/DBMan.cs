@@ -360,7 +360,7 @@ namespace TalriTia
         public static void CommitAll(bool bforce, bool bPurge)
         {
             // update modification time_date
-            MainCfg[WDBID.CFG_DATE_TIME_MOD].set_PropDat(null, DateTime.Now.ToFileTime());
+            MainCfg[WDBID.WDBREC_IMF_CFG_ID].set_PropDat(WDBID.CFG_DATE_TIME_MOD, DateTime.Now.ToFileTime());
 
             foreach (DBEntity e in s_awdb)
             {
@@ -378,10 +378,10 @@ namespace TalriTia
             // the flag and record stay set so a later call can retry.
             if (s_userlistrec != null && s_userlistrecmodified)
             {
-                QRET qr = QDBUserHlps.WriteQDBUserList(
-                    (QDBTyp)MainCfg[WDBID.QTNSAV_TYP_PROVIDER],
-                    (string)MainCfg[WDBID.QTNSAV_PROVIDER],
-                    (string)MainCfg[WDBID.QTNSAV_PATH],
+                QRET qr = QUSRCFG.WriteQDBUserList(
+                    (QDBTyp)(int)MainCfg[WDBID.QTNSAV_TYP_PROVIDER].get_PropDat(WDBID.QTNSAV_TYP_PROVIDER),
+                    (string)MainCfg[WDBID.QTNSAV_PROVIDER].get_PropDat(WDBID.QTNSAV_PROVIDER),
+                    (string)MainCfg[WDBID.QTNSAV_PATH].get_PropDat(WDBID.QTNSAV_PATH),
                     s_userlistrec);
                 if (qr != QRET.OK)
                 {
@@ -433,10 +433,10 @@ namespace TalriTia
                 if (s_userlistrec == null)
                 {
                     s_userlistrec = new WDBRecClass();
-                    QRET qr = QDBUserHlps.ReadQDBUserList(
-                        (QDBTyp)MainCfg[WDBID.QTNSAV_TYP_PROVIDER],
-                        (string)MainCfg[WDBID.QTNSAV_PROVIDER],
-                        (string)MainCfg[WDBID.QTNSAV_PATH],
+                    QRET qr = QUSRCFG.ReadQDBUserList(
+                        (QDBTyp)(int)MainCfg[WDBID.QTNSAV_TYP_PROVIDER].get_PropDat(WDBID.QTNSAV_TYP_PROVIDER),
+                        (string)MainCfg[WDBID.QTNSAV_PROVIDER].get_PropDat(WDBID.QTNSAV_PROVIDER),
+                        (string)MainCfg[WDBID.QTNSAV_PATH].get_PropDat(WDBID.QTNSAV_PATH),
                         s_userlistrec);
                     if (qr != QRET.OK)
                     {
@@ -457,6 +457,48 @@ namespace TalriTia
             set { s_userlistrecmodified = value; }
         }
         static bool s_userlistrecmodified = false;
+
+        /// <summary>
+        /// The Exchange settings that the ESM pages show: the Exchange configuration record of
+        /// the main store, read on first use and again by ESMRefresh.
+        /// </summary>
+        public static WDBRecClass ESM
+        {
+            get
+            {
+                if (s_esm == null)
+                    s_esm = ReadESM();
+                return s_esm;
+            }
+        }
+        static WDBRecClass s_esm = null;
+
+        /// <summary>True once ESMRefresh has read the settings again.</summary>
+        public static bool ESMRefreshed
+        {
+            get { return s_esmrefreshed; }
+        }
+        static bool s_esmrefreshed = false;
+
+        public static void ESMRefresh()
+        {
+            s_esm = ReadESM();
+            s_esmrefreshed = true;
+        }
+
+        static WDBRecClass ReadESM()
+        {
+            WDBRecClass rec = new WDBRecClass();
+            try
+            {
+                MainCfg.WDB.ReadFirst(rec, WDBID.WDBREC_EXCH_CFG_ID, 0);
+            }
+            catch (COMException)
+            {
+                rec.SetType(WDBID.WDBREC_EXCH_CFG_ID);
+            }
+            return rec;
+        }
 
         public delegate ListViewItem AddRuleDelegate(WDBRecClass wdbrec);
         public static int ListViewSCLRulesImport(ListView lv, string swdbstamp, WDBID wdbidtype, AddRuleDelegate addrulecallback)
@@ -584,7 +626,7 @@ namespace TalriTia
             bool bonlyselected = false;
             // The question is asked only when something is selected; answering no exports the
             // whole list.
-            if (lv.SelectedItems.Count > 0 && MsgBoxHlps.MsgBoxQuestion(IniConfig.FormStrings["Common"]["questionWLBLExport"].Value))
+            if (lv.SelectedItems.Count > 0 && MsgBoxHlps.MsgBoxQuestion(IniConfig.FormStrings["common"]["questionWLBLExport"].Value))
             {
                 bonlyselected = true;
             }

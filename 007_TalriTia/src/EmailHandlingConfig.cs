@@ -13,8 +13,10 @@ namespace TalriTia
     public class EmailHandlingItem
     {
         public WDBRecClass m_dbrec;
-        public WDBEmailAction m_prioraction = null;
+        public WDBEmailAction m_prioraction = WDBEmailAction.wdbEmailActionAccept;
         public int m_sclhi = -1;
+        /// <summary>The list's state icons, one per action.</summary>
+        public enum ImgIndex { eEHI_ACCEPT, eEHI_REROUTE, eEHI_DELETE, eEHI_REJECT }
         public EmailHandlingItem(WDBRecClass dbrec)
         {
             m_dbrec = dbrec;
@@ -50,7 +52,7 @@ namespace TalriTia
     public class EmailSCLItem
     {
         public int m_sclid = -1;
-        public WDBEmailAction m_prioraction = null;
+        public WDBEmailAction m_prioraction = WDBEmailAction.wdbEmailActionAccept;
 
         public EmailSCLItem(int sclid)
         {

@@ -468,7 +468,7 @@ namespace TalriTia
 			string svalid, serror;
 			// Result 0 adds the parts and clears the box. Result 1 shows the message, then does
 			// the same. Any other result shows the message and leaves the text for editing.
-			switch (peltatix.wdbdefs.ValidateTextData(sheaderid, txtbox.Text, out svalid, out serror))
+			switch ((int)peltatix.wdbdefs.ValidateTextData(sheaderid, txtbox.Text, out svalid, out serror))
 			{
 				case 0: // OK
 					AddItems(svalid);

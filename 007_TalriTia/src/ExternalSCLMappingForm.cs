@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.IO;
 using wdbnet20;
-using IMFConfigTypes;
-using IMFNicTuneTypes;
 using WDBUIHlps.Controls;
 using WDBUIHlps.Log;
 using WDBUIHlps.Data;

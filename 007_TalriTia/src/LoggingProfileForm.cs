@@ -545,7 +545,7 @@ namespace TalriTia
 			StringBuilder path = new StringBuilder(4096);
 			// The buffer's capacity is passed as its size limit. The common and server-specific
 			// options both write into the same text box.
-			peltatix.wdbdefs.MainLogCmnPath(DBMan.MainCfg[WDBID.MIF.WDB_ID_APPL_INIFILE].get_PropDat(WDBID.MIF.WDB_IDM_APPL_PROCESSDATA), path, path.Capacity);
+			peltatix.wdbdefs.MainLogCmnPath(DBMan.MainCfg[WDBID.WDB_ID_APPL_INIFILE].get_PropDat(WDBID.WDB_IDM_APPL_PROCESSDATA), path, path.Capacity);
 			m_txtFileSpecific.Text = path.ToString();
 
 		}
@@ -555,7 +555,7 @@ namespace TalriTia
 			if (!m_radSpecific.Checked) return;
 
 			StringBuilder path = new StringBuilder(4096);
-			peltatix.wdbdefs.MainLogPath(DBMan.MainCfg[WDBID.MIF.WDB_ID_APPL_INIFILE].get_PropDat(WDBID.MIF.WDB_IDM_APPL_PROCESSDATA), path, path.Capacity);
+			peltatix.wdbdefs.MainLogPath(DBMan.MainCfg[WDBID.WDB_ID_APPL_INIFILE].get_PropDat(WDBID.WDB_IDM_APPL_PROCESSDATA), path, path.Capacity);
 			m_txtFileSpecific.Text = path.ToString();
 		}
 

@@ -5,9 +5,6 @@ using System.Windows.Forms;
 //
 using WDBUIHlps.Controls;
 using WDBUIHlps.Data;
-using WDBUIHlps.UI.MainFormTabs;
-using WDBUIHlps.UI.Templates;
-using WDBUIHlps.UI.Dlg;
 using WDBUIHlps.UI.Helpers;
 
 using wdbdefs = peltatix.wdbdefs;
@@ -90,7 +87,7 @@ namespace TalriTia
 
 			// Only IP lists get an IP handler. For URI lists m_iphandler stays null, so every use
 			// of it must check DnsListType first.
-			if (DnsListType == DnsListTypes.IP)
+			if (DnsListType == DnsListTypes.IPs)
 			{
 				m_iphandler = new IPTextBoxHandler(m_txtQuery);
 			}
@@ -103,9 +100,9 @@ namespace TalriTia
 			//
 			Text = Res["Title"].Value;
 			ResourceHelpers.SetTextFromResource(Res, Controls);
-			m_lblDescr.Text = Res[DnsListType == DnsListTypes.IP ? "lblDescrIP" : "lblDescrURI"].Value;
-			m_lblQuery.Text = Res[DnsListType == DnsListTypes.IP ? "lblQueryIP" : "lblQueryURI"].Value;
-			if (DnsListType == DnsListTypes.IP)
+			m_lblDescr.Text = Res[DnsListType == DnsListTypes.IPs ? "lblDescrIP" : "lblDescrURI"].Value;
+			m_lblQuery.Text = Res[DnsListType == DnsListTypes.IPs ? "lblQueryIP" : "lblQueryURI"].Value;
+			if (DnsListType == DnsListTypes.IPs)
 			{
 				m_txtQuery.Text = "127.0.0.2";
 			}
@@ -142,7 +139,7 @@ namespace TalriTia
 			string sResultMessage = "";
 
 			// Prepare the query
-			if (DnsListType == DnsListTypes.IP)
+			if (DnsListType == DnsListTypes.IPs)
 			{
 				if (m_iphandler.IP == null)
 				{
@@ -182,13 +179,13 @@ namespace TalriTia
 			// Process the result
 			if (hr == 0)
 			{
-				if ((DnsListType == DnsListTypes.IP) && (CWdbIP.IP2UINT(m_iphandler.IP) == 2130706434) && (nMatch == 6))
+				if ((DnsListType == DnsListTypes.IPs) && (CWdbIP.IP2UINT(m_iphandler.IP) == 2130706434) && (nMatch == 6))
 				{
 					//127.0.0.2
 					MsgBoxHlps.MsgBoxError(Res["error127002NotListed"].Value + Environment.NewLine + Environment.NewLine +
 						Res["errorMalfunc"].Value);
 				}
-				else if ((DnsListType == DnsListTypes.IP) && (CWdbIP.IP2UINT(m_iphandler.IP) == 2130706433) && (nMatch == 5))
+				else if ((DnsListType == DnsListTypes.IPs) && (CWdbIP.IP2UINT(m_iphandler.IP) == 2130706433) && (nMatch == 5))
 				{
 					MsgBoxHlps.MsgBoxError(Res["error127001Listed"].Value + Environment.NewLine + Environment.NewLine +
 						Res["errorMalfunc"].Value);

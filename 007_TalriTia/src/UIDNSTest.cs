@@ -7,9 +7,6 @@ using System.Threading;
 //
 using WDBUIHlps.Controls;
 using WDBUIHlps.Data;
-using WDBUIHlps.UI.MainFormTabs;
-using WDBUIHlps.UI.Templates;
-using WDBUIHlps.UI.Dlg;
 using WDBUIHlps.UI.Helpers;
 
 namespace TalriTia

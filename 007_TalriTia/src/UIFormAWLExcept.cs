@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using WDBUIHlps;
 using WDBUIHlps.Controls;
 using WDBUIHlps.UI.Helpers;
-using WDBUIHlps.Misc;
 
 using wdbnet20;
 
@@ -198,7 +197,7 @@ namespace TalriTia
 		{
 			// The list is reloaded from the config, so earlier edits count as discarded.
 			m_modified = false;
-			IWDBCollection IPList = (IWDBCollection)DBMan.MainCfg.get_PropDat((WDBID)DBT.VSRV_TARGETS,(WDBID)DBF.MAINNIC)[DBF.VSRV_AWL_TER_IP_RANGE];
+			IWDBCollection IPList = (IWDBCollection)((IWDBRec)DBMan.MainCfg[(WDBID)DBT.VSRV_TARGETS][(WDBID)DBF.MAINNIC])[DBF.VSRV_AWL_TER_IP_RANGE];
 
 			// Clear all controls
 			m_lvAWLExcept.Items.Clear();
@@ -222,7 +221,7 @@ namespace TalriTia
 			{
 				// The stored collection is replaced as a whole by the rows in their displayed
 				// order.
-				IWDBCollection IPList = (IWDBCollection)DBMan.MainCfg.get_PropDat((WDBID)DBT.VSRV_TARGETS,(WDBID)DBF.MAINNIC)[DBF.VSRV_AWL_TER_IP_RANGE];
+				IWDBCollection IPList = (IWDBCollection)((IWDBRec)DBMan.MainCfg[(WDBID)DBT.VSRV_TARGETS][(WDBID)DBF.MAINNIC])[DBF.VSRV_AWL_TER_IP_RANGE];
 
 				while (IPList.Count > 0)
 				{

@@ -9,7 +9,6 @@ using System.Net.Sockets;
 
 using WDBUIHlps.Controls;
 using WDBUIHlps.Data;
-using WDBUIHlps.Drawing;
 using WDBUIHlps.UI.Helpers;
 
 using wdbnet20;

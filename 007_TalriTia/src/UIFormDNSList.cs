@@ -45,9 +45,9 @@ namespace TalriTia
 		{
 			get
 			{
-				if (m_at == DnsActTypes.Allow)
+				if (m_at == DnsActTypes.Accept)
 					return WDBDnsListTyp.wdbDnsListTypBI;
-				if (m_lt == DnsListTypes.IP)
+				if (m_lt == DnsListTypes.IPs)
 					return WDBDnsListTyp.wdbDnsListTypIP;
 
 				return WDBDnsListTyp.wdbDnsListTypDNSRev;
@@ -418,7 +418,7 @@ namespace TalriTia
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTOPERATION, WDBOperationType.WDBOperationTypeSetVal);
 			// New entries default to -1 on allow lists and 999 on block lists, the values
 			// SCL2String names.
-			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTVALUE, ActionType == DnsActTypes.Allow ? -1 : 999);
+			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTVALUE, ActionType == DnsActTypes.Accept ? -1 : 999);
 			// Times are stored as Windows file times converted to decimal.
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTCREATED, (decimal)DateTime.Now.ToFileTime());
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTMODIFIED, (decimal)DateTime.Now.ToFileTime());

@@ -241,17 +241,17 @@ namespace TalriTia
 		{
 			ulong val = 0;
 
-			wdbdefs.ReadRecQWORD(DBMan.MainCfg[new WDBID((uint)0x100001F)],new WDBID((uint)0x6005E),ref val ); //created
+			wdbdefs.ReadRecQWORD(DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID],WDBID.WDBFLD_CREATEDATE_ID,ref val ); //created
 			// The stored value is read as a Windows file time and shown in local time; zero shows
 			// as the year 1601, and values above long.MaxValue turn negative and throw.
 			m_txtCreationDate.Text = DateTime.FromFileTime((long)val).ToString();  
 			
-			wdbdefs.ReadRecQWORD(DBMan.MainCfg[new WDBID((uint)0x100001F)],new WDBID((uint)0x6005F),ref val ); //last modified
+			wdbdefs.ReadRecQWORD(DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID],WDBID.WDBFLD_CHANGEDATE_ID,ref val ); //last modified
 			m_txtLastModified.Text = DateTime.FromFileTime((long)val).ToString();  
 			
 			// Assigning Text raises TextChanged whenever the value differs, so loading a stored
 			// note also calls MainForm.Modified().
-			m_txtComment.Text = (string)DBMan.MainCfg[new WDBID((uint)0x100001F)].get_PropDat(new WDBID((uint)0x30035)) ; //comment
+			m_txtComment.Text = (string)DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].get_PropDat((WDBID)0x30035) ; //comment
 
 			return true;
 		}
@@ -259,7 +259,7 @@ namespace TalriTia
 		public bool OnDeactivate()
 		{
 			// The note is written back only when the page is left, not as it is typed.
-			DBMan.MainCfg[new WDBID((uint)0x100001F)].set_PropDat(new WDBID((uint)0x30035),m_txtComment.Text); //comment
+			DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].set_PropDat((WDBID)0x30035,m_txtComment.Text); //comment
 
 			return true;
 		}

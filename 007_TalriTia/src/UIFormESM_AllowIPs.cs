@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using WDBUIHlps.UI.Helpers;
-using WDBUIHlps.Misc;
 using WDBUIHlps.Data;
 using wdbnet20;
 
@@ -323,7 +322,7 @@ namespace TalriTia
 			m_populate = false;
 
 			// Populate the tabGeneral
-			IWDBCollection AIList = (IWDBCollection)DBMan.ESM.PropDat[DBF.ESM_IPSecPermitIPAddress];
+			IWDBCollection AIList = (IWDBCollection)DBMan.ESM.get_PropDat(DBF.ESM_IPSecPermitIPAddress);
 			m_lvItems.Items.Clear();
 			foreach(string ip in AIList)
 			{
@@ -331,17 +330,17 @@ namespace TalriTia
 			}
 
 			// Populate the tabVS
-			IWDBCollection VSList = (IWDBCollection)DBMan.ESM.PropDat[DBF.ESM_VirtualServerCol];
+			IWDBCollection VSList = (IWDBCollection)DBMan.ESM.get_PropDat(DBF.ESM_VirtualServerCol);
 			m_vsItems.Items.Clear();
 			foreach(IWDBRec virtualServer in VSList)
 			{
-				ListViewItem lvi = m_vsItems.Items.Add((string)virtualServer.PropDat[DBF.ESM_VirtualServerName]);
-				lvi.SubItems.Add((string)virtualServer.PropDat[DBF.ESM_VirtualServerIP]);
-				lvi.SubItems.Add((string)virtualServer.PropDat[DBF.ESM_VirtualServerPort]);
+				ListViewItem lvi = m_vsItems.Items.Add((string)virtualServer.get_PropDat(DBF.ESM_VirtualServerName));
+				lvi.SubItems.Add((string)virtualServer.get_PropDat(DBF.ESM_VirtualServerIP));
+				lvi.SubItems.Add((string)virtualServer.get_PropDat(DBF.ESM_VirtualServerPort));
 				// Tag must hold a bool before Checked is set, because setting Checked can raise
 				// ItemCheck, which casts Tag to bool.
 				lvi.Tag = false;
-				lvi.Checked = ((ESMNetExchConfig)virtualServer.PropDat[DBF.ESM_VirtualServerFlags] & ESMNetExchConfig.ESM_FLAG_SSL_ON) == ESMNetExchConfig.ESM_FLAG_SSL_ON;
+				lvi.Checked = ((ESMNetExchConfig)virtualServer.get_PropDat(DBF.ESM_VirtualServerFlags) & ESMNetExchConfig.ESM_FLAG_SSL_ON) == ESMNetExchConfig.ESM_FLAG_SSL_ON;
 				// Rows with SSL off are locked at once: their check state never changes.
 				if (!lvi.Checked)
 				{

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using wdbnet20;
-using RulesWizard;
 using WDBUIHlps.Data;
 
 using WDBUIHlps.UI.Helpers;

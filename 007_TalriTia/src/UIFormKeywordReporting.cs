@@ -256,12 +256,12 @@ namespace TalriTia
 
 			//on to the database to get the information
 			
-			m_chkEnable.Checked = (bool)DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.ENABLED );
+			m_chkEnable.Checked = (bool)DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.ENABLED );
 
 			WDBMainPathType mainpathtype;
 			// All keyword-report settings are properties of the WDBMAIN_KEYWORDREPORTING_ENABLED
 			// record.
-			mainpathtype = (WDBMainPathType)DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.MAINPATHTYPE );
+			mainpathtype = (WDBMainPathType)DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.MAINPATHTYPE );
 
 			// If the stored type matches neither value, no radio is ticked. OnDeactivate then
 			// leaves MAINPATHTYPE as it was.
@@ -271,13 +271,13 @@ namespace TalriTia
 			// The buffer's capacity (4096) is passed in as the size MainHtmPath may write.
 			System.Text.StringBuilder buff = new System.Text.StringBuilder(4096);
 
-			wdbdefs.MainHtmPath( (string)DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.DIRECTORY ), 
+			wdbdefs.MainHtmPath( (string)DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.DIRECTORY ), 
 				buff, buff.Capacity );
 
 
 			m_txtsave.Text = buff.ToString();
 			
-			string str = (string)DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.OVERRIDEFOLDER ) ;
+			string str = (string)DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.OVERRIDEFOLDER ) ;
 
 			m_txtoverridefolder.Text = str;
 
@@ -304,20 +304,20 @@ namespace TalriTia
 			}
 
 			//we have everything, saving the config in the database
-			DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.ENABLED, m_chkEnable.Checked );
+			DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.ENABLED, m_chkEnable.Checked );
 
 			if (m_radMaintenance.Checked) 
 			{
-				DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.MAINPATHTYPE, WDBMainPathType.WDBVAL_MAINPATH_MAINTENANCE );
+				DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.MAINPATHTYPE, WDBMainPathType.WDBVAL_MAINPATH_MAINTENANCE );
 			}
 			else if (m_radOverride.Checked) 
 			{
-				DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.MAINPATHTYPE, WDBMainPathType.WDBVAL_MAINPATH_OVERRIDE );
+				DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.MAINPATHTYPE, WDBMainPathType.WDBVAL_MAINPATH_OVERRIDE );
 			}
 
 			// The override path is written whichever radio is ticked, so it survives switching to
 			// the maintenance path.
-			DBMan.MainCfg.WDB[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.OVERRIDEFOLDER, m_txtoverridefolder.Text );
+			DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].set_PropDat( (WDBID)IniDB.KeywordRepFlagIds.OVERRIDEFOLDER, m_txtoverridefolder.Text );
 
 			return true;
 		}

@@ -8,7 +8,6 @@ using peltatix;
 using WDBUIHlps.Data;
 using WDBUIHlps.UI.Helpers;
 using System.Drawing.Drawing2D;
-using peltatix.namegen2;
 
 namespace TalriTia
 {

@@ -5,15 +5,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text;
 
-using dtp = WDBUIHlps.Data.ProfileInstance;
-using uicolors = WDBUIHlps.UI.Colors;
-using edtypes = WDBUIHlps.Controls.EditControlTypes;
-using clsecid = WDBUIHlps.UI.Helpers.LSPClassSecIDs;
-using tsecid = RulesWizard.LSPTemplateCommonSecIDs;
 
 using wdbnet20;
 
-using hlp = WDBUIHlps.UI.Helpers.Helper;
 using msg = WDBUIHlps.UI.Helpers.MsgBoxHlps;
 
 namespace TalriTia {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using WDBUIHlps;
 using WDBUIHlps.Data;
 using WDBUIHlps.UI.Helpers;
-using WDBUIHlps.XMLSection;
 using WDBUIHlps.Controls;
 using wdbnet20 ;
 namespace TalriTia

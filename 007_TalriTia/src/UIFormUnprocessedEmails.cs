@@ -9,8 +9,6 @@ using WDBUIHlps.UI.Helpers;
 using wdbnet20;
 using peltatix;
 using configtypes;
-using BaseTypes;
-using BaseUtils;
 
 namespace TalriTia
 {

@@ -963,7 +963,7 @@ namespace TalriTia {
 			bool bselected = false;
 			// bselected is set only when items are selected and the user answers no to the common
 			// export question.
-			if (m_lvitems.SelectedItems.Count > 0 && !WDBUIHlps.UI.Helpers.MsgBoxHlps.MsgBoxQuestion(IniConfig.FormStrings["Common"]["questionWLBLExport"].Value)) {
+			if (m_lvitems.SelectedItems.Count > 0 && !WDBUIHlps.UI.Helpers.MsgBoxHlps.MsgBoxQuestion(IniConfig.FormStrings["common"]["questionWLBLExport"].Value)) {
 				bselected = true;
 			}
 

@@ -110,6 +110,10 @@ namespace WDBUIHlps {
 			}
 		}
 
+		public void SetParent(IUIWizardContainer parent) {
+			WizardParent = parent;
+		}
+
 		/// <summary>
 		/// Going back runs the same checks, so the page cannot be left holding invalid entries.
 		/// </summary>

@@ -91,6 +91,11 @@ namespace WDBUIHlps
             }
         }
 
+        public void SetParent(IUIWizardContainer parent)
+        {
+            WizardParent = parent;
+        }
+
         public bool OnBack()
         {
             // Going back needs no checks, since OnNext always returns true.
@@ -285,20 +290,20 @@ namespace WDBUIHlps
             string svalid = null, serr = null;
             // sentry is replaced with the validated form. A result that is empty or only
             // whitespace is rejected. A warning is shown, but the entry is still accepted.
-            switch (peltatix.wdbdefs.ValidateTextData("::SIMPLEADDR::", sentry, ref svalid, ref serr))
+            switch (peltatix.wdbdefs.ValidateTextData("::SIMPLEADDR::", sentry, out svalid, out serr))
             {
-                case peltatix.DSRET.DSOK:
+                case peltatix.RETCODE.DATA_OK:
                     sentry = svalid;
                     if (sentry.Trim() == string.Empty) { return false; }
                     return true;
 
-                case peltatix.DSRET.DSOK_WITHWARNING:
+                case peltatix.RETCODE.DATA_CORRECTED:
                     MsgBoxHlps.MsgBoxError(serr);
                     sentry = svalid;
                     if (sentry.Trim() == string.Empty) { return false; }
                     return true;
 
-                default: //peltatix.DSRET.DSERROR
+                default: //peltatix.RETCODE.DATA_INVALID
                     MsgBoxHlps.MsgBoxError(serr);
                     return false;
             }

@@ -53,10 +53,11 @@ namespace WDBUIHlps {
 				wiz["editmode"] = false;
 				wiz["userlistrecord"] = userlist;
 
-				// A typed empty record is supplied so the pages have a record to read even when
-				// adding.
+				// A typed record is supplied so the pages have a record to read even when adding:
+				// a new user starts signed in with the User role's rights.
 				IWDBRec usrrec = new WDBRecClass();
 				usrrec.SetType(WDBID.QDBID_USERINFO);
+				usrrec.set_PropDat(WDBID.QDB_ATTR_USR_RIGHTS, QDBRight.QDB_RIGHTS_USER | QDBRight.QDB_RIGHT_SIGNIN);
 				wiz["userrecord"] = usrrec;
 
 				wiz.SetupAddPage("step1", new CredentialsForm());

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using QDBUsers;
 using wdbnet20;
 using WDBUIHlps.Data;
 using WDBUIHlps.UI.Helpers;
@@ -260,6 +259,10 @@ namespace WDBUIHlps {
 				m_res = IniConfig.FormStrings[
 					(string)(m_parent["__ressectprefix"]) + "RightsForm"];
 			}
+		}
+
+		public void SetParent(IUIWizardContainer parent) {
+			WizardParent = parent;
 		}
 
 		#endregion

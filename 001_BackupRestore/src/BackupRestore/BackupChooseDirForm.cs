@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ZaldeRia.Data;
-using ZaldeRia.UI.Helpers;
-using ZaldeRia.Helpers;
+using WDBUIHlps.Data;
+using WDBUIHlps.UI.Helpers;
+using WDBUIHlps.Helpers;
 
 namespace BackupRestore
 {
@@ -55,7 +55,7 @@ namespace BackupRestore
 
 		public bool OnActivate()
 		{
-			ZaldeRia.Log.Log.I("Backup Choose Directory page activating");
+			WDBUIHlps.Log.Log.I("Backup Choose Directory page activating");
 			return true;
 		}
 

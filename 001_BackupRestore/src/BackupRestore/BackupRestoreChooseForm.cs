@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ZaldeRia.Log;
-using ZaldeRia.UI.Helpers;
-using ZaldeRia.Data;
+using WDBUIHlps.Log;
+using WDBUIHlps.UI.Helpers;
+using WDBUIHlps.Data;
 
 namespace BackupRestore {
     /// <summary>

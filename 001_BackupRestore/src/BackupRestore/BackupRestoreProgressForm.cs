@@ -3,9 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using ZaldeRia.Data;
-using ZaldeRia.UI.Helpers;
-using ZaldeRia.Log;
+using WDBUIHlps.Data;
+using WDBUIHlps.UI.Helpers;
+using WDBUIHlps.Log;
 
 namespace BackupRestore
 {
@@ -58,7 +58,7 @@ namespace BackupRestore
 
 		public bool OnActivate()
 		{
-			ZaldeRia.Log.Log.I("Progress page activating");
+			WDBUIHlps.Log.Log.I("Progress page activating");
 			return true;
 		}
 
@@ -67,9 +67,9 @@ namespace BackupRestore
 		{
 			// The engine calls this on the worker thread, so the text is marshalled to the UI
 			// thread. Invoke waits until AddText has run. The engine gets 1 after every message.
-			if (this.InvokeRequired)
+			if (m_mainpanel.InvokeRequired)
 			{
-				Invoke(new AddTextDelegate(AddText), new object[] { stext });
+				m_mainpanel.Invoke(new AddTextDelegate(AddText), new object[] { stext });
 			}
 			else
 			{
@@ -81,7 +81,7 @@ namespace BackupRestore
 		// thread safe addtext
 		private void AddText(string stext)
 		{
-			ZaldeRia.Log.Log.I(stext);
+			WDBUIHlps.Log.Log.I(stext);
 
 			// Folding every break to \n first and then to \r\n leaves exactly one \r\n per break,
 			// which a multiline TextBox needs. For example, "a\rb\r\nc" becomes "a\r\nb\r\nc".
@@ -107,7 +107,7 @@ namespace BackupRestore
 				m_inprogress = true;
 			}
 
-            ZaldeRia.Log.Log.I("Operation thread started.");
+            WDBUIHlps.Log.Log.I("Operation thread started.");
 
 			try
 			{
@@ -120,20 +120,20 @@ namespace BackupRestore
 				// 1 is the backup mode
 				if ((int)m_parent["g_backupmode"] == 1)
 				{
-				    ZaldeRia.Log.Log.I("Starting backup...");
+				    WDBUIHlps.Log.Log.I("Starting backup...");
 					rv = peltatix.wdbdefs.DoBackup((string)m_parent["g_backupdir"], ref srollbackfile, ref serrormessage, new peltatix.wdbdefs.BackProgress(BackProgress), IntPtr.Zero);
-				    ZaldeRia.Log.Log.I("Ended backup");
+				    WDBUIHlps.Log.Log.I("Ended backup");
 				}
 				else
 				{
-				    ZaldeRia.Log.Log.I("Starting restore...");
+				    WDBUIHlps.Log.Log.I("Starting restore...");
 
 					// "g_restorefile", "g_restoreitems" (an IMFBackup) and "g_replicate" (a bool)
 					// must already be set. A missing or mistyped value throws into the catch
 					// below.
 					rv = peltatix.wdbdefs.DoRestore((string)m_parent["g_restorefile"], (int)(wdbnet20.IMFBackup)m_parent["g_restoreitems"], (uint)((bool)m_parent["g_replicate"] ? 1 : 0), ref serrormessage, new peltatix.wdbdefs.BackProgress(BackProgress), IntPtr.Zero);
 
-				    ZaldeRia.Log.Log.I("Ending restore.");
+				    WDBUIHlps.Log.Log.I("Ending restore.");
 				}
 
 				// A return of 0 is treated as failure, and the engine's message is shown and
@@ -141,14 +141,14 @@ namespace BackupRestore
 				if (rv == 0)
 				{
 					// error
-					MsgBoxHlps.MsgBoxError(serrormessage);
-					ZaldeRia.Log.Log.E("Operation error: {0}", serrormessage);
+					m_mainpanel.Invoke(new AddTextDelegate(MsgBoxHlps.MsgBoxError), new object[] { serrormessage });
+					WDBUIHlps.Log.Log.E("Operation error: {0}", serrormessage);
 				}
 			}
 			catch(Exception ex)
 			{
 				string s = string.Format("{0}:{1} - {2}", ex.GetType().Name, ex.Message, ex.StackTrace);
-				ZaldeRia.Log.Log.E("Operation thread error:", s);
+				WDBUIHlps.Log.Log.E("Operation thread error: {0}", s);
 				// Exception text reaches the progress box through the same marshalled path as
 				// engine text.
 				BackProgress(s, System.IntPtr.Zero);
@@ -156,9 +156,9 @@ namespace BackupRestore
 
 			// Reached after success, failure or exception alike. Clearing the flag afterwards lets
 			// CanClose allow closing.
-			m_parent.EnableFinish(true);
+			m_mainpanel.Invoke(new System.Windows.Forms.MethodInvoker(delegate { m_parent.EnableFinish(true); }));
 
-			ZaldeRia.Log.Log.I("Finished operation thread.");
+			WDBUIHlps.Log.Log.I("Finished operation thread.");
 
 			// allow close
 			lock(m_lock)
@@ -243,7 +243,7 @@ namespace BackupRestore
 
 			try
 			{
-				ZaldeRia.Log.Log.I("Starting operation thread...");
+				WDBUIHlps.Log.Log.I("Starting operation thread...");
 				// A new Thread is foreground by default, so the process stays alive until the
 				// operation ends.
 				Thread bgthread = new Thread(new ThreadStart(DoBackupRestoreThread));
@@ -254,7 +254,7 @@ namespace BackupRestore
 				// If the thread never starts, m_inprogress is never set, so closing stays allowed.
 				// This runs on the UI thread, so AddText is called directly.
 				string s = string.Format("{0}:{1} - {2}", ex.GetType().Name, ex.Message, ex.StackTrace);
-				ZaldeRia.Log.Log.E("OnActivated: {0}", s);
+				WDBUIHlps.Log.Log.E("OnActivated: {0}", s);
 				AddText(s);
 				m_parent.EnableFinish(true);
 			}

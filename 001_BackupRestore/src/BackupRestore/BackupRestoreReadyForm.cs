@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ZaldeRia.Data;
-using ZaldeRia.UI.Helpers;
+using WDBUIHlps.Data;
+using WDBUIHlps.UI.Helpers;
 
 namespace BackupRestore
 {
@@ -52,7 +52,7 @@ namespace BackupRestore
 
 		public bool OnActivate()
 		{
-			ZaldeRia.Log.Log.I("Ready page activating");
+			WDBUIHlps.Log.Log.I("Ready page activating");
 			return true;
 		}
 

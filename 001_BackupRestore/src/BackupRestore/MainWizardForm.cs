@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ZaldeRia.Data;
-using ZaldeRia.UI.Helpers;
-using ZaldeRia.Log;
+using WDBUIHlps.Data;
+using WDBUIHlps.UI.Helpers;
+using WDBUIHlps.Log;
 using wdbnet20;
 
 namespace BackupRestore {

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 
-using ZaldeRia.Log;
-using ZaldeRia.UI.Helpers;
-using ZaldeRia.Data;
+using WDBUIHlps.Log;
+using WDBUIHlps.UI.Helpers;
+using WDBUIHlps.Data;
 
 namespace BackupRestore
 {
@@ -34,9 +34,9 @@ namespace BackupRestore
             }
         }
 
-        private ZaldeRia.UI.Helpers.IUIWizardContainer m_parent;
+        private WDBUIHlps.UI.Helpers.IUIWizardContainer m_parent;
 
-        private ZaldeRia.Data.IniSection m_res = IniConfig.FormStrings["RestoreOptionsForm"];
+        private WDBUIHlps.Data.IniSection m_res = IniConfig.FormStrings["RestoreOptionsForm"];
         public RestoreOptionsForm()
         {
             InitializeComponent();    
@@ -67,7 +67,7 @@ namespace BackupRestore
 
         public bool OnActivate()
         {
-            ZaldeRia.Log.Log.I("Restore Options page activating");
+            WDBUIHlps.Log.Log.I("Restore Options page activating");
             return true;
         }
 
@@ -182,12 +182,12 @@ namespace BackupRestore
             }
         }
 
-        private ZaldeRia.UI.Helpers.IUIWizardContainer m_parent;
+        private WDBUIHlps.UI.Helpers.IUIWizardContainer m_parent;
 
         /// <summary>
         /// The title, description, list items and error texts come from this form's INI section.
         /// </summary>
-        private ZaldeRia.Data.IniSection m_res = IniConfig.FormStrings["RestoreSelectionForm"];
+        private WDBUIHlps.Data.IniSection m_res = IniConfig.FormStrings["RestoreSelectionForm"];
         public RestoreSelectionForm()
         {
             InitializeComponent();
@@ -218,7 +218,7 @@ namespace BackupRestore
 
         public bool OnActivate()
         {
-            ZaldeRia.Log.Log.I("Restore Selection page activating");
+            WDBUIHlps.Log.Log.I("Restore Selection page activating");
             return true;
         }
 
@@ -238,7 +238,7 @@ namespace BackupRestore
                     string sVal = v.Key.Substring("CHKSELITEM.".Length).ToUpper();
                     try
                     {
-                        wdbnet20.IMFBackup val = (wdbnet20.IMFBackup)System.Enum.Parse(typeof(wdbnet20.IMFBackup), sVal);
+                        wdbnet20.IMFBackup val = (wdbnet20.IMFBackup)System.Enum.Parse(typeof(wdbnet20.IMFBackup), sVal, true);
                         // Every item starts checked.
                         m_chklstSelItems.Items.Add(new ChkLstItem(v.Value, val), true); 
                     }
@@ -307,6 +307,8 @@ namespace BackupRestore
             }
 
             m_parent["g_restoreitems"] = val;
+            // The options page sets it again when it is shown; skipped, no stale choice remains.
+            m_parent["g_replicate"] = false;
             return true;
         }
 
@@ -339,8 +341,8 @@ namespace BackupRestore
     }
     public partial class RestoreChooseFileForm : System.Windows.Forms.Form, IUIWizardForm
     {
-        private ZaldeRia.UI.Helpers.IUIWizardContainer m_parent;
-        private ZaldeRia.Data.IniSection m_res = IniConfig.FormStrings["RestoreChooseFileForm"];
+        private WDBUIHlps.UI.Helpers.IUIWizardContainer m_parent;
+        private WDBUIHlps.Data.IniSection m_res = IniConfig.FormStrings["RestoreChooseFileForm"];
 
         public RestoreChooseFileForm()
         {
@@ -370,7 +372,7 @@ namespace BackupRestore
 
         public bool OnActivate()
         {
-            ZaldeRia.Log.Log.I("Restore Choose File page activating");
+            WDBUIHlps.Log.Log.I("Restore Choose File page activating");
             return true;
         }
 

@@ -120,16 +120,15 @@ namespace configtypes
                 wdbexchver_enum exv = wdbdefs.GetExchVersion(IntPtr.Zero);
                 string sFile = null;
                 string sOrgPath = Assembly.GetExecutingAssembly().Location;
-                // findex must be above 0 so that Substring leaves a directory part. A location
-                // with no backslash skips the run.
-                int findex = sOrgPath.LastIndexOf('\\');
+                // findex must be above 0 so that Substring leaves a directory part.
+                int findex = sOrgPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 if (exv == wdbexchver_enum.WDBEXCHVER_U2003 || exv == wdbexchver_enum.WDBEXCHVER_U2K3_32)
                 {
-                    sFile = @"\instagents.exe";
+                    sFile = System.IO.Path.DirectorySeparatorChar + "instagents.exe";
                 }
                 else if (exv == wdbexchver_enum.WDBEXCHVER_E2007)
                 {
-                    sFile = @"\instagents40.exe";
+                    sFile = System.IO.Path.DirectorySeparatorChar + "instagents40.exe";
                 }
                 if (sFile != null && findex > 0)
                 {
@@ -257,7 +256,7 @@ namespace configtypes
             {
                 try
                 {
-                    qdbt = (QDBTyp)(uint)lpConfig.get_PropDat((WDBID)GW_PROPID_HOME.HOME_QTYP);
+                    qdbt = (QDBTyp)(int)lpConfig.get_PropDat((WDBID)GW_PROPID_HOME.HOME_QTYP);
                     sServer = (string)lpConfig.get_PropDat((WDBID)GW_PROPID_HOME.HOME_QSRV);
                     sDatabase = (string)lpConfig.get_PropDat((WDBID)GW_PROPID_HOME.HOME_QDB);
                     bNT = (bool)lpConfig.get_PropDat((WDBID)GW_PROPID_HOME.HOME_QDBLOGIN_ON);
@@ -334,8 +333,10 @@ namespace configtypes
                 SplashScreen.UdpateStatusText(STATUS_DEFAULT);
                 IWDB lpWdb = (IWDB)Wdb;
                 WDBRecClass recc = new WDBRecClass();
-                // config
-                lpWdb.ReadFirst(recc, (WDBID)GW_DERIVED_DESKID.DBDESKID_HOME, 0);
+                // config; a configuration without this record reads as an empty one, so that the
+                // checks below, the licence check included, still run
+                try { lpWdb.ReadFirst(recc, (WDBID)GW_DERIVED_DESKID.DBDESKID_HOME, 0); }
+                catch (COMException ex) when (ex.ErrorCode == unchecked((int)0x80070490)) { }
                 // step 1 check the attendant started state
                 SplashScreen.UdpateStatusText(STATUS_ATTENDANT);
                 if (AttendantStarted(sWarn, sWarn.Capacity + 1) == 0 && sWarn.Length > 0)

@@ -202,6 +202,8 @@ namespace InstAgents
                 recList.Remove(WDBID.WDBFLD_DNS_SRVLIST_ID, i-1);
             }
 
+            // dnsIPs stays null when the transport service gave no server list.
+            if (exchProps.dnsIPs != null)
             foreach (IPAddress ip in exchProps.dnsIPs)
             {
                 recList.AddNew(WDBID.WDBFLD_DNS_SRVLIST_ID, IP2UINT(ip));
@@ -240,6 +242,8 @@ namespace InstAgents
                     rec[WDBID.WDBFLD_CHANGEDATE_ID] = (decimal)curTime;
 
                     IWDBRecList recList = (IWDBRecList)rec;
+                    // pCodes stays null for a provider without IPAddressesMatch.
+                    if (prov.pCodes != null)
                     foreach (IPAddress ip in prov.pCodes)
                     {
                         ulong ulCode = IP2UINT(ip);

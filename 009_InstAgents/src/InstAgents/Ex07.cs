@@ -105,7 +105,7 @@ namespace InstAgents
         /// <summary>
         /// Starts at the black level unless it is given another value.
         /// </summary>
-        public wdb64net45.WDBSCL scl = wdb64net45.WDBSCL.WDBVAL_SCL_BLACK;
+        public wdbnet20.WDBSCL scl = wdbnet20.WDBSCL.WDBVAL_SCL_BLACK;
         /// <summary>
         /// Return codes to match; may be null, and Trace treats that as an empty list.
         /// </summary>

@@ -170,7 +170,8 @@ namespace InstAgents
             int pcnt = 0;
 
             // The first argument that is not a modifier picks the command; pcnt then indexes the
-            // argument after it. For example "-noprogress -install X" passes X to InstAgent.
+            // argument after it, taken as the path unless it is a switch. For example
+            // "-noprogress -install X" passes X to InstAgent, "-install -ex13sp1" passes none.
             foreach (string s in args)
             {
                 typ = ParamTyp(s);
@@ -193,7 +194,7 @@ namespace InstAgents
 
                 case PARAMTYP.TYP_INSTALL:
                     SplashScreen.UdpateStatusText("Installing IMF Tune Transport Agents... ");
-                    return job.InstAgent((args.Length > pcnt) ? args[pcnt] : null,bEx13Sp1);
+                    return job.InstAgent((args.Length > pcnt && ParamTyp(args[pcnt]) == PARAMTYP.TYP_UNKNOWN) ? args[pcnt] : null,bEx13Sp1);
 
                 case PARAMTYP.TYP_UNINSTALL:
                     SplashScreen.UdpateStatusText("Un-Installing IMF Tune Transport Agents... ");
@@ -205,11 +206,11 @@ namespace InstAgents
 
                 case PARAMTYP.TYP_AUTO:
                     SplashScreen.UdpateStatusText("Auto-initialization of IMF Tune configuration settings... ");
-                    return job.AutoInit((args.Length > pcnt) ? args[pcnt] : null, false);
+                    return job.AutoInit((args.Length > pcnt && ParamTyp(args[pcnt]) == PARAMTYP.TYP_UNKNOWN) ? args[pcnt] : null, false);
 
                 case PARAMTYP.TYP_AUTOFORCE:
                     SplashScreen.UdpateStatusText("Auto-initialization of IMF Tune configuration settings (forced)... ");
-                    return job.AutoInit((args.Length > pcnt) ? args[pcnt] : null, true);
+                    return job.AutoInit((args.Length > pcnt && ParamTyp(args[pcnt]) == PARAMTYP.TYP_UNKNOWN) ? args[pcnt] : null, true);
 
                 case PARAMTYP.TYP_DIAG:
                     SplashScreen.UdpateStatusText("Diagnostics. Verifying Exchange configuration for potential problems... ");

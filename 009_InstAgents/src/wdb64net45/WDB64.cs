@@ -636,6 +636,189 @@ namespace wdbnet20
 
         // engine (wdbnet20)
         DID_FILEMODIFIED            = 0x00021016, // file property: changes not yet committed
+
+        // backup/restore (001, peltatix.wdbdefs.DoBackup/DoRestore): one record per store in an .ibak file
+        WDBREC_BAKSTORE_ID          = 0x00100B01, // a configuration store held in a backup
+        WDBFLD_BAKSTORE_ITEM_ID     = 0x00010B02, // the IMFBackup item the store belongs to
+        WDBFLD_BAKSTORE_PATH_ID     = 0x00040B03, // the store's path below the program folder
+        WDBFLD_BAKSTORE_DATA_ID     = 0x00040B04, // the store file's bytes, base64
+
+        // rules wizard (011) and its COM entry (004): a rule is a ruleset record holding its
+        // condition and exception records and its action record
+        WDBID_GPREMOTEFILTERFILE    = WDBREC_RULESET_ID,      // the rule record of a rule file
+        WDBID_FlrInvertRule         = 0x00020C01,             // the rule is inverted
+        WDBFLD_AC_DELETE_ID         = 0x00020C02,             // action: delete the email
+        phid                        = WDBFLD_HEADER_ID,       // condition: header or item id
+        wdbidDataType               = WDBFLD_HEADER_ID,       // condition: "::IP::" / "::IPRANGE::"
+        wdbidCondition              = WDBFLD_COND_ID,         // condition: WDBCondType
+        wdbidUIType                 = WDBFLD_UITYPE_ID,       // condition: RecordUIType
+        wdbidProps                  = WDBFLD_QWORDLIST_ID,    // condition: IP composites
+        phheaders                   = WDBFLD_STRLIST_ID,      // condition: header names or words
+        pidStringValue              = WDBFLD_STRLIST_ID,      // condition: a text value
+        // configuration console (007): its names for the records and fields above, and new
+        // values where nothing fits
+        DID_IN_MD5                  = WDBFLD_INTR_MD5_ID,     // a record's content hash
+        DID_IN_RECORDOFFSET         = WDBFLD_INTR_POS_ID,     // a record's position in its file
+        DID_RULE                    = WDBREC_RULESET_ID,      // the rule record of a list store
+        DID_PATHS                   = 0x00100D01,             // the program paths record
+        DID_INPUTDATAPATH           = 0x00060D02,             // paths record: created (file time)
+        DID_OUTPUTDATAPATH          = 0x00060D03,             // paths record: written (file time)
+        DID_RPTPATH                 = 0x00030D04,             // paths record: report folder
+        DID_RULEARCPATH             = 0x00030D05,             // paths record: archive folder
+        CFG_DATE_TIME_MOD           = WDBFLD_CHANGEDATE_ID,   // main configuration: last change
+        QTNSAV_TYP_PROVIDER         = WDBFLD_QDB_TYP_ID,
+        QTNSAV_PROVIDER             = WDBFLD_QDB_SRV_ID,
+        QTNSAV_PATH                 = WDBFLD_QDB_CATALOG_ID,
+        SCL_ARRAY_STAMP             = WDB_CFG_IMPSTAMP,       // file property: kind of rule list
+        SCL_WLBL_SEARCH_TEXT        = WDBFLD_NAME_ID,         // a rule's name
+        WDB_ID_APPL_INIFILE         = WDBREC_IMF_CFG_ID,
+        WDB_IDM_APPL_PROCESSDATA    = WDBFLD_MAIN_LOGDIR_ID,
+        ID_DISABLEAUTODBDELETE      = 0x00020D06,             // file property: no automatic delete
+        ID_DBMGR_ADVRULESSETTINGS_ENABLED = WDB_CFG_ENABLED,
+        REC_FLT_ADVFILTER           = WDBREC_RULESET_ID,
+        ID_DLGVW_RULE_FILTER_NAME   = WDBFLD_NAME_ID,
+        ID_FLD_RUL_ISENABLED        = WDBFLD_ENABLED_ID,
+        ID_FLD_RUL_COMMENT          = WDBFLD_COMMENT_ID,
+        ID_FLD_RUL_CREATIONDATE     = WDBFLD_CREATEDATE_ID,
+        ID_FLD_RUL_MODIFICATIONDATE = WDBFLD_CHANGEDATE_ID,
+        IMFCFG_CPTDNSLKUPSET        = WDBREC_IMF_CFG_ID,
+        WDB_ADVCFG4_DNS_SRC         = WDBFLD_DNS_SRC_ID,
+        WDB_ADVCFG4_DNS_ADPTID      = WDBFLD_DNS_NIC_ID,
+        WDB_ADVCFG4_DNS_IPV4        = WDBFLD_DNS_SRVLIST_ID,
+        WDBIDDNSBLLIST              = WDBREC_DNSLIST_ID,
+        WDBIDDNSBLLISTTYP           = WDBFLD_DNSLIST_TYP_ID,
+        WDBIDDNSBLLISTDNSBL         = WDBFLD_DNSLIST_NAME_ID,
+        WDBIDDNSBLLISTENABLED       = WDBFLD_ENABLED_ID,
+        WDBIDDNSBLLISTOPERATION     = WDBFLD_OPER_ID,
+        WDBIDDNSBLLISTVALUE         = WDBFLD_SCL_ID,
+        WDBIDDNSBLLISTCREATED       = WDBFLD_CREATEDATE_ID,
+        WDBIDDNSBLLISTMODIFIED      = WDBFLD_CHANGEDATE_ID,
+        WDB_DNS_CFG_PROVNAM         = WDBFLD_DNSLIST_NAME_ID,
+        WDB_DNS_CFG_PROVZON         = WDBFLD_DNSLIST_ZONE_ID,
+        WDB_DNS_CFG_CFGENABLED      = WDBFLD_ENABLED_ID,
+        WDB_DNS_CFG_THREATFTR       = WDBFLD_OPER_ID,
+        WDB_DNS_CFG_THREATCLASSEX   = WDBFLD_SCL_ID,
+        WDB_DNS_CFG_CREDATE         = WDBFLD_CREATEDATE_ID,
+        WDB_DNS_CFG_MODDATE         = WDBFLD_CHANGEDATE_ID,
+        WDB_DNS_CFG_ADMNOTE         = WDBFLD_COMMENT_ID,
+        WDB_DNS_LIST_LISTMATCH      = WDBFLD_DNSLIST_MATCHTYP_ID,
+        WDB_DNS_LIST_DNSLIST        = WDBFLD_DNSLIST_SCODES_ID,
+        WDBIDTUNEMAINQRTNCTL        = WDBFLD_QDB_SRVREC_ID,   // the registration record (see DBIDs)
+        WDBIDTUNEMAINQRTNCTLSTATE   = WDBFLD_QDB_SRVREC_ID,   // -1: not registered
+        WDBIDTUNEMAINQRTNCTLIDENT   = WDBFLD_QUSR_LIST_ID,
+        WDBIDTUNEMAINQRTNCTLIDENTSMTPAUTHCUST = WDBFLD_QUSR_NAME_ID,
+        WDBIDTUNEMAINQRTNCTLIDENTRIGHTS = WDBFLD_QUSR_RIGHTS_ID,
+        WDB_TUNE_SUSPECT_EMAIL_ID   = WDBREC_IMF_EMLHND_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_SCLHI = WDBFLD_SCLLO_ID, // the band's first SCL
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_ACTION = WDBFLD_EMLHND_ACTION_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAG = WDBFLD_EMLHND_SCLSUBJECT_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGSCL = 0x00020D07,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_INCLUDEATT = 0x00020D08,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_REROUTEINSTRUCT = 0x00020D09,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_ADDBCC = WDBFLD_EMLHND_COPYEMAIL_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_ADDBCCEMAIL = WDBFLD_EMLHND_COPYADDR_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_REROUTEEMAIL = WDBFLD_EMLHND_REROUTE_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_REJECTMESSAGE = WDBFLD_EMLHND_CUSTOMREJECT_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_REJECTMESSAGETEXT = WDBFLD_EMLHND_REJECTTEXT_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGAPPEND = WDBFLD_EMLHND_SCLAPPEND_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGFIXED = WDBFLD_EMLHND_FIXEDTAG_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGFIXEDTEXT = WDBFLD_EMLHND_TAGTEXT_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGSCLPREFIX = WDBFLD_EMLHND_TAGPRFX_ID,
+        WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGSCLPOSTFIX = WDBFLD_EMLHND_TAGPSTFX_ID,
+        WP_CONFIGURATION            = WDBREC_IMF_CFG_ID,
+        WP_EXCEPT_AWL               = WDBFLD_AWL_ENABLE_ID,
+        WP_EXCEPT_AWL_LIST          = WDBFLD_AWL_EXCLUDE_ID,
+        WP_EXCEPT_DNSBL_IP_LIST     = WDBFLD_BL_IP_EXCEPT_ID,
+        WP_EXCEPT_DNSWL_IP_LIST     = WDBFLD_WL_IP_EXCEPT_ID,
+        WP_EXCEPT_DNSBL_HOST_LIST   = WDBFLD_BL_URI_EXCEPT_ID,
+        quar_issues__vdirs          = WDBREC_IMF_CFG_ID,
+        quar_issues__vdirs__default = WDBFLD_MAIN_ARCHDIR_ID,
+        archive_maint__do_cab       = WDBFLD_ENABLE_ARCHBAK_ID,
+        archive_maint__days_to_cab  = WDBFLD_BACKUPDAYS_ARCH_ID,
+        archive_maint__do_delete    = WDBFLD_ENABLE_ARCHPURGE_ID,
+        archive_maint__days_to_delete = WDBFLD_PURGEDAYS_ARCH_ID,
+        archive_maint__delete_from_archive = 0x00020D0A,
+        archive_maint__retain_quarantine_days = 0x00010D0B,
+        archive_maint__sched_type   = WDBFLD_SCHEDTYP_ARCH_ID,
+        archive_maint__sched_dow    = WDBFLD_SCHEDDAYS_ARCH_ID,
+        archive_maint__sched_wom    = WDBFLD_SCHEDWEEK_ARCH_ID,
+        archive_maint__sched_mow    = WDBFLD_SCHEDWDAY_ARCH_ID,
+        archive_maint__sched_time   = WDBFLD_SCHEDTIME_ARCH_ID,
+        mfDBOBJ_LICENSE_DOMAIN      = WDBREC_IMF_CFG_ID,
+        mfLICDOM_ENABLE_AWL         = WDBFLD_AWL_ENABLE_ID,
+        mfLICDOM_ENABLE_AWL_AGING   = WDBFLD_AWL_LIMITBYAGE_ID,
+        mfLICDOM_AWL_LIST_SIZE      = WDBFLD_AWL_SIZELIMIT_ID,
+        mfLICDOM_AWL_LIST_AGE       = WDBFLD_AWL_AGELIMIT_ID,
+        mfLICDOM_AWL_LIST_USE       = WDBFLD_AWL_SOURCE_ID,
+        mfLICDOM_WD_SERVER_WL       = WDBFLD_AWL_USERS_ID,
+        mfLICDOM_BW_SUSPEND_OPERATION = 0x00010D0C,           // AWL: how the SCL is changed
+        mfLICDOM_BW_SUSPEND_CHANGE  = 0x00010D0D,             // AWL: by how much
+        mfLICDOM_SERVER_ENFORCE_DOMAIN = WDBFLD_ENABLE_LICDOMAINS_ID,
+        // quarantine server library (012 FenraLor): the engine's processor-result field that
+        // nothing above holds (the other names are EMLPROC_STR / MIMEDAT_STR in wdb64net45.cs)
+        WDBFLD_JOBSFAILED_ID        = 0x00010E01,             // jobs that failed on the message
+        WDBREC_CHARSET_ID           = 0x00100D0E,             // blocked character sets record
+        WDBFLD_CHARSET_SET_ID       = 0x00060D0F,             // the WDBCharset bits, as a QWORD
+        CFG_LICENSED                = 0x00020D10,             // file property: the licence was accepted
+        CFG_DOMLIC                  = 0x00020D11,             // file property: a domain licence
+        WDBFLD_NODOMLIC_ID          = 0x00020D12,             // the domain list is not yet set up
+        WDBFLD_LICDOM_FORCE_ID      = 0x00020D13,             // licensed domains mode is forced
+        WDBFLD_MAINNIC_ID           = 0x00100D14,             // the main network card's settings
+        WDBFLD_CFEXCEPT_LIST_ID     = 0x01100D15,             // content filter exceptions (ESM)
+        WDBFLD_CFEXCEPT_LIST_OBJ_ID = 0x00110D16,
+        WDBFLD_CFEXCEPT_RCPT_ID     = 0x00030D17,             // exception: recipient
+        WDBFLD_CFEXCEPT_DOMAIN_ID   = 0x00030D18,             // exception: domain
+        WDBFLD_CFEXCEPT_MSG_ID      = 0x00030D19,             // exception: message
+        WDBFLD_CFEXCEPT_FLAGS_ID    = 0x00010D1A,             // exception: WDBExchConfig flags
+        // start-up checks (002 configtypes.cfgdefs, GW_PROPID_SYSTAG): unprocessed-mail handling
+        WDBFLD_UNPROCMON_CFG_ID     = 0x00020A01,             // unprocessed mail monitored per domain
+        WDBFLD_UNPROCPOSTMAIL_ID    = 0x00020A02,             // unprocessed mail sent to the postmaster
+        // quarantine users (010 QDBUsers, 014's user wizard): one user as the reader fills it
+        // (SEC_*), the list and the wizard read it (WDBID_QUSR_*, WDBID_QEML_*, QDB_*) and the
+        // writer sends it (IDD_ICM*)
+        WDBID_T                     = WDBFLD_INTR_RECID_ID,   // a record's type
+        WDBID_DIRTY                 = DID_FILEMODIFIED,
+        WDBID_QUSR_CFG_REC          = 0x00100F01,             // the user list: servers, users, the users as read
+        WDBID_QUSR_USR_REC          = WDBREC_QUSR_ID,  WDBT_SEC_USR = WDBREC_QUSR_ID,
+        QDBID_USERINFO              = WDBREC_QUSERINFO_ID,
+        WDBID_QUSR_OBJ_REC          = WDBREC_QUSRAD_ID, WDBT_SEC_OBJ = WDBREC_QUSRAD_ID,
+        WDBID_QEML_REC              = WDBREC_QUSREML_ID, WDBT_SEC_EML = WDBREC_QUSREML_ID,
+        WDBT_SEC_SRV                = WDBREC_QSRV_ID,
+        WDBID_QUSR_USR_LST          = WDBFLD_QUSR_LIST_ID,  SEC_USRS = WDBFLD_QUSR_LIST_ID,
+        WDBID_QUSR_USR_LST_REF      = WDBFLD_QUSR_LIST_OBJ_ID,
+        WDBID_QUSR_MST_LST          = WDBFLD_QUSR2_LIST_ID, WDBID_QUSR_TAR_LIST = WDBFLD_QUSR2_LIST_ID, // the users as read
+        WDBID_QUSR_SRV_LST          = WDBFLD_QSRV_LIST_ID,  SEC_SRVS = WDBFLD_QSRV_LIST_ID,
+        WDBID_QUSR_OBJ_LST          = WDBFLD_QUSR_ADLIST_ID, SEC_OBJS = WDBFLD_QUSR_ADLIST_ID,
+        WDBID_QEML_ADDR_LST         = WDBFLD_QUSR_EMLLIST_ID, SEC_EMLS = WDBFLD_QUSR_EMLLIST_ID,
+        WDBID_QUSR_USR_ID           = WDBFLD_QUSR_REC_ID,   SEC_USR_ID = WDBFLD_QUSR_REC_ID, IDD_ICMUSERID = WDBFLD_QUSR_REC_ID,
+        WDBID_QUSR_USR_NAME         = WDBFLD_QUSR_NAME_ID,  SEC_USR_NAME = WDBFLD_QUSR_NAME_ID, IDD_ICMUSERNAME = WDBFLD_QUSR_NAME_ID,
+        QDB_ATTR_USR_NAME           = WDBFLD_QUSR_NAME_ID,
+        WDBID_QUSR_USR_PASSWD       = WDBFLD_QUSR_PASS_ID,  SEC_USR_PWD = WDBFLD_QUSR_PASS_ID, IDD_ICMUSERVERIF = WDBFLD_QUSR_PASS_ID,
+        WDBID_QUSR_USR_DIRTY        = WDBFLD_QUSR_CHG_PASS_ID, IDD_ICMUSERCHGPASS = WDBFLD_QUSR_CHG_PASS_ID, // a new password to send
+        WDBID_QUSR_USR_ACC          = WDBFLD_QUSR_RIGHTS_ID, SEC_USR_RIGHTS = WDBFLD_QUSR_RIGHTS_ID, IDD_ICMUSERRIGHTS = WDBFLD_QUSR_RIGHTS_ID,
+        QDB_ATTR_USR_RIGHTS         = WDBFLD_QUSR_RIGHTS_ID, WDB_UDPROP_QDBUSER_RIGHTS = WDBFLD_QUSR_RIGHTS_ID,
+        WDBID_QUSR_SRV_ACC          = WDBFLD_QUSR_ANYSRV_ID, SEC_USR_ANYSRV = WDBFLD_QUSR_ANYSRV_ID, IDD_ICMUSERANYSERVER = WDBFLD_QUSR_ANYSRV_ID,
+        SEC_USR_ADSYNC              = WDBFLD_QUSR_ADSYNC_ID, IDD_ICMUSERADSYNC = WDBFLD_QUSR_ADSYNC_ID,
+        WDBID_QUSR_USR_EN           = 0x00020F02,             // user: enabled (set by QUSRCFG.CreateUser)
+        SEC_USR_DISABLED            = 0x00020F03,             // user: disabled (set by the reader)
+        WDBID_QUSR_ROW_VER          = 0x00040F04, WDBID_QEML_ROW_VER = 0x00040F04, // a record's row version: changes with an edit
+        WDBID_QUSR_SRV_ID           = WDBFLD_QSRV_REC_ID,   SEC_SRV_ID = WDBFLD_QSRV_REC_ID,
+        WDBID_QUSR_SRV_QNAME        = WDBFLD_QSRV_QNAME_ID, SEC_SRV_QNAME = WDBFLD_QSRV_QNAME_ID,
+        SEC_SRV_NAME                = WDBFLD_QSRV_NAME_ID,
+        SEC_SRV_LIC                 = WDBFLD_QSRV_LICENSE_ID,
+        SEC_SRV_UPGRTM              = WDBFLD_QSRV_LASTMAIN_ID,
+        SEC_SRV_ALTTM               = WDBFLD_QSRV_LASTACC_ID,
+        SEC_SRV_IMFTUNEVERM         = WDBFLD_QSRV_IMFTV_UP_ID,
+        SEC_SRV_IMFTUNEVERL         = WDBFLD_QSRV_IMFTV_LO_ID,
+        SEC_OBJ_ID                  = WDBFLD_QUSRAD_REC_ID, WDBID_QEML_OBJ_ID = WDBFLD_QUSRAD_REC_ID, // on an address: its object
+        WDBID_QUSR_OBJ_DN           = WDBFLD_QUSRAD_DN_ID,  SEC_OBJ_DN = WDBFLD_QUSRAD_DN_ID, IDD_ICMUSERADOBJECT = WDBFLD_QUSRAD_DN_ID,
+        WDBID_QEML_ADDR_DN          = WDBFLD_QUSRAD_DN_ID,   // on an address: its object's DN
+        WDBID_QUSR_OBJ_DISPNAME     = WDBFLD_QUSRAD_NAME_ID, SEC_OBJ_NAME = WDBFLD_QUSRAD_NAME_ID,
+        WDBID_QUSR_OBJ_USN_DW       = WDBFLD_QUSRAD_USNHI_ID, SEC_OBJ_HILOGIN = WDBFLD_QUSRAD_USNHI_ID, IDD_ICMUSERADUSNHIGH = WDBFLD_QUSRAD_USNHI_ID,
+        WDBID_QUSR_OBJ_USN_SDW      = WDBFLD_QUSRAD_USNLO_ID, SEC_OBJ_LOLOGIN = WDBFLD_QUSRAD_USNLO_ID, IDD_ICMUSERADUSNLOW = WDBFLD_QUSRAD_USNLO_ID,
+        WDBID_QEML_ADDR_SMTP        = WDBFLD_QUSREML_ADDR_ID, SEC_EML_EML = WDBFLD_QUSREML_ADDR_ID, IDD_ICMUSEREMAIL = WDBFLD_QUSREML_ADDR_ID,
+        WDBID_QEML_OBJ_RO           = WDBFLD_QUSREML_READ_ID, SEC_EML_HASEML = WDBFLD_QUSREML_READ_ID, // the address is its object's
+        SEC_EML_ID                  = WDBFLD_QUSREML_REC_ID,
     }
 
     /// <summary>
@@ -652,6 +835,18 @@ namespace wdbnet20
         /// "default" means for every caller.
         /// </summary>
         WDBVAL_OPER_DEF = 0,        // default
+        // rules wizard (011)
+        WDB_OP_DIRECT = WDBVAL_OPER_SET,
+        WDB_OP_ADD = WDBVAL_OPER_ADD,
+        WDB_OP_SUBTRACT = WDBVAL_OPER_SUB,
+        // configuration console (007)
+        WDBOperSetVal = WDBVAL_OPER_SET, OPER_TYPE_OVERRIDE = WDBVAL_OPER_SET, eWDB_OP_SETVAL = WDBVAL_OPER_SET,
+        WDBOperationTypeSetVal = WDBVAL_OPER_SET, wdb_Assign = WDBVAL_OPER_SET, mfDBOPERATION_NULL = WDBVAL_OPER_SET,
+        WDBOperIncrementBy = WDBVAL_OPER_ADD, OPER_TYPE_INC = WDBVAL_OPER_ADD, eWDB_OP_INCRBY = WDBVAL_OPER_ADD,
+        WDBOperationTypeIncrementBy = WDBVAL_OPER_ADD, wdb_Add = WDBVAL_OPER_ADD,
+        WDBOperDecrementBy = WDBVAL_OPER_SUB, OPER_TYPE_DEC = WDBVAL_OPER_SUB, eWDB_OP_DECRBY = WDBVAL_OPER_SUB,
+        WDBOperationTypeDecrementBy = WDBVAL_OPER_SUB, wdb_Sub = WDBVAL_OPER_SUB, mfDBOPERATION_DECREMENT = WDBVAL_OPER_SUB,
+        WDBOPER_INSERT = 3,         // a list rule's statement: insert the list's values
     }
 
     /// <summary>
@@ -714,5 +909,14 @@ namespace wdbnet20
         wdbRecursionEnable = WDBFLAG_READ,
         wdbAutoFlush = WDBFLAG_WRITE,
         wdbLockExclusive = WDBFLAG_EXCLUSIVE,
+        // installer (009): open for write, shared (the engine's default lock), create the file on
+        // a first install
+        WDBINIT_FORWRITE = WDBFLAG_WRITE,
+        WDBINIT_SHARED = 0,
+        WDBINIT_FIRSTINST = WDBFLAG_CREATE,
+        // rules wizard COM entry (004): a modifying open writes each change at once
+        WDB_CFLAG_READ = WDBFLAG_READ,
+        WDB_CFLAG_MODIFY = WDBFLAG_WRITE | WDBFLAG_AUTOCOMMIT,
+        WDB_CFLAG_CREATE = WDBFLAG_CREATE,
     }
 }

@@ -1,10 +1,5 @@
 using System;
-using System.Data.SqlClient;
-using System.DirectoryServices;
 using System.Runtime.InteropServices;
-using System.Security.Principal;
-using ZaldeRia.Logging;
-using ZaldeRia.SQLServerDB;
 
 namespace QDBUsers
 {
@@ -32,7 +27,20 @@ namespace QDBUsers
         ErrAddUsrEml,
         ErrObjNotFound,
         ErrUsrCancel,
-        ErrPicker
+        ErrPicker,
+        ERR_INTERNAL,
+
+        // the callers' other names: the wizard and the console (OK, CLOSEDBYUSER), the quarantine
+        // server library (ok), the reader (its codes 3 to 8)
+        ok = Success,
+        OK = Success,
+        CLOSEDBYUSER = ErrUsrCancel,
+        ConnectTimeout = ErrDBOpen,
+        UsrSrvErr4 = ErrReadServers,
+        UsrUsrErr5 = ErrReadUsers,
+        UsrUsrEmlErr6 = ErrReadUserEmls,
+        UsrObjEmlErr7 = ErrReadObjEmls,
+        UsrObjErr8 = ErrReadUserObjs
     };  // enum QRET
 
     internal static class NativeMethods

@@ -1093,10 +1093,14 @@ namespace QDBUsers
                     // A password change marks the user dirty so the new password is saved.
                     user.set_PropDat(propId, value);
                     user.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_DIRTY, true);
+                    user.set_PropDat((WDBID)WDBID.WDBID_QUSR_ROW_VER, Guid.NewGuid().ToString());
                 }
                 else // pass all other property changes through..
                 {
+                    // A changed user gets a new row version, which EditQDBUsers compares with the
+                    // version read.
                     user.set_PropDat(propId, value);
+                    user.set_PropDat((WDBID)WDBID.WDBID_QUSR_ROW_VER, Guid.NewGuid().ToString());
                 }
             }
             finally

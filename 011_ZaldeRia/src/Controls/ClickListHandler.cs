@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
+using WDBUIHlps.UI.Helpers;
 
 namespace ZaldeRia.Controls {
 	/// <summary>

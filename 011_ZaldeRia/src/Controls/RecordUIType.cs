@@ -10,6 +10,7 @@ namespace ZaldeRia.Controls
 		StandardHeader = 1,
 		CustomHeader = 2,
 		StandardHeaderList = 3,
-		CustomHeaderList = 4
+		CustomHeaderList = 4,
+		wdbuiInvalid = None				// no UI type to check or write
 	};
 }

@@ -322,8 +322,8 @@ namespace ZaldeRia.Controls
 		{
 			if(m_image == null) return false;
 			if(!this.WantImageClicks) return false;
-			// The image hit area is 16 pixels high at the checkbox's X rather than after it.
-			Rectangle r = new Rectangle(m_bounds.Left + m_indent + 1,m_bounds.Top + 1,m_image.Width,16);
+			// The image hit area is where the image is drawn: after the checkbox, scaled to 16 high.
+			Rectangle r = new Rectangle(m_bounds.Left + CheckBoxWidth + m_indent + 1,m_bounds.Top + 1,ImageWidth,16);
 			r.Y += m_fullbounds.Y;
 			return (r.Contains(x+m_xmargin,y));
 		}

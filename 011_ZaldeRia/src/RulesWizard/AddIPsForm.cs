@@ -4,6 +4,8 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using ZaldeRia.Controls;
+using WDBUIHlps.Controls;
+using WDBUIHlps.UI.Helpers;
 
 namespace ZaldeRia.RulesWizard
 {

@@ -4,6 +4,7 @@ using System;
 using System.Windows.Forms;
 
 using ZaldeRia.Controls;
+using WDBUIHlps.UI.Helpers;
 
 #endregion
 

@@ -6,6 +6,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ZaldeRia.Controls;
+using WDBUIHlps.UI.Helpers;
 
 #endregion
 

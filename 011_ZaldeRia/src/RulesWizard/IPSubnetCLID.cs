@@ -24,15 +24,15 @@ namespace ZaldeRia.RulesWizard
             // record is not handled here.
             if (string.Compare("::IP::", stype, true) != 0 && string.Compare("::IPRANGE::", stype, true) != 0)
                 return false;
-            if (UIID != RecordUIType.wdbuiInvalid && (RecordUIType)wdbrec.get_PropDat(
-                WDBID.wdbidUIType) != UIID)
+            if (UIID != RecordUIType.wdbuiInvalid && (RecordUIType)System.Convert.ToInt32(wdbrec.get_PropDat(
+                WDBID.wdbidUIType)) != UIID)
                 return false;
 
             IWDBCollection props = (IWDBCollection)wdbrec.get_PropDat(WDBID.wdbidProps);
             int iKey = props.Count;
             m_addresslist = new ulong[iKey];
             for (int idat = 0; idat < iKey; idat++)
-                wdbdefs.ReadQWORD(props, (uint)idat, out m_addresslist[idat]);
+                wdbdefs.ReadQWORD(props, (uint)idat, ref m_addresslist[idat]);
 
             // "::IP::" loads as the cluster-name pair type and "::IPRANGE::" as the interval type.
             // ToRecord writes the same mapping back out.

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ZaldeRia.Controls;
+using WDBUIHlps.Controls;
 
 #endregion
 

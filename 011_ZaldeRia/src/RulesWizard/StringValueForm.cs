@@ -213,7 +213,7 @@ namespace ZaldeRia.RulesWizard
 				
 				if(m_sel.Exists(ValueTB.Text))
 				{
-					ZaldeRia.Controls.MsgBoxHlps.
+					WDBUIHlps.UI.Helpers.MsgBoxHlps.
 						MsgBoxError( m_sel.ConflictErrorMessage );
 					
 					return;

@@ -1,8 +1,8 @@
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Media;
-using ZaldeRia.Log;
-namespace ZaldeRia.Controls {
+using WDBUIHlps.Log;
+namespace WDBUIHlps.Controls {
     /// <summary>
     /// Visual state of a toolbar button: idle, pressed, or under the mouse.
     /// </summary>

@@ -41,9 +41,9 @@ namespace ZaldeRia.Diagnostics
                 // When bMod is set and a "diagnostics" folder exists beside the path, the log
                 // moves into it. Either way a three-character extension is swapped for "log", so
                 // "C:\x\app.exe" becomes "C:\x\diagnostics\app.log".
-                string sDir = Path.GetDirectoryName(spath) + '\\' + WDEV_DIAG_DIR;
+                string sDir = Path.Combine(Path.GetDirectoryName(spath), WDEV_DIAG_DIR);
                 if (Directory.Exists(sDir))
-                    spath = sDir + '\\' + Path.GetFileName(spath);
+                    spath = Path.Combine(sDir, Path.GetFileName(spath));
 
                 // The check is for a dot exactly four characters from the end, so "a.exe" becomes
                 // "a.log" but "a.json" becomes "a.json.log".
@@ -164,9 +164,16 @@ namespace ZaldeRia.Diagnostics
                     {
                         // We need to put a marker at the beginning of the file!
                         ASCIIEncoding utfEncode = new ASCIIEncoding();
-                        // The marker overwrites the file's first bytes in place and does not
-                        // insert them, so existing text at the start of the file is overwritten.
-                        fs.Write(utfEncode.GetBytes(WDEV_CRITICAL_SIG + "\r\n"), 0, WDEV_CRITICAL_SIG.Length + 2);
+                        // The marker is inserted before the existing text, which is kept; a file
+                        // that another logger has marked already is left as it is.
+                        byte[] oldText = new byte[fs.Length];
+                        fs.Read(oldText, 0, oldText.Length);
+                        if (!utfEncode.GetString(oldText).StartsWith(WDEV_CRITICAL_SIG + "\r\n"))
+                        {
+                            fs.Position = 0;
+                            fs.Write(utfEncode.GetBytes(WDEV_CRITICAL_SIG + "\r\n"), 0, WDEV_CRITICAL_SIG.Length + 2);
+                            fs.Write(oldText, 0, oldText.Length);
+                        }
                         fs.Flush();
                     }
 

@@ -1,8 +1,8 @@
 using System.Windows.Forms;
 using System.Drawing;
-using ZaldeRia.Data;
+using WDBUIHlps.Data;
 
-namespace ZaldeRia.UI.Helpers {
+namespace WDBUIHlps.UI.Helpers {
     /// <summary>
     /// What a host needs to embed a form: header text, image, the panel to show, and lifecycle
     /// hooks.

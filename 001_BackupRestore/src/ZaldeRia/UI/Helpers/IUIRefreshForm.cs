@@ -1,7 +1,7 @@
 using System.Windows.Forms;
-using ZaldeRia.Data;
+using WDBUIHlps.Data;
 
-namespace ZaldeRia.UI.Helpers {
+namespace WDBUIHlps.UI.Helpers {
     /// <summary>
     /// Forms that reload their shown data on request. The bool reports the outcome.
     /// </summary>

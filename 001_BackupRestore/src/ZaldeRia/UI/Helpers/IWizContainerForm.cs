@@ -1,7 +1,7 @@
 using System.Windows.Forms;
-using ZaldeRia.Data;
+using WDBUIHlps.Data;
 
-namespace ZaldeRia.UI.Helpers {
+namespace WDBUIHlps.UI.Helpers {
     public interface IUIWizardContainer {
         void SetTitle(string stitle);
         /// <summary>

@@ -801,7 +801,7 @@ namespace wdbnet20
         SEC_USR_ADSYNC              = WDBFLD_QUSR_ADSYNC_ID, IDD_ICMUSERADSYNC = WDBFLD_QUSR_ADSYNC_ID,
         WDBID_QUSR_USR_EN           = 0x00020F02,             // user: enabled (set by QUSRCFG.CreateUser)
         SEC_USR_DISABLED            = 0x00020F03,             // user: disabled (set by the reader)
-        WDBID_QUSR_ROW_VER          = 0x00040F04, WDBID_QEML_ROW_VER = 0x00040F04, // a record's row version: changes with an edit
+        WDBID_QUSR_ROW_VER          = 0x00040F04, WDBID_QEML_ROW_VER = WDBID_QUSR_ROW_VER, // a record's row version: changes with an edit
         WDBID_QUSR_SRV_ID           = WDBFLD_QSRV_REC_ID,   SEC_SRV_ID = WDBFLD_QSRV_REC_ID,
         WDBID_QUSR_SRV_QNAME        = WDBFLD_QSRV_QNAME_ID, SEC_SRV_QNAME = WDBFLD_QSRV_QNAME_ID,
         SEC_SRV_NAME                = WDBFLD_QSRV_NAME_ID,

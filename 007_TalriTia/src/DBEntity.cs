@@ -53,15 +53,15 @@ namespace TalriTia
 			// now, try open in edit-mode
 			try
 			{
-				// The second attempt runs even when the first one threw, and the error box below
-				// is still shown whether or not it succeeded.
+				// The second attempt creates the store; the error box is shown only when it fails
+				// too.
 				m_wdb.Initialize( spath, WDBInitFlags.WDBINIT_CREATENEW | WDBInitFlags.WDBINIT_FILEMUSTEXIST | WDBInitFlags.WDBINIT_READWRITE);
 				m_dbopen = true;
 			}
 			catch (Exception) 
 			{ 
+				if (sMsgErrorOpen.Length > 0) MsgBoxHlps.MsgBoxError(sMsgErrorOpen);
 			}
-			if (sMsgErrorOpen.Length > 0) MsgBoxHlps.MsgBoxError(sMsgErrorOpen);
 		}
 
 		
@@ -261,10 +261,11 @@ namespace TalriTia
 		{
 			if (m_dbopen) 
 			    m_wdb.Close();
-			// ReleaseComObject is called every time Dispose runs, so the engine must not be used
-			// after disposal.
+			// The engine object is released every time Dispose runs (when it is a COM object), so
+			// the engine must not be used after disposal.
 			m_dbopen = false;
-			Marshal.ReleaseComObject(m_wdb);
+			if (Marshal.IsComObject(m_wdb))
+				Marshal.ReleaseComObject(m_wdb);
 		}
 	}
 	

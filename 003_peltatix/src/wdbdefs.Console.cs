@@ -366,7 +366,7 @@ namespace peltatix
         }
 
         /// <summary>
-        /// Describes the stored licence key. No key can be checked here (the licence checks are
+        /// Describes the stored license key. No key can be checked here (the license checks are
         /// the native ValiDat's), so a stored key is reported as not accepted.
         /// </summary>
         public static int LicenseInfo(WDBFileClass wdb, StringBuilder key, int keycap, StringBuilder details, int detcap)
@@ -381,13 +381,13 @@ namespace peltatix
             catch (System.Runtime.InteropServices.COMException) { }
             Put(key, keycap, k);
             bool licensed = (bool)wdb.get_PropDat(WDBID.CFG_LICENSED);
-            Put(details, detcap, k.Length == 0 ? "No licence key has been entered."
-                : licensed ? "The licence key has been accepted."
-                : "The licence key has not been accepted.");
+            Put(details, detcap, k.Length == 0 ? "No license key has been entered."
+                : licensed ? "The license key has been accepted."
+                : "The license key has not been accepted.");
             return licensed ? 0 : 1;
         }
 
-        /// <summary>Non-zero when the licence restricts processing to the licensed domains.</summary>
+        /// <summary>Non-zero when the license restricts processing to the licensed domains.</summary>
         public static int ForceThisDomain(WDBFileClass wdb)
         {
             return (bool)wdb.get_PropDat(WDBID.CFG_DOMLIC) ? 1 : 0;

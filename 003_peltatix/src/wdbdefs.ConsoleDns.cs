@@ -7,7 +7,7 @@ namespace peltatix
 {
     /// <summary>
     /// The console's DNS tests: real queries over UDP port 53 to the server that is given, or to
-    /// the servers added with HrTestAddDNS_HOST. Server addresses come in network byte order.
+    /// the servers added with HrTestAddDNS_HOST. HrTestDNS takes its server in network byte order.
     /// </summary>
     public partial class wdbdefs
     {
@@ -26,9 +26,10 @@ namespace peltatix
             s_testdns.Clear();
         }
 
-        public static void HrTestAddDNS_HOST(uint ipNet)
+        /// <summary>Adds a server given as a number, first octet highest (CWdbIP.IP2UINT).</summary>
+        public static void HrTestAddDNS_HOST(uint ip)
         {
-            s_testdns.Add(ipNet);
+            s_testdns.Add((uint)IPAddress.HostToNetworkOrder((int)ip));
         }
 
         /// <summary>Asks the server for the root's name servers; 0 when it answers.</summary>

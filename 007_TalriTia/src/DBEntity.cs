@@ -82,10 +82,14 @@ namespace TalriTia
 		public static IWDBRec GetSubRecord (WDBRecClass dbrec, WDBID dbid)
 		{
 			object oSubRec = dbrec.get_PropDat(dbid);
-			// A collection-valued property yields its first element; anything that is not a record
-			// gives null.
+			// A collection-valued property yields its first element (an empty one gets a new
+			// record first); anything that is not a record gives null.
 			if (oSubRec is IWDBCollection)
+			{
+				if (((IWDBCollection)oSubRec).Count == 0)
+					((IWDBCollection)oSubRec).Add(new WDBRecClass());
 				oSubRec = ((IWDBCollection)oSubRec)[0];
+			}
 			if (oSubRec is IWDBRec)
 				return (IWDBRec)oSubRec;
 			else

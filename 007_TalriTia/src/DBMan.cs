@@ -369,6 +369,8 @@ namespace TalriTia
                     // Cached records are flushed first so that IsChanged reflects edits still held
                     // in the cache.
                     e.SaveCachedRecords();
+                    if (bPurge)
+                        e.WDB.Purge();
                     if (e.IsChanged)
                         e.WDB.Commit(bforce);
                 }

@@ -697,13 +697,12 @@ namespace TalriTia
             }
             catch (Exception e)
             {
+                m_activating = false;
                 // An exception whose message is "terminate" closes the application without the
-                // save prompt, through m_terminating.
+                // save prompt, through m_terminating; any other leaves the page inactive.
                 if (e.Message.ToLower().Trim() == "terminate")
-                {
                     Terminate();
-                    return false;
-                }
+                return false;
             }
 
             m_labeltitle.Text = uifrm.Title;
@@ -868,6 +867,9 @@ namespace TalriTia
                     this.SelectedForm = m_formtree.Nodes[0];
                     break;
             }
+            // a start page that is not in the tree falls back to the root
+            if (this.SelectedForm == null)
+                this.SelectedForm = m_formtree.Nodes[0];
             if (error != null)
                 MsgBoxHlps.MsgBoxError(error);
 

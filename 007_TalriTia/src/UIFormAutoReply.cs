@@ -40,7 +40,7 @@ namespace TalriTia
             try
             {
                 IWDBCollection scllist =
-                    (IWDBCollection)dbrec[WDBDEFIDs.Cfg_CfgAntiSpoof_SmartHosts];
+                    (IWDBCollection)dbrec[WDBDEFIDs.Cfg_CfgAutoReply_SmartHosts];
 
                 ArrayList al = new ArrayList();
                 foreach (IWDBRec dbsclentry in scllist)

@@ -221,7 +221,7 @@ namespace TalriTia
             }
             foreach( ListViewItem lvitem in m_lvDNSips.Items )
             {
-               oips.Add( String2IP( lvitem.Text ) );
+               oips.Add( (int)String2IP( lvitem.Text ) );
             }
          }
 

@@ -521,7 +521,7 @@ namespace TalriTia
 				if (wdbdefs.ValidateGeneral(WDBValidType.WV_IP, str, ref l, 1, ref ip) != 0) 
 					return;
 
-				if (EditExceptionEntry(m_lvExcept.Items[e.Item], str) == null)
+				if (EditExceptionEntry(m_lvExcept.Items[e.Item], l) == null)
 				{
 					MsgBoxHlps.MsgBoxError(Res["errorSameItem"].Value);
 					// Stop editing without allowing the user to save

@@ -382,7 +382,8 @@ namespace TalriTia
 		}
 		private void m_btnSchedule_Click(object sender, System.EventArgs e)
 		{
-			ScheduleForm dlg = new ScheduleForm();
+			using (ScheduleForm dlg = new ScheduleForm())
+			{
 
 			
 			WDBMainSchedType typesched = (WDBMainSchedType)DBMan.MainCfg[WDBIDDefs.WDBID_MAIN_LOGFILES_DIR].get_PropDat(WDBPropertyIDDefs.WDBP_MAINT_LOGFILES_SCHED_TYPE);
@@ -540,6 +541,7 @@ namespace TalriTia
 			timesched = dlg.m_dtRunTime.Value.Hour*3600 + dlg.m_dtRunTime.Value.Minute*60 ;		
 
 			DBMan.MainCfg[WDBIDDefs.WDBID_MAIN_LOGFILES_DIR].set_PropDat(WDBPropertyIDDefs.WDBP_MAINT_LOGFILES_SCHED_TIME,timesched);
+			}
 		}
 		private void m_btnBrowse_Click(object sender, System.EventArgs e)
 		{

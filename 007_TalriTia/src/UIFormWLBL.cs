@@ -961,9 +961,9 @@ namespace TalriTia {
 		}
 		private void toolbtnExportClick(object sender, EventArgs e) {
 			bool bselected = false;
-			// bselected is set only when items are selected and the user answers no to the common
-			// export question.
-			if (m_lvitems.SelectedItems.Count > 0 && !WDBUIHlps.UI.Helpers.MsgBoxHlps.MsgBoxQuestion(IniConfig.FormStrings["common"]["questionWLBLExport"].Value)) {
+			// bselected is set only when items are selected and the user answers yes to the common
+			// export question ("Export only the selected entries?").
+			if (m_lvitems.SelectedItems.Count > 0 && WDBUIHlps.UI.Helpers.MsgBoxHlps.MsgBoxQuestion(IniConfig.FormStrings["common"]["questionWLBLExport"].Value)) {
 				bselected = true;
 			}
 

@@ -31,7 +31,7 @@ namespace TalriTia
     {
         public const WDBID WDBM_SCLID = WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_SCLHI;
         public const WDBID WDBM_ACTION = WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_ACTION;
-        public const WDBID WDBM_FINISH_PROCESSING = WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_REROUTEINSTRUCT;
+        public const WDBID WDBM_FINISH_PROCESSING = WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_REJECTMESSAGE;
         public const WDBID WDBM_EMAIL_REJECT_MESSAGE = WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_REJECTMESSAGETEXT;
     }
 
@@ -65,7 +65,6 @@ namespace TalriTia
         public const WDBID Cfg_CfgAutoReply_Body = WDBID.WDBFLD_EMLREPLY_BDYTXT_ID;
         public const WDBID Cfg_CfgAutoReply_Orig_Subject = WDBID.WDBFLD_EMLREPLY_ORIGSUBJECT_ID;
         public const WDBID Cfg_CfgAutoReply_SmartHosts = WDBID.WDBFLD_SCLLIST_ID;
-        public const WDBID Cfg_CfgAntiSpoof_SmartHosts = WDBID.WDBFLD_SCLLIST_ID;
         public const WDBID Cfg_MatchCriteria = WDBID.WDBREC_IMF_SCLRANGE_ID;
         public const WDBID Cfg_MatchCriteria_SCL = WDBID.WDBFLD_SCLLO_ID;
         public const WDBID Cfg_MatchCriteria_AdmMaintainSCLScore = WDBID.WDBFLD_SCLHI_ID;

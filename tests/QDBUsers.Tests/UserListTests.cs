@@ -18,13 +18,13 @@ namespace QDBUsers.Tests
     /// <summary>
     /// The quarantine user list read from and written to the PostgreSQL quarantine database
     /// (QUSRCFG), with users added and edited through 014's wizard as the console's user page
-    /// calls it. The database is the one the README sets up: role qdbusers, database
-    /// qdbusers_test on 127.0.0.1; the service credentials setting that ReadSrvCred reads points
+    /// calls it. The database is the one stubs/QuarantineDB/setup.sh makes: role quarsrv, database
+    /// quarantine on 127.0.0.1; the service credentials setting that ReadSrvCred reads points
     /// at it.
     /// </summary>
     public class UserListTests
     {
-        const string Srv = "127.0.0.1", Db = "qdbusers_test", Login = "qdbusers";
+        const string Srv = "127.0.0.1", Db = "quarantine", Login = "quarsrv";
         const string Conn = "Driver={ODBC Driver 13 for SQL Server};Server=" + Srv + ";Database=" + Db + ";Uid=" + Login + ";Pwd=" + Login + ";";
 
         readonly List<string> m_msgs = new List<string>();

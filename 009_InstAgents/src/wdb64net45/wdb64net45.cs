@@ -301,8 +301,8 @@ namespace wdbnet20
     [Flags]
     public enum WDBScheduleDay
     {
-        WDBSD_SUNDAY = 0x01, WDBSD_MONDAY = 0x02, WDBSD_TUESDAY = 0x04, WDBSD_WEDNESDAY = 0x08,
-        WDBSD_THURSDAY = 0x10, WDBSD_FRIDAY = 0x20, WDBSD_SATURDAY = 0x40,
+        WDBSD_SUNDAY = 0x40, WDBSD_MONDAY = 0x01, WDBSD_TUESDAY = 0x02, WDBSD_WEDNESDAY = 0x04,
+        WDBSD_THURSDAY = 0x08, WDBSD_FRIDAY = 0x10, WDBSD_SATURDAY = 0x20,   // as UIFormSCLRulesExternal reads them
         sunday = WDBSD_SUNDAY, monday = WDBSD_MONDAY, tuesday = WDBSD_TUESDAY, wednesday = WDBSD_WEDNESDAY,
         thursday = WDBSD_THURSDAY, friday = WDBSD_FRIDAY, saturday = WDBSD_SATURDAY,
         WDBScheduleSUN = WDBSD_SUNDAY, WDBScheduleMON = WDBSD_MONDAY, WDBScheduleTUE = WDBSD_TUESDAY,

@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using TalriTia;
+using wdbnet20;
+using WDBUIHlps.UI.Helpers;
+using Xunit;
+
+namespace TalriTia.Tests
+{
+    /// <summary>
+    /// Starts the console as the program does (MainForm.Main) on an empty configuration (empty
+    /// configv8 folders in the program folder) and works its tree. The splash's warnings and the
+    /// message boxes are noted and answered.
+    /// </summary>
+    public class ConsoleTests : IDisposable
+    {
+        static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string Config = Path.Combine(Base, "configv8");
+        readonly List<string> m_msgs = new List<string>();
+        string m_answer = "No";
+
+        public ConsoleTests()
+        {
+            if (Directory.Exists(Config))
+                Directory.Delete(Config, true);
+            Directory.CreateDirectory(Path.Combine(Config, "lists"));
+            // the stores of an earlier run in this process are closed: open them again
+            typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Config, true);
+        }
+
+        static void Pump(int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static IEnumerable<TreeNode> Nodes(TreeNodeCollection tnc)
+        {
+            foreach (TreeNode n in tnc)
+            {
+                yield return n;
+                foreach (TreeNode c in Nodes(n.Nodes))
+                    yield return c;
+            }
+        }
+
+        /// <summary>
+        /// Answers the dialogs from a pool thread, since the splash blocks the form's thread while
+        /// it waits for OK: the splash's OK, and the message box button named m_answer (or OK).
+        /// </summary>
+        void Answer(object state)
+        {
+            Form[] forms;
+            try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
+            catch (InvalidOperationException) { return; }
+            foreach (Form f in forms)
+            {
+                if (f is MainForm || !f.Visible || !f.IsHandleCreated)
+                    continue;
+                Button b = f.Controls.OfType<Button>().Where(x => x.Visible).FirstOrDefault(x =>
+                    x.Text.Replace("&", "") == m_answer || x.Text.Replace("&", "") == "OK" || x.Name == "buttonOK");
+                if (b == null)
+                    continue;
+                FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                string text = fi != null ? (string)fi.GetValue(f)
+                    : string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text).ToArray());
+                f.BeginInvoke((MethodInvoker)delegate
+                {
+                    if (b.Visible)
+                    {
+                        lock (m_msgs) m_msgs.Add(text);
+                        b.PerformClick();
+                    }
+                });
+            }
+        }
+
+        /// <summary>Runs the program; once its main window shows a page, runs the script.</summary>
+        void RunConsole(Action<MainForm> script)
+        {
+            Exception err = null;
+            bool done = false;
+            using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
+            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                t.Tick += delegate
+                {
+                    MainForm m = MainForm.Form;
+                    if (done || m == null || !m.Visible || m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m) == null)
+                        return;
+                    done = true;
+                    try
+                    {
+                        Pump(300);
+                        script(m);
+                    }
+                    catch (Exception ex)
+                    {
+                        err = ex;
+                    }
+                    m.Close();
+                };
+                t.Start();
+                AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainForm).Assembly.Location);
+            }
+            if (err != null)
+                ExceptionDispatchInfo.Capture(err).Throw();
+            Assert.True(done);
+        }
+
+        static IUIForm Current(MainForm m)
+        {
+            return (IUIForm)m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m);
+        }
+
+        /// <summary>A click on a button of the main toolbar, through its handler.</summary>
+        static void Click(MainForm m, string handler)
+        {
+            m.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m, new object[] { null, EventArgs.Empty });
+            Pump(50);
+        }
+
+        static bool ApplyEnabled(MainForm m)
+        {
+            return Field<WDBUIHlps.Controls.XPToolBarButton>(m, "m_toolbtnApply").Enabled;
+        }
+
+        [Fact]
+        public void StartShowsTheTreeOnTheLicensePageAndOpensEveryPage()
+        {
+            RunConsole(delegate (MainForm m)
+            {
+                TreeView tree = Field<TreeView>(m, "m_formtree");
+                List<TreeNode> nodes = Nodes(tree.Nodes).ToList();
+                Assert.Equal(47, nodes.Count);
+                Assert.Equal(24, nodes.Select(n => n.Tag.GetType()).Distinct().Count());
+                // the license check refuses on an empty configuration
+                Assert.IsType<UIFormLicenseKey>(tree.SelectedNode.Tag);
+                Assert.Contains(m_msgs, s => s.Contains("icense"));
+
+                foreach (TreeNode n in nodes)
+                {
+                    tree.SelectedNode = n;
+                    Pump(50);
+                    if (Current(m) == null) { try { ((IUIForm)n.Tag).OnActivate(); throw new Exception("DBG activate returned for " + n.FullPath); } catch (Exception ex) { throw new Exception("DBG " + n.FullPath + ": " + ex); } }
+                    Assert.Same(n.Tag, Current(m));
+                    Assert.True(((IUIForm)n.Tag).MainPanel.Visible, n.Text);
+                }
+
+                Click(m, "toolbtnBackClick");
+                Assert.Same(nodes[nodes.Count - 2].Tag, Current(m));
+                Click(m, "toolbtnForwardClick");
+                Assert.Same(nodes[nodes.Count - 1].Tag, Current(m));
+                TreeNode simple = nodes.First(n => n.Tag is UIFormSCLRulesSimple);
+                tree.SelectedNode = simple;
+                Pump(50);
+                Click(m, "toolbtnFolderUpClick");
+                Assert.Same(simple.Parent.Tag, Current(m));
+                Click(m, "toolbtnHomeClick");
+                Assert.Same(tree.Nodes[0].Tag, Current(m));
+                Field<WDBUIHlps.Controls.XPToolBarButton>(m, "m_toolbtnCategories").Checked = false;
+                Click(m, "toolbtnCategoriesClick");
+                Assert.False(tree.Visible);
+            });
+        }
+
+        [Fact]
+        public void ApplyWritesTheChangeToTheStore()
+        {
+            RunConsole(delegate (MainForm m)
+            {
+                TreeView tree = Field<TreeView>(m, "m_formtree");
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormAbout);
+                Pump(50);
+                Assert.False(ApplyEnabled(m));
+                CheckBox autodelete = Field<CheckBox>(tree.SelectedNode.Tag, "m_chkDisable");
+                Assert.True(autodelete.Checked);
+                autodelete.Checked = false;
+                Assert.True(ApplyEnabled(m));
+                m.Apply();
+                Assert.False(ApplyEnabled(m));
+            });
+
+            WDBFileClass db = new WDBFileClass();
+            db.Initialize(Path.Combine(Config, "wdbimftdat.dat"), WDBInitFlags.WDBFLAG_READ);
+            bool disabled = (bool)db.get_PropDat(WDBID.ID_DISABLEAUTODBDELETE);
+            db.Close();
+            Assert.True(disabled);
+        }
+    }
+}

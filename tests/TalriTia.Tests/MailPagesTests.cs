@@ -1,0 +1,335 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using TalriTia;
+using wdbnet20;
+using WDBUIHlps.UI.Helpers;
+using Xunit;
+
+namespace TalriTia.Tests
+{
+    /// <summary>
+    /// The e-mail handling, archiving, logging, auto-reply, keyword reporting, SCL zero, details
+    /// and about pages: each page is worked as the console works it (activate, its toolbar, its
+    /// dialog, deactivate, Apply's DBMan.CommitAll), on a main configuration in a folder of the
+    /// test's own, then the store is opened again and the records are read.
+    /// </summary>
+    public class MailPagesTests : IDisposable
+    {
+        static readonly string Config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configv8");
+        readonly List<string> m_msgs = new List<string>();
+
+        public MailPagesTests()
+        {
+            if (Directory.Exists(Config))
+                Directory.Delete(Config, true);
+            Directory.CreateDirectory(Path.Combine(Config, "lists"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Config, true);
+        }
+
+        static void Pump(int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Notes and answers (OK) the message boxes and the splash, from a pool thread.</summary>
+        void Answer(object state)
+        {
+            Form[] forms;
+            try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
+            catch (InvalidOperationException) { return; }
+            foreach (Form f in forms)
+            {
+                FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                if ((fi == null && f.GetType().Name != "SplashForm") || !f.Visible || !f.IsHandleCreated)
+                    continue;
+                Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Visible && (x.Text.Replace("&", "") == "OK" || x.Text.Replace("&", "") == "Yes" || x.Name == "buttonOK"));
+                if (b != null)
+                    f.BeginInvoke((MethodInvoker)delegate
+                    {
+                        if (!b.Visible) return;
+                        if (fi != null) lock (m_msgs) m_msgs.Add((string)fi.GetValue(f));
+                        b.PerformClick();
+                    });
+            }
+        }
+
+        /// <summary>
+        /// Starts the program (MainForm.Main) on the stores of configv8; once a page shows, runs
+        /// the script on the page T, presses Apply and closes the program.
+        /// </summary>
+        void RunConsole<T>(Action<T> script) where T : class, IUIForm
+        {
+            typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
+            Exception err = null;
+            bool done = false;
+            using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
+            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                t.Tick += delegate
+                {
+                    MainForm m = MainForm.Form;
+                    if (done || m == null || !m.Visible || m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m) == null)
+                        return;
+                    done = true;
+                    try
+                    {
+                        Pump(300);
+                        lock (m_msgs) m_msgs.Clear();
+                        script(Page<T>(m));
+                        Call(m, "toolbtnApplyClick");
+                    }
+                    catch (Exception ex) { err = ex; }
+                    m.Close();
+                };
+                t.Start();
+                AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainForm).Assembly.Location);
+            }
+            if (err != null)
+                ExceptionDispatchInfo.Capture(err).Throw();
+            Assert.True(done);
+        }
+
+        /// <summary>Selects the page in the tree, as a click does.</summary>
+        static T Page<T>(MainForm m) where T : class
+        {
+            TreeView tree = Field<TreeView>(m, "m_formtree");
+            Stack<TreeNode> s = new Stack<TreeNode>(tree.Nodes.Cast<TreeNode>());
+            while (s.Count > 0)
+            {
+                TreeNode n = s.Pop();
+                if (n.Tag is T)
+                {
+                    tree.SelectedNode = n;
+                    Pump(100);
+                    return (T)n.Tag;
+                }
+                foreach (TreeNode c in n.Nodes) s.Push(c);
+            }
+            throw new InvalidOperationException(typeof(T).Name);
+        }
+
+        /// <summary>The stored records of a type, read from the file as a restart reads them.</summary>
+        static List<WDBRecClass> Records(WDBID type)
+        {
+            WDBFileClass f = new WDBFileClass();
+            f.Initialize(Path.Combine(Config, "wdbimftdat.dat"), WDBInitFlags.WDBINIT_DEFAULTS);
+            List<WDBRecClass> l = new List<WDBRecClass>();
+            try
+            {
+                WDBRecClass r = new WDBRecClass();
+                f.ReadFirst(r, type, 0);
+                for (;;)
+                {
+                    l.Add(r);
+                    r = new WDBRecClass();
+                    f.ReadNext(r, type);
+                }
+            }
+            catch (System.Runtime.InteropServices.COMException) { }
+            f.Close();
+            return l;
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+        }
+
+        static void Call(object o, string name)
+        {
+            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>Runs open (which shows a dialog T) and works the dialog with act once it shows.</summary>
+        static void WithDialog<T>(Action open, Action<T> act) where T : Form
+        {
+            Exception err = null;
+            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                t.Tick += delegate
+                {
+                    T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                    if (f == null) return;
+                    t.Stop();
+                    try { act(f); }
+                    catch (Exception ex) { err = ex; }
+                    if (f.Visible) f.Close();
+                };
+                t.Start();
+                open();
+            }
+            if (err != null)
+                ExceptionDispatchInfo.Capture(err).Throw();
+        }
+
+        static List<int> SCLs(WDBRecClass rec)
+        {
+            List<int> l = new List<int>();
+            foreach (IWDBRec r in (IWDBCollection)rec.get_PropDat(WDBID.WDBFLD_SCLLIST_ID))
+                l.Add((int)r.get_PropDat(WDBID.WDBFLD_SCLLO_ID));
+            return l;
+        }
+
+        static ListView List(object page)
+        {
+            return Field<ListView>(page, "m_lvitems");
+        }
+
+        [Fact]
+        public void EmailHandlingStoresTheBandsActionsAndTheDialogChecks()
+        {
+            RunConsole<UIFormEmailHandling>(page =>
+            {
+                // SCL 8 and up: reroute; the address is checked first
+                WithDialog<EmailHandlingActionForm>(() => Call(page, "toolbtnAddClick"), d =>
+                {
+                    d.m_cmbSCLfrom.SelectedItem = d.m_cmbSCLfrom.Items.Cast<EmailSCLItem>().First(i => i.m_sclid == 8);
+                    ComboBox act = Field<ComboBox>(d, "m_cmbAction");
+                    act.SelectedItem = act.Items.Cast<EmailActionItem>().First(i => i.WDBEmailAction == WDBEmailAction.wdbEmailActionReroute);
+                    Field<TextBox>(d, "m_txtRerouteEmail").Text = "not an address";
+                    Call(d, "m_btnOK_Click");
+                    Pump(500);
+                    Assert.True(d.Visible);
+                    Field<TextBox>(d, "m_txtRerouteEmail").Text = " spam@example.com ";
+                    Call(d, "m_btnOK_Click");
+                    Assert.Equal(DialogResult.OK, d.DialogResult);
+                });
+                // SCL 5 and up: reject with a text of characters 31-127 only
+                WithDialog<EmailHandlingActionForm>(() => Call(page, "toolbtnAddClick"), d =>
+                {
+                    d.m_cmbSCLfrom.SelectedItem = d.m_cmbSCLfrom.Items.Cast<EmailSCLItem>().First(i => i.m_sclid == 5);
+                    ComboBox act = Field<ComboBox>(d, "m_cmbAction");
+                    act.SelectedItem = act.Items.Cast<EmailActionItem>().First(i => i.WDBEmailAction == WDBEmailAction.wdbEmailActionReject);
+                    Field<CheckBox>(d, "m_chkRejectMessage").Checked = true;
+                    foreach (string bad in new[] { "Refus\u00e9", "no\ttab" })
+                    {
+                        Field<TextBox>(d, "m_txtRejectMessage").Text = bad;
+                        Call(d, "m_btnOK_Click");
+                        Pump(500);
+                        Assert.True(d.Visible);
+                    }
+                    Field<TextBox>(d, "m_txtRejectMessage").Text = "550 Go away";
+                    Call(d, "m_btnOK_Click");
+                    Assert.Equal(DialogResult.OK, d.DialogResult);
+                });
+                Assert.Equal(3, m_msgs.Count);
+            });
+
+            // the band above a rejecting band rejects too, with its text
+            List<WDBRecClass> recs = Records(WDBID.WDB_TUNE_SUSPECT_EMAIL_ID)
+                .OrderBy(r => (int)r.get_PropDat(WDBSpamEmailID.WDBM_SCLID)).ToList();
+            Assert.Equal(new[] { 5, 8 }, recs.Select(r => (int)r.get_PropDat(WDBSpamEmailID.WDBM_SCLID)));
+            Assert.Equal("spam@example.com", recs[1].get_PropDat(WDBEmailPropertyID.WDBM_ADDRESS));
+            foreach (WDBRecClass r in recs)
+            {
+                Assert.Equal((int)WDBEmailAction.WDB_EMAIL_REJECT, (int)r.get_PropDat(WDBSpamEmailID.WDBM_ACTION));
+                Assert.True((bool)r.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_REJECTMESSAGE));
+                Assert.Equal("550 Go away", r.get_PropDat(WDBSpamEmailID.WDBM_EMAIL_REJECT_MESSAGE));
+            }
+
+            RunConsole<UIFormEmailHandling>(page =>
+                Assert.Equal(new[] { "5 - 7", "8" }, List(page).Items.Cast<ListViewItem>().Select(i => i.Text)));
+        }
+
+        /// <summary>
+        /// The three profile pages: a profile takes SCLs 7 and 8; after a restart a second
+        /// profile's dialog offers neither, and it takes 9.
+        /// </summary>
+        void ProfilePage<TPage, TDlg>(WDBID type, Action<TDlg, string> fill, Action<WDBRecClass> check)
+            where TPage : Form, IUIForm where TDlg : Form
+        {
+            RunConsole<TPage>(page => WithDialog<TDlg>(() => Call(page, "toolbtnAddClick"), d =>
+            {
+                fill(d, "first");
+                Field<CheckBox>(d, "m_chkSCL7").Checked = true;
+                Field<CheckBox>(d, "m_chkSCL8").Checked = true;
+                Call(d, "m_btnOK_Click");
+                Assert.Equal(DialogResult.OK, d.DialogResult);
+            }));
+            RunConsole<TPage>(page =>
+            {
+                Assert.Equal("7, 8", List(page).Items[0].SubItems[1].Text);
+                WithDialog<TDlg>(() => Call(page, "toolbtnAddClick"), d =>
+                {
+                    Assert.False(Field<CheckBox>(d, "m_chkSCL7").Enabled);
+                    Assert.False(Field<CheckBox>(d, "m_chkSCL8").Enabled);
+                    fill(d, "second");
+                    Field<CheckBox>(d, "m_chkSCL9").Checked = true;
+                    Call(d, "m_btnOK_Click");
+                });
+            });
+
+            List<WDBRecClass> recs = Records(type).OrderBy(r => (string)r.get_PropDat(WDBID.WDBFLD_NAME_ID)).ToList();
+            Assert.Equal(new[] { "first", "second" }, recs.Select(r => (string)r.get_PropDat(WDBID.WDBFLD_NAME_ID)));
+            Assert.Equal(new[] { 7, 8 }, SCLs(recs[0]));
+            Assert.Equal(new[] { 9 }, SCLs(recs[1]));
+            check(recs[0]);
+        }
+
+        [Fact]
+        public void ArchivingProfilesKeepEachSCLInOneProfile()
+        {
+            string dir = Path.GetTempPath();
+            ProfilePage<UIFormArchiving, ArchivingProfileForm>(WDBID.WDBREC_IMF_EMLARC_ID, (d, name) =>
+            {
+                d.m_txtProfileName.Text = name;
+                d.m_radFolderOverride.Checked = true;
+                d.m_txtFolderOverride.Text = dir;
+                d.m_chkAddToQuarantine.Checked = true;
+            }, r =>
+            {
+                Assert.Equal(dir, r.get_PropDat(WDBID.WDBFLD_EMLARC_PATH_ID));
+                Assert.True((bool)r.get_PropDat(WDBID.WDBFLD_EMLARC_QUAR_ID));
+            });
+        }
+
+        [Fact]
+        public void LoggingProfilesStoreTheirFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "scl.log");
+            ProfilePage<UIFormLogging, LoggingProfileForm>(WDBID.WDBREC_IMF_EMLLOG_ID, (d, name) =>
+            {
+                d.m_txtProfileName.Text = name;
+                d.m_radOverride.Checked = true;
+                d.m_txtFileOverride.Text = file;
+            }, r =>
+            {
+                Assert.Equal((int)WDBMainPathType.PTOVERRIDE, (int)r.get_PropDat(WDBPredefinedIDs._IMFT_LOG_USE_MAIN_PATH_));
+                Assert.Equal(file, r.get_PropDat(WDBPredefinedIDs._IMFT_LOG_FILE_PATH_OVERRIDE_));
+            });
+        }
+
+        [Fact]
+        public void AutoReplyProfilesShowAndHoldTheirSCLs()
+        {
+            ProfilePage<UIFormAutoReply, AutoReplyProfileForm>(WDBID.WDBREC_IMF_EMLRPL_ID, (d, name) =>
+            {
+                d.m_txtProfileName.Text = name;
+                d.m_txtFrom.Text = "postmaster@example.com";
+                d.m_txtSubject.Text = "Your mail";
+                d.m_txtBody.Text = "was not delivered.";
+            }, r =>
+            {
+                Assert.Equal("postmaster@example.com", r.get_PropDat(WDBDEFIDs.Cfg_CfgAutoReply_From));
+                Assert.Equal("Your mail", r.get_PropDat(WDBDEFIDs.Cfg_CfgAutoReply_Subject));
+                Assert.Equal("was not delivered.", r.get_PropDat(WDBDEFIDs.Cfg_CfgAutoReply_Body));
+            });
+        }
+    }
+}

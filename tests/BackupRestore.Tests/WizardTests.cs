@@ -87,8 +87,10 @@ namespace BackupRestore.Tests
             return m_wiz.Controls.Find(name, true).OfType<T>().First();
         }
 
+        static void M(string s) { File.AppendAllText("/tmp/brmark.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + Thread.CurrentThread.ManagedThreadId + " " + s + "\n"); }
         void Click(string name)
         {
+            M("click " + name);
             Ctl<Button>(name).PerformClick();
             Pump(300);
         }
@@ -128,12 +130,16 @@ namespace BackupRestore.Tests
                 {
                     err = ex;
                 }
+                M("script done " + err);
                 if (!w.IsDisposed)
                     w.Close();
+                M("closed");
             };
             t.Start();
             t2.Start();
+            M("exec");
             AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainWizardForm).Assembly.Location);
+            M("exec done");
             t.Dispose();
             t2.Dispose();
             if (err != null)

@@ -331,5 +331,87 @@ namespace TalriTia.Tests
                 Assert.Equal("was not delivered.", r.get_PropDat(WDBDEFIDs.Cfg_CfgAutoReply_Body));
             });
         }
+
+        static bool ApplyEnabled()
+        {
+            return Field<WDBUIHlps.Controls.XPToolBarButton>(MainForm.Form, "m_toolbtnApply").Enabled;
+        }
+
+        static WDBRecClass Cfg()
+        {
+            return Records(WDBID.WDBREC_IMF_CFG_ID).Single();
+        }
+
+        [Fact]
+        public void KeywordReportingStoresItsOverrideFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "keywords.htm");
+            RunConsole<UIFormKeywordReporting>(page =>
+            {
+                Field<CheckBox>(page, "m_chkEnable").Checked = true;
+                Field<RadioButton>(page, "m_radOverride").Checked = true;
+                Field<TextBox>(page, "m_txtoverridefolder").Text = file;
+                Assert.True(ApplyEnabled());
+            });
+            Assert.True((bool)Cfg().get_PropDat(IniDB.KeywordRepFlagIds.ENABLED));
+            Assert.Equal(file, Cfg().get_PropDat(IniDB.KeywordRepFlagIds.OVERRIDEFOLDER));
+            RunConsole<UIFormKeywordReporting>(page =>
+            {
+                Assert.True(Field<RadioButton>(page, "m_radOverride").Checked);
+                Assert.Equal(file, Field<TextBox>(page, "m_txtoverridefolder").Text);
+            });
+        }
+
+        [Fact]
+        public void SCLZeroStoresTheModeAndTheKeywordList()
+        {
+            RunConsole<UIFormSCLZero>(page =>
+            {
+                Field<RadioButton>(page, "m_radZeroSCL").Checked = true;
+                Field<CheckBox>(page, "m_chkExceptKeys").Checked = true;
+                WithDialog<MultipleEntryForm>(() => Call(page, "toolbtnAddClick"), f =>
+                {
+                    Field<TextBox>(f, "m_txtEntries").Text = "newsletter\r\nunsubscribe";
+                    Field<Button>(f, "m_btnOK").PerformClick();
+                });
+            });
+            WDBRecClass cfg = Cfg();
+            Assert.True((bool)cfg.get_PropDat(WDBUIHlps.Data.ConfigProp.configtypes_MPINFO_tag_P_IMPLEMENT_BRAND_ZERCALC));
+            Assert.True((bool)cfg.get_PropDat(WDBUIHlps.Data.ConfigProp.configtypes_MPINFO_tag_P_EXCEPT_SIMPKEYS));
+            Assert.Equal(new[] { "newsletter", "unsubscribe" },
+                ((IWDBCollection)cfg.get_PropDat(WDBUIHlps.Data.ConfigProp.configtypes_MPINFO_tag_V_SIMPKEY_ARRAY)).Cast<string>().OrderBy(x => x));
+            RunConsole<UIFormSCLZero>(page =>
+                Assert.Equal(2, Field<ListView>(page, "m_lvKeyExcept").Items.Count));
+        }
+
+        [Fact]
+        public void DetailsStoreTheCommentAndShowTheDates()
+        {
+            RunConsole<UIFormDetails>(page =>
+            {
+                Field<TextBox>(page, "m_txtComment").Text = "set up by the test";
+                Assert.True(ApplyEnabled());
+            });
+            Assert.Equal("set up by the test", Cfg().get_PropDat((WDBID)0x30035));
+            RunConsole<UIFormDetails>(page =>
+            {
+                Assert.Equal("set up by the test", Field<TextBox>(page, "m_txtComment").Text);
+                Assert.True(DateTime.Parse(Field<TextBox>(page, "m_txtLastModified").Text) >= DateTime.Parse(Field<TextBox>(page, "m_txtCreationDate").Text));
+                Assert.True(DateTime.Parse(Field<TextBox>(page, "m_txtCreationDate").Text) > DateTime.Now.AddHours(-1));
+            });
+        }
+
+        [Fact]
+        public void AboutStoresTheAutoDeleteOption()
+        {
+            RunConsole<UIFormAbout>(page =>
+            {
+                CheckBox chk = Field<CheckBox>(page, "m_chkDisable");
+                Assert.True(chk.Checked);
+                chk.Checked = false;
+                Assert.True(ApplyEnabled());
+            });
+            RunConsole<UIFormAbout>(page => Assert.False(Field<CheckBox>(page, "m_chkDisable").Checked));
+        }
     }
 }

@@ -130,6 +130,8 @@ namespace wdbnet20
             int id = (int)PropID;
             if (WDBKind.IsList(id) || WDBKind.IsListObject(id))
                 return List(id);
+            if (id == (int)WDBID.WDBFLD_INTR_MD5_ID)
+                return ContentHash();
             object v;
             if (m_fields.TryGetValue(id, out v))
                 return v;
@@ -242,6 +244,17 @@ namespace wdbnet20
         #region storage
 
         private enum Tag : byte { Int = 1, Bool, Text, Decimal, Record, List, Long, Double, Bytes, DateTime }
+
+        /// <summary>DID_IN_MD5: the hash of the record's content, by which a caller sees a change.</summary>
+        private string ContentHash()
+        {
+            using (MemoryStream ms = new MemoryStream())
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                Write(new BinaryWriter(ms));
+                return Convert.ToBase64String(md5.ComputeHash(ms.ToArray()));
+            }
+        }
 
         internal void Write(BinaryWriter w)
         {

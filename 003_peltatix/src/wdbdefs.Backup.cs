@@ -120,6 +120,7 @@ namespace peltatix
                 }
                 catch (COMException ex)
                 {
+                    bak.Close();
                     errorMessage = "Not a backup file: " + file + "\r\n" + ex.Message;
                     return 0;
                 }

@@ -42,7 +42,7 @@ namespace peltatix
 
         /// <summary>
         /// Makes sure the main configuration holds its configuration record, stamped with its
-        /// creation time, and the quarantine registration record (-1: not registered).
+        /// creation time and the quarantine registration (-1: not registered).
         /// </summary>
         public static int CfgDBCheck(WDBFileClass wdb)
         {
@@ -52,14 +52,6 @@ namespace peltatix
                 WDBRecClass rec = new WDBRecClass();
                 rec.SetType(WDBID.WDBREC_IMF_CFG_ID);
                 rec.set_PropDat(WDBID.WDBFLD_CREATEDATE_ID, (decimal)DateTime.Now.ToFileTime());
-                wdb.Append(rec);
-                added++;
-            }
-            // the registration handle is a record of its own, typed by its field id
-            if (!Exists(wdb, WDBID.WDBFLD_QDB_SRVREC_ID))
-            {
-                WDBRecClass rec = new WDBRecClass();
-                rec.SetType(WDBID.WDBFLD_QDB_SRVREC_ID);
                 rec.set_PropDat(WDBID.WDBFLD_QDB_SRVREC_ID, -1);
                 wdb.Append(rec);
                 added++;

@@ -45,15 +45,21 @@ namespace TalriTia
 			m_chkWinAuth_CheckedChanged(null, null);
 		}
 
-		// Each quarantine setting is a record of its own, typed by its field id (see DBIDs).
+		// Each quarantine setting is a record of its own, typed by its field id (see DBIDs); the
+		// registration handle is in the main configuration record, where the start-up checks read it.
+		private static WDBRecClass Rec(WDBID id)
+		{
+			return DBMan.MainCfg[id == DBIDs.QDB_RegHandle ? WDBID.WDBIDTUNEMAINQRTNCTL : id];
+		}
+
 		private static object Get(WDBID id)
 		{
-			return DBMan.MainCfg[id].get_PropDat(id);
+			return Rec(id).get_PropDat(id);
 		}
 
 		private static void Set(WDBID id, object val)
 		{
-			DBMan.MainCfg[id].set_PropDat(id, val);
+			Rec(id).set_PropDat(id, val);
 		}
 
 		private void InitializeComponent()

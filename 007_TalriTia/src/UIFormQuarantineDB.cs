@@ -317,7 +317,7 @@ namespace TalriTia
 		}
 		void UpdateRegisterButtons()
 		{
-			int reghandle = ( int )DBMan.MainCfg[ (WDBID)( ( int )DBIDs.QDB_RegHandle ) ].get_PropDat( ( WDBID )( ( int )DBIDs.QDB_RegHandle ) );
+			int reghandle = ( int )DBMan.MainCfg[ WDBID.WDBIDTUNEMAINQRTNCTL ].get_PropDat( ( WDBID )( ( int )DBIDs.QDB_RegHandle ) );
 			// Both buttons sit at the same spot on the panel, so only one is ever shown. A handle
 			// of -1 means the database is not registered, which offers Register; any other value
 			// offers Unregister.

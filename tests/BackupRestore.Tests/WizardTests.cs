@@ -87,10 +87,8 @@ namespace BackupRestore.Tests
             return m_wiz.Controls.Find(name, true).OfType<T>().First();
         }
 
-        static void M(string s) { File.AppendAllText("/tmp/brmark.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + Thread.CurrentThread.ManagedThreadId + " " + s + "\n"); }
         void Click(string name)
         {
-            M("click " + name);
             Ctl<Button>(name).PerformClick();
             Pump(300);
         }
@@ -130,16 +128,12 @@ namespace BackupRestore.Tests
                 {
                     err = ex;
                 }
-                M("script done " + err);
                 if (!w.IsDisposed)
                     w.Close();
-                M("closed");
             };
             t.Start();
             t2.Start();
-            M("exec");
             AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainWizardForm).Assembly.Location);
-            M("exec done");
             t.Dispose();
             t2.Dispose();
             if (err != null)
@@ -149,12 +143,13 @@ namespace BackupRestore.Tests
         /// <summary>Ready page, then the progress page until Finish comes back; its text.</summary>
         string Run()
         {
-            while (!Ctl<TextBox>("m_txtProgress").Visible)
+            for (int i = 0; i < 4 && !Ctl<TextBox>("m_txtProgress").Visible; i++)
                 Click("m_btnNext");
             for (int i = 0; i < 200 && !Ctl<Button>("m_btnFinish").Enabled; i++)
                 Pump(100);
             string s = Ctl<TextBox>("m_txtProgress").Text;
-            Click("m_btnFinish");
+            // No pumping after this click: the loop that Program.Main runs has to see the close.
+            Ctl<Button>("m_btnFinish").PerformClick();
             return s;
         }
 

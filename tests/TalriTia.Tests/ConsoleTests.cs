@@ -162,7 +162,6 @@ namespace TalriTia.Tests
                 {
                     tree.SelectedNode = n;
                     Pump(50);
-                    if (Current(m) == null) { try { ((IUIForm)n.Tag).OnActivate(); throw new Exception("DBG activate returned for " + n.FullPath); } catch (Exception ex) { throw new Exception("DBG " + n.FullPath + ": " + ex); } }
                     Assert.Same(n.Tag, Current(m));
                     Assert.True(((IUIForm)n.Tag).MainPanel.Visible, n.Text);
                 }
@@ -190,22 +189,31 @@ namespace TalriTia.Tests
             RunConsole(delegate (MainForm m)
             {
                 TreeView tree = Field<TreeView>(m, "m_formtree");
-                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormAbout);
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormDetails);
                 Pump(50);
                 Assert.False(ApplyEnabled(m));
-                CheckBox autodelete = Field<CheckBox>(tree.SelectedNode.Tag, "m_chkDisable");
-                Assert.True(autodelete.Checked);
-                autodelete.Checked = false;
+                Field<TextBox>(tree.SelectedNode.Tag, "m_txtComment").Text = "changed on the page";
                 Assert.True(ApplyEnabled(m));
                 m.Apply();
                 Assert.False(ApplyEnabled(m));
+                Assert.Equal("changed on the page", Stored());
+                // a change left at closing is saved when the question is answered Yes
+                Field<TextBox>(tree.SelectedNode.Tag, "m_txtComment").Text = "changed again";
+                m_answer = "Yes";
             });
 
+            Assert.Contains(m_msgs, s => s.Contains("Save the changes?"));
+            Assert.Equal("changed again", Stored());
+        }
+
+        static object Stored()
+        {
             WDBFileClass db = new WDBFileClass();
             db.Initialize(Path.Combine(Config, "wdbimftdat.dat"), WDBInitFlags.WDBFLAG_READ);
-            bool disabled = (bool)db.get_PropDat(WDBID.ID_DISABLEAUTODBDELETE);
+            WDBRecClass rec = new WDBRecClass();
+            db.ReadFirst(rec, WDBID.WDBREC_IMF_CFG_ID, 0);
             db.Close();
-            Assert.True(disabled);
+            return rec.get_PropDat(WDBID.WDBFLD_SET_STR3_ID);
         }
     }
 }

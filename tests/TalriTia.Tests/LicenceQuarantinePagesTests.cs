@@ -193,5 +193,100 @@ namespace TalriTia.Tests
                 Assert.True((bool)Home.get_PropDat(WDBID.WDBFLD_ENABLE_LICDOMAINS_ID));
             });
         }
+
+        [Fact]
+        public void EmptyDomainListInSpecificModeIsRefused()
+        {
+            RunConsole(delegate (MainForm m)
+            {
+                UIFormLicenseDomains page = Page<UIFormLicenseDomains>(m);
+                Field<RadioButton>(page, "m_radSpecificDomains").Checked = true;
+                m_msgs.Clear();
+                Assert.False(page.OnDeactivate());
+                Assert.Equal(new[] { "Enter at least one domain." }, m_msgs);
+                Assert.False((bool)Home.get_PropDat(WDBID.WDBFLD_ENABLE_LICDOMAINS_ID));
+            });
+        }
+
+        [Fact]
+        public void StoredKeyIsShownAndANewKeyIsRefusedAndNotStored()
+        {
+            RunConsole(delegate (MainForm m)
+            {
+                UIFormLicenseKey page = Page<UIFormLicenseKey>(m);
+                Home.set_PropDat(WDBID.WDBFLD_LICENSE_ID, "OLD-KEY");
+                page.OnActivate();
+                Assert.Equal("OLD-KEY", Field<TextBox>(page, "m_txtLicenseKey").Text);
+                Assert.Equal("The license key has not been accepted.", Field<TextBox>(page, "m_txtDetails").Text);
+
+                WithDialog<ProductLicensingForm>(() => Call(page, "m_btnLicense_Click"), f =>
+                {
+                    m_msgs.Clear();
+                    f.m_txtLicenseKey.Text = " ";
+                    Field<Button>(f, "m_btnOK").PerformClick();
+                    f.m_txtLicenseKey.Text = "NEW-KEY";
+                    Field<Button>(f, "m_btnOK").PerformClick();
+                    Assert.Equal(new[] { "Enter a license key.", "The license key is not valid." }, m_msgs);
+                    Assert.True(f.Visible);
+                });
+                Assert.Equal("OLD-KEY", Home.get_PropDat(WDBID.WDBFLD_LICENSE_ID));
+                Assert.False((bool)DBMan.MainCfg.WDB.get_PropDat(WDBID.CFG_LICENSED));
+            });
+        }
+
+        static FenraLor.SrvQuar Quarantine()
+        {
+            FenraLor.SrvQuar q = new FenraLor.SrvQuar();
+            q.Init((int)QDBTyp.QDB_HOME_QTYP_MSQL, Env("QDB_SERVER", "127.0.0.1"), Env("QDB_NAME", "quarantine"),
+                Env("QDB_USER", "quarsrv"), Env("QDB_PASS", "quarsrv"), false, false);
+            return q;
+        }
+
+        /// <summary>Works the registration dialog that the page's button opens.</summary>
+        static void Registration(UIFormQuarantineDB page, string button)
+        {
+            WithDialog<DBRegistrationForm>(() => Call(page, "m_" + button + "_Click"), d =>
+            {
+                Field<TextBox>(d, "m_txtSQLServer").Text = Env("QDB_SERVER", "127.0.0.1");
+                Field<TextBox>(d, "m_txtSQLDatabase").Text = Env("QDB_NAME", "quarantine");
+                Field<TextBox>(d, "m_txtUser").Text = Env("QDB_USER", "quarsrv");
+                Field<TextBox>(d, "m_txtPassword").Text = Env("QDB_PASS", "quarsrv");
+                Field<Button>(d, "m_" + button).PerformClick();
+            });
+        }
+
+        [Fact]
+        public void RegistrationAndSettingsAreKeptAndUnregisterRemovesTheServer()
+        {
+            int id = -1;
+            RunConsole(delegate (MainForm m)
+            {
+                UIFormQuarantineDB page = Page<UIFormQuarantineDB>(m);
+                Assert.True(Field<Button>(page, "m_btnRegister").Visible);
+                Field<TextBox>(page, "m_txtResubmitFolder").Text = "/tmp/resubmit";
+                Field<CheckBox>(page, "m_chkStoreInfo").Checked = true;
+                Field<TextBox>(page, "m_txtProcessModerator").Text = "12";
+                Field<TextBox>(page, "m_txtUploadNew").Text = "7";
+                Registration(page, "btnRegister");
+                id = (int)Home.get_PropDat(WDBID.WDBFLD_QDB_SRVREC_ID);
+                m.Apply();
+            });
+            FenraLor.SrvQuar q = Quarantine();
+            Assert.True(id >= 0);
+            Assert.Equal(id, q.GetServer(Environment.MachineName, false));
+
+            RunConsole(delegate (MainForm m)
+            {
+                UIFormQuarantineDB page = Page<UIFormQuarantineDB>(m);
+                Assert.Equal(new[] { Env("QDB_SERVER", "127.0.0.1"), Env("QDB_NAME", "quarantine"), "/tmp/resubmit", "12", "7" },
+                    new[] { "m_txtSQLServer", "m_txtSQLDatabase", "m_txtResubmitFolder", "m_txtProcessModerator", "m_txtUploadNew" }.Select(n => Field<TextBox>(page, n).Text));
+                Assert.True(Field<CheckBox>(page, "m_chkStoreInfo").Checked);
+                Assert.True(Field<Button>(page, "m_btnUnRegister").Visible);
+                Registration(page, "btnUnRegister");
+                m.Apply();
+            });
+            Assert.True(q.GetServer(Environment.MachineName, false) < 0);
+            RunConsole(m => Assert.Equal(-1, Home.get_PropDat(WDBID.WDBFLD_QDB_SRVREC_ID)));
+        }
     }
 }

@@ -247,6 +247,35 @@ namespace TalriTia.Tests
                 Assert.Equal(new[] { "5 - 7", "8" }, List(page).Items.Cast<ListViewItem>().Select(i => i.Text)));
         }
 
+        [Fact]
+        public void EmailHandlingStoresTheSubjectTag()
+        {
+            RunConsole<UIFormEmailHandling>(page =>
+                WithDialog<EmailHandlingActionForm>(() => Call(page, "toolbtnAddClick"), d =>
+                {
+                    d.m_cmbSCLfrom.SelectedItem = d.m_cmbSCLfrom.Items.Cast<EmailSCLItem>().First(i => i.m_sclid == 3);
+                    Field<CheckBox>(d, "m_chkAcceptTag").Checked = true;
+                    WithDialog<TagFormatForm>(() => Call(d, "m_btnAcceptTagFormat_Click"), t =>
+                    {
+                        t.m_radFixedText.Checked = true;
+                        t.m_txtFixedText.Text = "  ";
+                        Call(t, "m_btnOK_Click");
+                        Pump(500);
+                        Assert.True(t.Visible);
+                        t.m_txtFixedText.Text = "[SPAM]";
+                        Call(t, "m_btnOK_Click");
+                        Assert.Equal(DialogResult.OK, t.DialogResult);
+                    });
+                    Call(d, "m_btnOK_Click");
+                    Assert.Equal(DialogResult.OK, d.DialogResult);
+                }));
+            WDBRecClass rec = Records(WDBID.WDB_TUNE_SUSPECT_EMAIL_ID).Single();
+            Assert.Equal((int)WDBEmailAction.WDB_EMAIL_ACCEPT, (int)rec.get_PropDat(WDBSpamEmailID.WDBM_ACTION));
+            Assert.True((bool)rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAG));
+            Assert.True((bool)rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGFIXED));
+            Assert.Equal("[SPAM]", rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGFIXEDTEXT));
+        }
+
         /// <summary>
         /// The three profile pages: a profile takes SCLs 7 and 8; after a restart a second
         /// profile's dialog offers neither, and it takes 9.

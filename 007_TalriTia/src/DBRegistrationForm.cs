@@ -144,8 +144,10 @@ namespace TalriTia
 			{
 				SrvQuar q = Connect();
 				id = q.GetServer(Environment.MachineName, false);
+				// the server is entered with this program's version, 8.0 (012's QConst.IMFTUNEV8_MAJOR);
+				// a version of 0 reads as a deleted server
 				if (id < 0)
-					id = q.CreateServer(Environment.MachineName, "", 0, 0);
+					id = q.CreateServer(Environment.MachineName, "", 8, 0);
 				q.Close();
 			}
 			catch (Exception ex)

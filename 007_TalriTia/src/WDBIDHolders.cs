@@ -181,14 +181,6 @@ namespace TalriTia
         public static WDBID WDB_ID(WDBCHARDENY id) { return (WDBID)(int)id; }
     }
 
-    /// <summary>Which users auto-whitelisting covers (UIFormAWL).</summary>
-    public enum AWL
-    {
-        AWL_ALL_USERS = 0,
-        AWL_ALL_EXCEPT = 1,
-        AWL_ONLY_THESE = 2,
-    }
-
     /// <summary>The rule records of the accept and block lists (UIFormWLBL).</summary>
     public static class RulesWizardConstants
     {

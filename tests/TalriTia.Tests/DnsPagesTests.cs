@@ -55,7 +55,7 @@ namespace TalriTia.Tests
             o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
         }
 
-        /// <summary>Notes and answers (OK) the message boxes and the splash, from a pool thread.</summary>
+        /// <summary>Notes and answers (OK, or No to saving on close) the message boxes and the splash, from a pool thread.</summary>
         void Answer(object state)
         {
             Form[] forms;
@@ -66,7 +66,7 @@ namespace TalriTia.Tests
                 FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 if ((fi == null && f.GetType().Name != "SplashForm") || !f.Visible || !f.IsHandleCreated)
                     continue;
-                Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Visible && (x.Text.Replace("&", "") == "OK" || x.Name == "buttonOK"));
+                Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Visible && (x.Text.Replace("&", "") == "OK" || x.Text.Replace("&", "") == "No" || x.Name == "buttonOK"));
                 if (b != null)
                     f.BeginInvoke((MethodInvoker)delegate
                     {
@@ -237,11 +237,9 @@ namespace TalriTia.Tests
             {
                 SetServers(m, "127.0.0.1\r\n127.0.0.9");
                 m.Apply();
-                System.IO.File.WriteAllText("/tmp/h13/dbg.txt", string.Join("|", m_msgs) + " src=" + DBMan.MainCfg[WDBID.IMFCFG_CPTDNSLKUPSET].get_PropDat(WDBID.WDB_ADVCFG4_DNS_SRC) + " n=" + ((IWDBCollection)DBMan.MainCfg[WDBID.IMFCFG_CPTDNSLKUPSET].get_PropDat(WDBID.WDB_ADVCFG4_DNS_IPV4)).Count + " lv=" + Field<ListView>(Page<UIFormDNS>(m), "m_lvDNSips").Items.Count);
             });
             RunConsole(delegate (MainForm m)
             {
-                System.IO.File.AppendAllText("/tmp/h13/dbg.txt", " run2 src=" + DBMan.MainCfg[WDBID.IMFCFG_CPTDNSLKUPSET].get_PropDat(WDBID.WDB_ADVCFG4_DNS_SRC) + " n=" + ((IWDBCollection)DBMan.MainCfg[WDBID.IMFCFG_CPTDNSLKUPSET].get_PropDat(WDBID.WDB_ADVCFG4_DNS_IPV4)).Count);
                 UIFormDNS page = Page<UIFormDNS>(m);
                 Assert.True(Field<RadioButton>(page, "m_radCustomDns").Checked);
                 List<string> res = null;

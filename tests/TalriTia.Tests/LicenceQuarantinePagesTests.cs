@@ -215,6 +215,7 @@ namespace TalriTia.Tests
             {
                 UIFormLicenseKey page = Page<UIFormLicenseKey>(m);
                 Home.set_PropDat(WDBID.WDBFLD_LICENSE_ID, "OLD-KEY");
+                DBMan.MainCfg.SaveCachedRecords();
                 page.OnActivate();
                 Assert.Equal("OLD-KEY", Field<TextBox>(page, "m_txtLicenseKey").Text);
                 Assert.Equal("The license key has not been accepted.", Field<TextBox>(page, "m_txtDetails").Text);
@@ -258,7 +259,10 @@ namespace TalriTia.Tests
         [Fact]
         public void RegistrationAndSettingsAreKeptAndUnregisterRemovesTheServer()
         {
-            int id = -1;
+            FenraLor.SrvQuar q = Quarantine();
+            int id = q.GetServer(Environment.MachineName, true);
+            if (id >= 0)
+                q.RemoveServer(id, false, false);
             RunConsole(delegate (MainForm m)
             {
                 UIFormQuarantineDB page = Page<UIFormQuarantineDB>(m);
@@ -271,7 +275,6 @@ namespace TalriTia.Tests
                 id = (int)Home.get_PropDat(WDBID.WDBFLD_QDB_SRVREC_ID);
                 m.Apply();
             });
-            FenraLor.SrvQuar q = Quarantine();
             Assert.True(id >= 0);
             Assert.Equal(id, q.GetServer(Environment.MachineName, false));
 

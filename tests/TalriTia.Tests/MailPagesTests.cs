@@ -309,6 +309,23 @@ namespace TalriTia.Tests
             Assert.Equal(new[] { 7, 8 }, SCLs(recs[0]));
             Assert.Equal(new[] { 9 }, SCLs(recs[1]));
             check(recs[0]);
+
+            // the second profile removed, the first edited down to SCL 7
+            RunConsole<TPage>(page =>
+            {
+                ListView lv = List(page);
+                lv.Items.Cast<ListViewItem>().Single(i => i.Text == "second").Selected = true;
+                Call(page, "toolbtnRemoveClick");
+                lv.Items[0].Selected = true;
+                WithDialog<TDlg>(() => Call(page, "toolbtnEditClick"), d =>
+                {
+                    Field<CheckBox>(d, "m_chkSCL8").Checked = false;
+                    Call(d, "m_btnOK_Click");
+                });
+            });
+            recs = Records(type);
+            Assert.Equal("first", recs.Single().get_PropDat(WDBID.WDBFLD_NAME_ID));
+            Assert.Equal(new[] { 7 }, SCLs(recs[0]));
         }
 
         [Fact]
@@ -320,12 +337,55 @@ namespace TalriTia.Tests
                 d.m_txtProfileName.Text = name;
                 d.m_radFolderOverride.Checked = true;
                 d.m_txtFolderOverride.Text = dir;
+                // no quarantine database is registered: the option is refused
                 d.m_chkAddToQuarantine.Checked = true;
+                Assert.False(d.m_chkAddToQuarantine.Checked);
             }, r =>
             {
                 Assert.Equal(dir, r.get_PropDat(WDBID.WDBFLD_EMLARC_PATH_ID));
-                Assert.True((bool)r.get_PropDat(WDBID.WDBFLD_EMLARC_QUAR_ID));
+                Assert.False((bool)r.get_PropDat(WDBID.WDBFLD_EMLARC_QUAR_ID));
             });
+        }
+
+        static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control x in c.Controls)
+            {
+                yield return x;
+                foreach (Control y in All(x)) yield return y;
+            }
+        }
+
+        /// <summary>Runs open, which shows file dialogs; each one gets the next name and Save.</summary>
+        static void WithFileDialog(Action open, params string[] names)
+        {
+            Queue<string> q = new Queue<string>(names);
+            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                t.Tick += delegate
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && All(x).OfType<Button>().Any(b => b.Text.Replace("&", "") == "Save"));
+                    if (f == null || q.Count == 0) return;
+                    All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = q.Dequeue();
+                    All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+                };
+                t.Start();
+                open();
+            }
+        }
+
+        /// <summary>A network name from the file dialog is refused and the dialog asked again (run with MONO_IOMAP=all, as .ci/run does).</summary>
+        [Fact]
+        public void LoggingFileIsNoNetworkPath()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "scl.log");
+            RunConsole<UIFormLogging>(page => WithDialog<LoggingProfileForm>(() => Call(page, "toolbtnAddClick"), d =>
+            {
+                d.m_radOverride.Checked = true;
+                WithFileDialog(() => Call(d, "m_btnBrowse_Click"), @"\\srv\logs\scl.log", file);
+                Assert.Equal(file, d.m_txtFileOverride.Text);
+                Assert.Single(m_msgs);
+            }));
         }
 
         [Fact]
@@ -430,17 +490,39 @@ namespace TalriTia.Tests
             });
         }
 
+        /// <summary>Name, version and build come from Mono's registry, where an install puts them.</summary>
         [Fact]
-        public void AboutStoresTheAutoDeleteOption()
+        public void AboutShowsTheRegistryVersionAndStoresTheAutoDeleteOption()
         {
-            RunConsole<UIFormAbout>(page =>
+            const string Key = @"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune";
+            string[] names = { "Name", "Version", "Build" };
+            object[] old;
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key))
             {
-                CheckBox chk = Field<CheckBox>(page, "m_chkDisable");
-                Assert.True(chk.Checked);
-                chk.Checked = false;
-                Assert.True(ApplyEnabled());
-            });
-            RunConsole<UIFormAbout>(page => Assert.False(Field<CheckBox>(page, "m_chkDisable").Checked));
+                old = names.Select(n => k.GetValue(n)).ToArray();
+                k.SetValue("Name", "Console");
+                k.SetValue("Version", "8.1");
+                k.SetValue("Build", "2042");
+            }
+            try
+            {
+                RunConsole<UIFormAbout>(page =>
+                {
+                    Assert.Equal("Console v8.1", Field<LinkLabel>(page, "m_lnkProductName").Text);
+                    Assert.Equal("(2042)", Field<Label>(page, "m_lblBuild").Text);
+                    CheckBox chk = Field<CheckBox>(page, "m_chkDisable");
+                    Assert.True(chk.Checked);
+                    chk.Checked = false;
+                    Assert.True(ApplyEnabled());
+                });
+                RunConsole<UIFormAbout>(page => Assert.False(Field<CheckBox>(page, "m_chkDisable").Checked));
+            }
+            finally
+            {
+                using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Key))
+                    for (int i = 0; i < names.Length; i++)
+                        if (old[i] == null) k.DeleteValue(names[i], false); else k.SetValue(names[i], old[i]);
+            }
         }
     }
 }

@@ -78,7 +78,8 @@ namespace peltatix
 
         /// <summary>
         /// Checks one entry for a list or rule with the given header: addresses for the sender
-        /// and recipient headers, host names for zones and URIs, printable text otherwise.
+        /// and recipient headers, host names for zones and URIs, printable text otherwise. The
+        /// expression builder's exact, once and none parts carry their "::EB_..::" token.
         /// Several entries may be given on separate lines; the valid text joins them with tabs.
         /// </summary>
         public static RETCODE ValidateTextData(string hdrId, string data, out string valid, out string errText)
@@ -116,6 +117,15 @@ namespace peltatix
                         }
                         if (h != s) corrected = true;
                         s = h;
+                        break;
+                    case WDBVAL_HEADER_EXACT:
+                    case WDBVAL_HEADER_BDY_EXACT:
+                        s = hdrId + "\"" + s.Trim('"') + "\"";
+                        break;
+                    case WDBVAL_HEADER_ONEOF: case WDBVAL_HEADER_NONEOF:
+                    case WDBVAL_HEADER_BDY_ONEOF: case WDBVAL_HEADER_BDY_NONEOF:
+                        ClassifyExpression(s, out s);
+                        s = hdrId + s.Replace("\t", "\t" + hdrId);
                         break;
                 }
                 parts.Add(s);

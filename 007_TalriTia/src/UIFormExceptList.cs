@@ -438,7 +438,7 @@ namespace TalriTia
 						
 						// Only entries that validate with a result of 0 are added. The normalized
 						// text goes into the list and the numeric value into the Tag.
-						if (wdbdefs.ValidateGeneral(WDBValidType.WV_IP, t, ref l, 1, ref iql) == 0)
+						if (wdbdefs.ValidateGeneral(WDBValidType.WV_IP, t, ref l, 1, ref iql) == 0 || wdbdefs.ValidateGeneral(WDBValidType.IpRange, t, ref l, 1, ref iql) == 0)
 						{
 							ListViewItem lvi = AddExceptionEntry(l);
 							lvi.Tag = new CWdbIP(iql);
@@ -518,7 +518,7 @@ namespace TalriTia
 				String l = "";
 				ulong ip = 0;
 				
-				if (wdbdefs.ValidateGeneral(WDBValidType.WV_IP, str, ref l, 1, ref ip) != 0) 
+				if (wdbdefs.ValidateGeneral(WDBValidType.WV_IP, str, ref l, 1, ref ip) != 0 && wdbdefs.ValidateGeneral(WDBValidType.IpRange, str, ref l, 1, ref ip) != 0)
 					return;
 
 				if (EditExceptionEntry(m_lvExcept.Items[e.Item], l) == null)

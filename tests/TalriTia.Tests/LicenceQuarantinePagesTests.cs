@@ -23,7 +23,7 @@ namespace TalriTia.Tests
     {
         static readonly string Config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configv8");
         readonly List<string> m_msgs = new List<string>();
-        string m_answer = "Yes";
+        string m_answer;
 
         public LicenceQuarantinePagesTests()
         {
@@ -92,6 +92,7 @@ namespace TalriTia.Tests
             typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
             Exception err = null;
             bool done = false;
+            m_answer = "Yes";
             using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
             using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
             {
@@ -205,6 +206,7 @@ namespace TalriTia.Tests
                 Assert.False(page.OnDeactivate());
                 Assert.Equal(new[] { "Enter at least one domain." }, m_msgs);
                 Assert.False((bool)Home.get_PropDat(WDBID.WDBFLD_ENABLE_LICDOMAINS_ID));
+                Field<RadioButton>(page, "m_radAllDomains").Checked = true;
             });
         }
 
@@ -290,6 +292,97 @@ namespace TalriTia.Tests
             });
             Assert.True(q.GetServer(Environment.MachineName, false) < 0);
             RunConsole(m => Assert.Equal(-1, Home.get_PropDat(WDBID.WDBFLD_QDB_SRVREC_ID)));
+        }
+
+        /// <summary>The console's users after a start, as the users page lists them (login and role).</summary>
+        static string[] Users(MainForm m, out UIFormQuarantineUsers page)
+        {
+            page = Page<UIFormQuarantineUsers>(m);
+            return Field<ListView>(page, "m_lvitems").Items.Cast<ListViewItem>().Select(i => i.Text + ":" + i.SubItems[1].Text).ToArray();
+        }
+
+        static T WizPage<T>(Form wiz)
+        {
+            return Field<System.Collections.IEnumerable>(wiz, "m_pages").OfType<T>().Single();
+        }
+
+        [Fact]
+        public void UsersAreAddedEditedAndRemovedThroughTheWizardsAndWrittenToTheDatabase()
+        {
+            // the service account that the user list is read and written with (ReadSrvCred)
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune"))
+            {
+                k.SetValue("QuarantineUser", Env("QDB_USER", "quarsrv"));
+                k.SetValue("QuarantinePassword", Env("QDB_PASS", "quarsrv"));
+            }
+            UIFormQuarantineUsers page;
+            RunConsole(delegate (MainForm m)
+            {
+                Registration(Page<UIFormQuarantineDB>(m), "btnRegister");
+                m.Apply();
+                foreach (string u in Users(m, out page))
+                {
+                    Field<ListView>(page, "m_lvitems").Items[0].Selected = true;
+                    Call(page, "toolbtnRemoveClick");
+                }
+                WithDialog<WDBUIHlps.BaseWizardForm>(() => Call(page, "toolbtnAddClick"), wiz =>
+                {
+                    WDBUIHlps.CredentialsForm cred = WizPage<WDBUIHlps.CredentialsForm>(wiz);
+                    m_msgs.Clear();
+                    Field<TextBox>(cred, "m_txtLogin").Text = "alice";
+                    Field<TextBox>(cred, "m_txtPassword").Text = "secret";
+                    Field<TextBox>(cred, "m_txtConfirmPassword").Text = "other";
+                    Field<Button>(wiz, "m_btnNext").PerformClick();
+                    Field<TextBox>(cred, "m_txtLogin").Text = " ";
+                    Field<Button>(wiz, "m_btnNext").PerformClick();
+                    Assert.Equal(new[] { "The passwords differ.", "Type a login." }, m_msgs);
+                    Field<TextBox>(cred, "m_txtLogin").Text = "alice";
+                    Field<TextBox>(cred, "m_txtPassword").Text = "secret";
+                    Field<TextBox>(cred, "m_txtConfirmPassword").Text = "secret";
+                    Field<Button>(wiz, "m_btnNext").PerformClick();
+                    Field<Button>(wiz, "m_btnNext").PerformClick();
+                    WDBUIHlps.EmailAddressesForm eml = WizPage<WDBUIHlps.EmailAddressesForm>(wiz);
+                    WithDialog<MultipleEntryForm>(() => Call(eml, "m_toolbtnAdd_Click"), f =>
+                    {
+                        Field<TextBox>(f, "m_txtEntries").Text = "alice@example.com";
+                        Field<Button>(f, "m_btnOK").PerformClick();
+                    });
+                    m_msgs.Clear();
+                    Field<Button>(wiz, "m_btnFinish").PerformClick();
+                    Assert.Equal("", string.Join("|", m_msgs));
+                    Assert.Equal(DialogResult.OK, wiz.DialogResult);
+                });
+                m.Apply();
+            });
+
+            RunConsole(delegate (MainForm m)
+            {
+                Assert.Equal(new[] { "alice:User" }, Users(m, out page));
+                Field<ListView>(page, "m_lvitems").Items[0].Selected = true;
+                WithDialog<WDBUIHlps.BaseWizardForm>(() => Call(page, "toolbtnEditClick"), wiz =>
+                {
+                    ComboBox role = Field<ComboBox>(WizPage<WDBUIHlps.RightsForm>(wiz), "m_cmbRole");
+                    Field<Button>(wiz, "m_btnNext").PerformClick();
+                    role.SelectedIndex = role.Items.Cast<object>().Select(o => o.ToString()).ToList().IndexOf("Administrator");
+                    Field<Button>(wiz, "m_btnNext").PerformClick();
+                    m_msgs.Clear();
+                    Field<Button>(wiz, "m_btnFinish").PerformClick();
+                    Assert.Equal("", string.Join("|", m_msgs));
+                    Assert.Equal(DialogResult.OK, wiz.DialogResult);
+                });
+                m.Apply();
+            });
+
+            RunConsole(delegate (MainForm m)
+            {
+                Assert.Equal(new[] { "alice:Administrator" }, Users(m, out page));
+                Field<ListView>(page, "m_lvitems").Items[0].Selected = true;
+                m_msgs.Clear();
+                Call(page, "toolbtnRemoveClick");
+                m.Apply();
+                Assert.Equal("Delete the selected entries?", string.Join("|", m_msgs));
+            });
+            RunConsole(m => Assert.Empty(Users(m, out page)));
         }
     }
 }

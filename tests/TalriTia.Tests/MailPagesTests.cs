@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -16,9 +15,9 @@ namespace TalriTia.Tests
 {
     /// <summary>
     /// The e-mail handling, archiving, logging, auto-reply, keyword reporting, SCL zero, details
-    /// and about pages: each page is worked as the console works it (activate, its toolbar, its
-    /// dialog, deactivate, Apply's DBMan.CommitAll), on a main configuration in a folder of the
-    /// test's own, then the store is opened again and the records are read.
+    /// and about pages, from the console's start (MainForm.Main) on an empty configuration: each
+    /// page is selected in the tree and worked through its toolbar and dialogs, Apply is pressed,
+    /// then the stored records are read from the file and the console is started again.
     /// </summary>
     public class MailPagesTests : IDisposable
     {

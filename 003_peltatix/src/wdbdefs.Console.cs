@@ -260,13 +260,23 @@ namespace peltatix
 
         public static void SimpleRuleTxtDesc(string header, WDBCondType cond, WDBOperationType oper, int scl, string search, ref string desc)
         {
-            string how;
-            switch (cond)
+            // the console's header tokens by the names its rule list shows
+            bool ip = header == "::IP::" || header == "::IPRANGE::";
+            switch (header)
             {
-                case WDBCondType.WDB_COND_EQ: how = "equals"; break;
+                case "::IP::": case "::IPRANGE::": header = "the remote IP"; break;
+                case "::MAIL FROM::": header = "the sender"; break;
+                case "::RCPT TO::": header = "the recipient"; break;
+                case "::BDY::": header = "the body"; break;
+                case "::BDYSBJ::": header = "the body or subject"; break;
+                case "::FILENAME::": header = "an attachment's name"; break;
+            }
+            string how;
+            switch (ip ? WDBCondType.WDB_COND_EQ : cond)
+            {
+                case WDBCondType.WDB_COND_EQ: how = ip ? "is" : "equals"; break;
                 case WDBCondType.COND_TYPE_INCLUDE: how = "contains"; break;
                 case WDBCondType.COND_TYPE_START: how = "starts with"; break;
-                case WDBCondType.eWDB_PEXISTS: how = "exists"; break;
                 case WDBCondType.eWDB_PNOTMATCH: how = "does not match"; break;
                 default: how = "matches"; break;
             }
@@ -278,7 +288,7 @@ namespace peltatix
                 default: what = "set the SCL to " + scl; break;
             }
             desc = cond == WDBCondType.eWDB_PEXISTS
-                ? string.Format("If {0} exists, {1}.", header, what)
+                ? string.Format("If {0} is empty, {1}.", header, what)     // SimpleSCLMappingForm's "Is empty"
                 : string.Format("If {0} {1} \"{2}\", {3}.", header, how, search, what);
         }
 

@@ -45,8 +45,9 @@ namespace TalriTia
 			m_chkWinAuth_CheckedChanged(null, null);
 		}
 
-		// Each quarantine setting is a record of its own, typed by its field id (see DBIDs); the
-		// registration handle is in the main configuration record, where the start-up checks read it.
+		// Each quarantine setting is a record of its own, typed by its field id (see DBIDs), as the
+		// quarantine page reads it; the start-up checks read them all, and the registration handle,
+		// from the main configuration record, so Set writes them there too.
 		private static WDBRecClass Rec(WDBID id)
 		{
 			return DBMan.MainCfg[id == DBIDs.QDB_RegHandle ? WDBID.WDBIDTUNEMAINQRTNCTL : id];
@@ -60,6 +61,7 @@ namespace TalriTia
 		private static void Set(WDBID id, object val)
 		{
 			Rec(id).set_PropDat(id, val);
+			DBMan.MainCfg[WDBID.WDBIDTUNEMAINQRTNCTL].set_PropDat(id, val);
 		}
 
 		private void InitializeComponent()

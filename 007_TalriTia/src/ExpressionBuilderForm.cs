@@ -319,6 +319,7 @@ namespace TalriTia
 			m_btnAddMatchExact.Text = Res["btnAdd"].Value;
 			m_btnAddMatchOnce.Text = Res["btnAdd"].Value;
 			m_btnAddNoMatch.Text = Res["btnAdd"].Value;
+			m_btnOK.Text = Res["btnOK"].Value;
 			m_btnCancel.Text = Res["btnCancel"].Value;
 			m_btnRemove.Text = Res["btnRemove"].Value;
 

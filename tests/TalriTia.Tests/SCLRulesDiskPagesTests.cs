@@ -459,6 +459,13 @@ namespace TalriTia.Tests
                 };
                 Assert.Equal("If Subject starts with \"Re:\", decrease the SCL by 2.", desc("Starts with", "Re:", WDBOperationType.eWDB_OP_DECRBY, 2));
                 Assert.Equal("If Subject equals \"hello\", increase the SCL by 5.", desc("Is exactly", "hello", WDBOperationType.eWDB_OP_INCRBY, 5));
+                Pick<CHeaderItem>(Field<ComboBox>(f, "m_cmbHeader"), h => h.Header == "::MAIL FROM::");
+                Assert.Equal("If the sender is empty, set the SCL to 9.", desc("Is empty", "", WDBOperationType.eWDB_OP_SETVAL, 9));
+                Pick<CHeaderItem>(Field<ComboBox>(f, "m_cmbHeader"), h => h.HeaderType == HeaderType.IP);
+                Field<RadioButton>(f, "m_radIPRange").Checked = true;
+                Field<TextBox>(f, "m_txtIPAddress").Text = "10.0.0.1";
+                Field<TextBox>(f, "m_txtRange").Text = "10.0.0.9";
+                Assert.Equal("If the remote IP is \"10.0.0.1/10.0.0.9\", set the SCL to 9.", Field<TextBox>(f, "m_txtDescription").Text);
             }
         }
     }

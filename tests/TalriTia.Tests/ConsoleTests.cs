@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using TalriTia;
 using wdbnet20;
@@ -18,40 +16,10 @@ namespace TalriTia.Tests
     /// configv8 folders in the program folder) and works its tree. The splash's warnings and the
     /// message boxes are noted and answered.
     /// </summary>
-    public class ConsoleTests : IDisposable
+    public class ConsoleTests : ConsoleHarness
     {
-        static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string Config = Path.Combine(Base, "configv8");
-        readonly List<string> m_msgs = new List<string>();
-        string m_answer = "No";
-
-        public ConsoleTests()
+        public ConsoleTests() : base("No")
         {
-            if (Directory.Exists(Config))
-                Directory.Delete(Config, true);
-            Directory.CreateDirectory(Path.Combine(Config, "lists"));
-            // the stores of an earlier run in this process are closed: open them again
-            typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Config, true);
-        }
-
-        static void Pump(int ms)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         static IEnumerable<TreeNode> Nodes(TreeNodeCollection tnc)
@@ -66,9 +34,10 @@ namespace TalriTia.Tests
 
         /// <summary>
         /// Answers the dialogs from a pool thread, since the splash blocks the form's thread while
-        /// it waits for OK: the splash's OK, and the message box button named m_answer (or OK).
+        /// it waits for OK: the splash's OK, and the message box button named m_answer (or OK). Unlike
+        /// the shared one, it answers every form but the main window and notes the splash's text.
         /// </summary>
-        void Answer(object state)
+        protected override void Answer(object state)
         {
             Form[] forms;
             try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
@@ -93,39 +62,6 @@ namespace TalriTia.Tests
                     }
                 });
             }
-        }
-
-        /// <summary>Runs the program; once its main window shows a page, runs the script.</summary>
-        void RunConsole(Action<MainForm> script)
-        {
-            Exception err = null;
-            bool done = false;
-            using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
-            {
-                t.Tick += delegate
-                {
-                    MainForm m = MainForm.Form;
-                    if (done || m == null || !m.Visible || m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m) == null)
-                        return;
-                    done = true;
-                    try
-                    {
-                        Pump(300);
-                        script(m);
-                    }
-                    catch (Exception ex)
-                    {
-                        err = ex;
-                    }
-                    m.Close();
-                };
-                t.Start();
-                AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainForm).Assembly.Location);
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
-            Assert.True(done);
         }
 
         static IUIForm Current(MainForm m)

@@ -1,15 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using peltatix;
 using TalriTia;
 using wdbnet20;
-using WDBUIHlps.UI.Helpers;
 using Xunit;
 
 namespace TalriTia.Tests
@@ -19,146 +15,15 @@ namespace TalriTia.Tests
     /// page, from the console's start on an empty configuration, across Apply and a restart; and
     /// the rules they rest on (IP composites, expression parts, list import).
     /// </summary>
-    public class ListPagesTests : IDisposable
+    public class ListPagesTests : ConsoleHarness
     {
-        static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string Config = Path.Combine(Base, "configv8");
-        readonly List<string> m_msgs = new List<string>();
-        string m_answer = "Yes";
-
-        public ListPagesTests()
+        public ListPagesTests() : base("Yes", "No")
         {
-            if (Directory.Exists(Config))
-                Directory.Delete(Config, true);
-            Directory.CreateDirectory(Path.Combine(Config, "lists"));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Config, true);
-        }
-
-        static void Pump(int ms)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        static void Call(object o, string name)
-        {
-            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
-        }
-
-        static IEnumerable<Control> All(Control c)
-        {
-            foreach (Control x in c.Controls)
-            {
-                yield return x;
-                foreach (Control y in All(x)) yield return y;
-            }
         }
 
         static string[] Texts(ListView lv)
         {
             return lv.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(s => s).ToArray();
-        }
-
-        /// <summary>Notes the message boxes and answers them (m_answer, else OK), and the splash.</summary>
-        void Answer(object state)
-        {
-            Form[] forms;
-            try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
-            catch (InvalidOperationException) { return; }
-            foreach (Form f in forms)
-            {
-                FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                if ((fi == null && f.GetType().Name != "SplashForm") || !f.Visible || !f.IsHandleCreated)
-                    continue;
-                Button[] bs = f.Controls.OfType<Button>().Where(x => x.Visible).ToArray();
-                Button b = bs.FirstOrDefault(x => x.Text.Replace("&", "") == m_answer)
-                    ?? bs.FirstOrDefault(x => x.Text.Replace("&", "") == "OK" || x.Name == "buttonOK");
-                if (b != null)
-                    f.BeginInvoke((MethodInvoker)delegate
-                    {
-                        if (!b.Visible) return;
-                        lock (m_msgs) m_msgs.Add(fi != null ? (string)fi.GetValue(f) : "splash");
-                        b.PerformClick();
-                    });
-            }
-        }
-
-        /// <summary>Starts the program (MainForm.Main); once a page shows, runs the script, then closes.</summary>
-        void RunConsole(Action<MainForm> script)
-        {
-            typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
-            Exception err = null;
-            bool done = false;
-            using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
-            {
-                t.Tick += delegate
-                {
-                    MainForm m = MainForm.Form;
-                    if (done || m == null || !m.Visible || m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m) == null)
-                        return;
-                    done = true;
-                    try { Pump(300); script(m); }
-                    catch (Exception ex) { err = ex; }
-                    m_answer = "No";
-                    m.Close();
-                };
-                t.Start();
-                AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainForm).Assembly.Location);
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
-            Assert.True(done);
-        }
-
-        /// <summary>Runs open (which shows a modal form that fits) and works that form once it shows.</summary>
-        static void WithForm(Func<Form, bool> fits, Action open, Action<Form> act)
-        {
-            Exception err = null;
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 })
-            {
-                t.Tick += delegate
-                {
-                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && fits(x));
-                    if (f == null) return;
-                    t.Stop();
-                    try { act(f); }
-                    catch (Exception ex) { err = ex; }
-                    if (f.Visible) f.Close();
-                };
-                t.Start();
-                open();
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
-        }
-
-        static void Dialog<T>(object page, string handler, Action<T> act) where T : Form
-        {
-            WithForm(f => f is T, () => Call(page, handler), f => act((T)f));
-        }
-
-        /// <summary>Enters the entries in MultipleEntryForm, opened by the page's handler.</summary>
-        static void Entries(object page, string handler, string lines)
-        {
-            Dialog<MultipleEntryForm>(page, handler, f =>
-            {
-                Field<TextBox>(f, "m_txtEntries").Text = lines;
-                Field<Button>(f, "m_btnOK").PerformClick();
-            });
         }
 
         static void IPEntry(object page, string handler, string text)
@@ -168,51 +33,6 @@ namespace TalriTia.Tests
                 Field<TextBox>(f, "m_txtAddress").Text = text;
                 Field<Button>(f, "m_btnOK").PerformClick();
             });
-        }
-
-        /// <summary>Names the file in the open or save dialog that the page's handler shows.</summary>
-        static void FileDialog(object page, string handler, string path)
-        {
-            WithForm(f => f.GetType().Name == "DialogForm", () => Call(page, handler), f =>
-            {
-                All(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
-            });
-        }
-
-        /// <summary>Selects the first page in the tree that fits, as a click does.</summary>
-        static T Page<T>(MainForm m, Func<T, bool> fits = null) where T : class
-        {
-            TreeView tree = Field<TreeView>(m, "m_formtree");
-            Stack<TreeNode> s = new Stack<TreeNode>(tree.Nodes.Cast<TreeNode>().Reverse());
-            while (s.Count > 0)
-            {
-                TreeNode n = s.Pop();
-                T p = n.Tag as T;
-                if (p != null && (fits == null || fits(p)))
-                {
-                    tree.SelectedNode = n;
-                    Pump(100);
-                    return p;
-                }
-                foreach (TreeNode c in n.Nodes.Cast<TreeNode>().Reverse()) s.Push(c);
-            }
-            throw new InvalidOperationException(typeof(T).Name);
-        }
-
-        static UIFormWLBL List(MainForm m, UIFormWLBL.ActionTypes at, UIFormWLBL.DataTypes dt)
-        {
-            return Page<UIFormWLBL>(m, p => p.ActionType == at && p.DataType == dt);
-        }
-
-        static UIFormExceptList Except(MainForm m, ExceptFormType ft)
-        {
-            return Page<UIFormExceptList>(m, p => Field<ExceptFormType>(p, "m_formtype") == ft);
-        }
-
-        static WDBRecClass Home
-        {
-            get { return DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID]; }
         }
 
         [Fact]

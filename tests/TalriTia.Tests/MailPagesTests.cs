@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using TalriTia;
 using wdbnet20;
@@ -19,53 +16,10 @@ namespace TalriTia.Tests
     /// page is selected in the tree and worked through its toolbar and dialogs, Apply is pressed,
     /// then the stored records are read from the file and the console is started again.
     /// </summary>
-    public class MailPagesTests : IDisposable
+    public class MailPagesTests : ConsoleHarness
     {
-        static readonly string Config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "configv8");
-        readonly List<string> m_msgs = new List<string>();
-
-        public MailPagesTests()
+        public MailPagesTests() : base("Yes")
         {
-            if (Directory.Exists(Config))
-                Directory.Delete(Config, true);
-            Directory.CreateDirectory(Path.Combine(Config, "lists"));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Config, true);
-        }
-
-        static void Pump(int ms)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        /// <summary>Notes and answers (OK) the message boxes and the splash, from a pool thread.</summary>
-        void Answer(object state)
-        {
-            Form[] forms;
-            try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
-            catch (InvalidOperationException) { return; }
-            foreach (Form f in forms)
-            {
-                FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                if ((fi == null && f.GetType().Name != "SplashForm") || !f.Visible || !f.IsHandleCreated)
-                    continue;
-                Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Visible && (x.Text.Replace("&", "") == "OK" || x.Text.Replace("&", "") == "Yes" || x.Name == "buttonOK"));
-                if (b != null)
-                    f.BeginInvoke((MethodInvoker)delegate
-                    {
-                        if (!b.Visible) return;
-                        if (fi != null) lock (m_msgs) m_msgs.Add((string)fi.GetValue(f));
-                        b.PerformClick();
-                    });
-            }
         }
 
         /// <summary>
@@ -74,107 +28,18 @@ namespace TalriTia.Tests
         /// </summary>
         void RunConsole<T>(Action<T> script) where T : class, IUIForm
         {
-            typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
-            Exception err = null;
-            bool done = false;
-            using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
+            RunConsole(m =>
             {
-                t.Tick += delegate
-                {
-                    MainForm m = MainForm.Form;
-                    if (done || m == null || !m.Visible || m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m) == null)
-                        return;
-                    done = true;
-                    try
-                    {
-                        Pump(300);
-                        lock (m_msgs) m_msgs.Clear();
-                        script(Page<T>(m));
-                        Call(m, "toolbtnApplyClick");
-                    }
-                    catch (Exception ex) { err = ex; }
-                    m.Close();
-                };
-                t.Start();
-                AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainForm).Assembly.Location);
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
-            Assert.True(done);
-        }
-
-        /// <summary>Selects the page in the tree, as a click does.</summary>
-        static T Page<T>(MainForm m) where T : class
-        {
-            TreeView tree = Field<TreeView>(m, "m_formtree");
-            Stack<TreeNode> s = new Stack<TreeNode>(tree.Nodes.Cast<TreeNode>());
-            while (s.Count > 0)
-            {
-                TreeNode n = s.Pop();
-                if (n.Tag is T)
-                {
-                    tree.SelectedNode = n;
-                    Pump(100);
-                    return (T)n.Tag;
-                }
-                foreach (TreeNode c in n.Nodes) s.Push(c);
-            }
-            throw new InvalidOperationException(typeof(T).Name);
+                lock (m_msgs) m_msgs.Clear();
+                script(Page<T>(m));
+                Call(m, "toolbtnApplyClick");
+            });
         }
 
         /// <summary>The stored records of a type, read from the file as a restart reads them.</summary>
         static List<WDBRecClass> Records(WDBID type)
         {
-            WDBFileClass f = new WDBFileClass();
-            f.Initialize(Path.Combine(Config, "wdbimftdat.dat"), WDBInitFlags.WDBINIT_DEFAULTS);
-            List<WDBRecClass> l = new List<WDBRecClass>();
-            try
-            {
-                WDBRecClass r = new WDBRecClass();
-                f.ReadFirst(r, type, 0);
-                for (;;)
-                {
-                    l.Add(r);
-                    r = new WDBRecClass();
-                    f.ReadNext(r, type);
-                }
-            }
-            catch (System.Runtime.InteropServices.COMException) { }
-            f.Close();
-            return l;
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-        }
-
-        static void Call(object o, string name)
-        {
-            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
-        }
-
-        /// <summary>Runs open (which shows a dialog T) and works the dialog with act once it shows.</summary>
-        static void WithDialog<T>(Action open, Action<T> act) where T : Form
-        {
-            Exception err = null;
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 })
-            {
-                t.Tick += delegate
-                {
-                    T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-                    if (f == null) return;
-                    t.Stop();
-                    try { act(f); }
-                    catch (Exception ex) { err = ex; }
-                    if (f.Visible) f.Close();
-                };
-                t.Start();
-                open();
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
+            return Records("wdbimftdat.dat", type);
         }
 
         static List<int> SCLs(WDBRecClass rec)
@@ -344,15 +209,6 @@ namespace TalriTia.Tests
                 Assert.Equal(dir, r.get_PropDat(WDBID.WDBFLD_EMLARC_PATH_ID));
                 Assert.False((bool)r.get_PropDat(WDBID.WDBFLD_EMLARC_QUAR_ID));
             });
-        }
-
-        static IEnumerable<Control> All(Control c)
-        {
-            foreach (Control x in c.Controls)
-            {
-                yield return x;
-                foreach (Control y in All(x)) yield return y;
-            }
         }
 
         /// <summary>Runs open, which shows file dialogs; each one gets the next name and Save.</summary>

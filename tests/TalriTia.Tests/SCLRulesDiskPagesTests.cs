@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using TalriTia;
 using wdbnet20;
@@ -19,186 +17,27 @@ namespace TalriTia.Tests
     /// restart; and the rules they rest on (the simple rule's description, the schedule written
     /// for days and for months).
     /// </summary>
-    public class SCLRulesDiskPagesTests : IDisposable
+    public class SCLRulesDiskPagesTests : ConsoleHarness
     {
-        static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string Config = Path.Combine(Base, "configv8");
         static readonly string Out = Path.Combine(Base, "scltests");
-        readonly List<string> m_msgs = new List<string>();
-        string m_answer = "No";
 
-        public SCLRulesDiskPagesTests()
+        public SCLRulesDiskPagesTests() : base("No", "No")
         {
-            foreach (string d in new[] { Config, Out })
-                if (Directory.Exists(d))
-                    Directory.Delete(d, true);
-            Directory.CreateDirectory(Path.Combine(Config, "lists"));
+            if (Directory.Exists(Out))
+                Directory.Delete(Out, true);
             Directory.CreateDirectory(Out);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            Directory.Delete(Config, true);
+            base.Dispose();
             Directory.Delete(Out, true);
-        }
-
-        static void Pump(int ms)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-        }
-
-        static void Call(object o, string name)
-        {
-            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { null, EventArgs.Empty });
-        }
-
-        static IEnumerable<Control> All(Control c)
-        {
-            foreach (Control x in c.Controls)
-            {
-                yield return x;
-                foreach (Control y in All(x)) yield return y;
-            }
-        }
-
-        /// <summary>Notes the message boxes and answers them (m_answer, else OK), and the splash.</summary>
-        void Answer(object state)
-        {
-            Form[] forms;
-            try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
-            catch (InvalidOperationException) { return; }
-            foreach (Form f in forms)
-            {
-                FieldInfo fi = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                if ((fi == null && f.GetType().Name != "SplashForm") || !f.Visible || !f.IsHandleCreated)
-                    continue;
-                Button[] bs = f.Controls.OfType<Button>().Where(x => x.Visible).ToArray();
-                Button b = bs.FirstOrDefault(x => x.Text.Replace("&", "") == m_answer)
-                    ?? bs.FirstOrDefault(x => x.Text.Replace("&", "") == "OK" || x.Name == "buttonOK");
-                if (b != null)
-                    f.BeginInvoke((MethodInvoker)delegate
-                    {
-                        if (!b.Visible) return;
-                        lock (m_msgs) m_msgs.Add(fi != null ? (string)fi.GetValue(f) : "splash");
-                        b.PerformClick();
-                    });
-            }
         }
 
         /// <summary>Starts the program (MainForm.Main); once the page T shows, runs the script, then closes.</summary>
         void RunConsole<T>(Action<MainForm, T> script) where T : class
         {
-            typeof(DBMan).GetField("s_awdb", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DBEntity[19]);
-            Exception err = null;
-            bool done = false;
-            using (System.Threading.Timer answer = new System.Threading.Timer(Answer, null, 200, 200))
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
-            {
-                t.Tick += delegate
-                {
-                    MainForm m = MainForm.Form;
-                    if (done || m == null || !m.Visible || m.GetType().GetProperty("CurrentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m) == null)
-                        return;
-                    done = true;
-                    try { Pump(300); script(m, Page<T>(m)); }
-                    catch (Exception ex) { err = ex; }
-                    m_answer = "No";
-                    m.Close();
-                };
-                t.Start();
-                AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainForm).Assembly.Location);
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
-            Assert.True(done);
-        }
-
-        /// <summary>Selects the page in the tree, as a click does.</summary>
-        static T Page<T>(MainForm m) where T : class
-        {
-            TreeView tree = Field<TreeView>(m, "m_formtree");
-            Stack<TreeNode> s = new Stack<TreeNode>(tree.Nodes.Cast<TreeNode>());
-            while (s.Count > 0)
-            {
-                TreeNode n = s.Pop();
-                if (n.Tag is T)
-                {
-                    tree.SelectedNode = n;
-                    Pump(100);
-                    return (T)n.Tag;
-                }
-                foreach (TreeNode c in n.Nodes) s.Push(c);
-            }
-            throw new InvalidOperationException(typeof(T).Name);
-        }
-
-        /// <summary>Runs open (which shows a modal form that fits) and works that form once it shows.</summary>
-        static void WithForm(Func<Form, bool> fits, Action open, Action<Form> act)
-        {
-            Exception err = null;
-            using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 })
-            {
-                t.Tick += delegate
-                {
-                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && fits(x));
-                    if (f == null) return;
-                    t.Stop();
-                    try { act(f); }
-                    catch (Exception ex) { err = ex; }
-                    if (f.Visible) f.Close();
-                };
-                t.Start();
-                open();
-            }
-            if (err != null)
-                ExceptionDispatchInfo.Capture(err).Throw();
-        }
-
-        static void Dialog<T>(object owner, string handler, Action<T> act) where T : Form
-        {
-            WithForm(f => f is T, () => Call(owner, handler), f => act((T)f));
-        }
-
-        /// <summary>Names the file in the open or save dialog that the handler shows.</summary>
-        static void FileDialog(object owner, string handler, string path)
-        {
-            WithForm(f => f.GetType().Name == "DialogForm", () => Call(owner, handler), f =>
-            {
-                All(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
-            });
-        }
-
-        /// <summary>The stored records of a type, read from the file as a restart reads them.</summary>
-        static List<WDBRecClass> Records(string file, WDBID type)
-        {
-            WDBFileClass f = new WDBFileClass();
-            f.Initialize(Path.Combine(Config, file), WDBInitFlags.WDBINIT_DEFAULTS);
-            List<WDBRecClass> l = new List<WDBRecClass>();
-            try
-            {
-                WDBRecClass r = new WDBRecClass();
-                f.ReadFirst(r, type, 0);
-                for (;;)
-                {
-                    l.Add(r);
-                    r = new WDBRecClass();
-                    f.ReadNext(r, type);
-                }
-            }
-            catch (System.Runtime.InteropServices.COMException) { }
-            f.Close();
-            return l;
+            RunConsole(m => script(m, Page<T>(m)));
         }
 
         static void Pick<T>(ComboBox c, Func<T, bool> fits)

@@ -21,11 +21,6 @@ namespace peltatix
     /// </summary>
     public partial class wdbdefs
     {
-        public static void ReadRecQWORD(IWDBRec rec, WDBID id, ref ulong value)
-        {
-            value = Convert.ToUInt64(rec.get_PropDat(id));
-        }
-
         public static int ReadCharsetRec(WDBRecClass rec, ref ulong sets)
         {
             if (rec == null) return 0;

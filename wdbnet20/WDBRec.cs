@@ -258,12 +258,26 @@ namespace wdbnet20
 
         internal void Write(BinaryWriter w)
         {
-            w.Write(m_fields.Count);
+            // a field that reads as it reads unset (a list or sub-record made empty on first
+            // use, a value written as its default) is no content
+            List<KeyValuePair<int, object>> fields = new List<KeyValuePair<int, object>>();
             foreach (KeyValuePair<int, object> f in m_fields)
+                if (!IsEmpty(f.Key, f.Value)) fields.Add(f);
+            w.Write(fields.Count);
+            foreach (KeyValuePair<int, object> f in fields)
             {
                 w.Write(f.Key);
                 WriteValue(w, f.Value);
             }
+        }
+
+        private static bool IsEmpty(int key, object v)
+        {
+            if (v is WDBCollection) return ((WDBCollection)v).Items.Count == 0;
+            if (!(v is WDBRecClass)) return Equals(v, WDBKind.Default(WDBKind.Of(key)));
+            foreach (KeyValuePair<int, object> f in ((WDBRecClass)v).m_fields)
+                if (!IsEmpty(f.Key, f.Value)) return false;
+            return true;
         }
 
         private static void WriteValue(BinaryWriter w, object v)

@@ -72,8 +72,9 @@ namespace peltatix
         static readonly char[] s_listsep = { '\t' };
 
         /// <summary>
-        /// Checks one entry for a list or rule with the given header: addresses for the sender
-        /// and recipient headers, host names for zones and URIs, printable text otherwise. The
+        /// Checks one entry for a list or rule with the given header: addresses for the sender,
+        /// recipient and auto-whitelist headers, an IP address for IPSIMPLE, an address, network
+        /// or range for IPRANGE, host names for zones and URIs, printable text otherwise. The
         /// expression builder's exact, once and none parts carry their "::EB_..::" token.
         /// Several entries may be given on separate lines; the valid text joins them with tabs.
         /// </summary>
@@ -95,9 +96,20 @@ namespace peltatix
                     case WDBVAL_HEADER_SENDER:
                     case WDBVAL_HEADER_RECIPIENT:
                     case WDBVAL_HEADER_SIMPLEADDR:
+                    case WDBVAL_HEADER_AWL:
                         if (!System.Text.RegularExpressions.Regex.IsMatch(s, @"^(\*|[A-Z0-9._%+*-]+)@[A-Z0-9.*-]+$|^\*?@?[A-Z0-9-]+(\.[A-Z0-9-]+)+$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                         {
                             errText = string.Format("\"{0}\" is not an email address or domain.", s);
+                            return RETCODE.DATA_INVALID;
+                        }
+                        break;
+                    case WDBVAL_HEADER_IPSIMPLE:
+                    case WDBVAL_HEADER_IPRANGE:
+                        uint ip; string n = ""; ulong v = 0;
+                        if (hdrId == WDBVAL_HEADER_IPSIMPLE ? !ParseIPv4(s, out ip)
+                            : ValidateGeneral(WDBValidType.WV_IP, s, ref n, 1, ref v) != 0 && ValidateGeneral(WDBValidType.IpRange, s, ref n, 1, ref v) != 0)
+                        {
+                            errText = string.Format(hdrId == WDBVAL_HEADER_IPSIMPLE ? "\"{0}\" is not an IP address." : "\"{0}\" is not an IP address, network or range.", s);
                             return RETCODE.DATA_INVALID;
                         }
                         break;
@@ -161,6 +173,7 @@ namespace peltatix
             }
             else if (!ParseIPv4(p[1], out b)) return 1;
             if (type == WDBValidType.IpRange && b < a) return 1;
+            if (type == WDBValidType.WV_IP && (~b & (~b + 1)) != 0) return 1;     // not a mask
             if (type == WDBValidType.WV_IP) a &= b;
             normalized = p.Length == 1 && (type == WDBValidType.IpRange || b == 0xFFFFFFFF)
                 ? IPText(a)
@@ -315,7 +328,7 @@ namespace peltatix
         /// Imports a text file, one entry a line, into a list rule record: IP entries go to two
         /// condition records (single addresses and networks, then ranges), other entries to the
         /// first condition's text list. Lines that do not validate are written to
-        /// ImportReport.log beside the program. Returns a WDB_ERROR value.
+        /// ImportReport.log beside the program (none: no report). Returns a WDB_ERROR value.
         /// </summary>
         public static int ListImport(string hdrId, string file, WDBRecClass rec, ref string err)
         {
@@ -343,8 +356,10 @@ namespace peltatix
                 {
                     string norm = "";
                     ulong v = 0;
-                    bool isrange = line.Contains("-");
-                    if (ValidateGeneral(isrange ? WDBValidType.IpRange : WDBValidType.WV_IP, line, ref norm, 1, ref v) != 0)
+                    // also as the list shows them: a network "a (mask)", a range "a/b"
+                    string t = line.Replace(" (", "/").TrimEnd(')');
+                    bool isrange = t.Contains("-") || ValidateGeneral(WDBValidType.WV_IP, t, ref norm, 1, ref v) != 0;
+                    if (isrange && ValidateGeneral(WDBValidType.IpRange, t.Replace('/', '-'), ref norm, 1, ref v) != 0)
                     {
                         report.Add(line + "\tnot an IP address, network or range");
                         continue;
@@ -365,7 +380,12 @@ namespace peltatix
             }
             conds.Add(single);
             if (ip) conds.Add(range);
-            try { File.WriteAllLines(Path.Combine(ProgramDir, "ImportReport.log"), report.ToArray()); }
+            string log = Path.Combine(ProgramDir, "ImportReport.log");
+            try
+            {
+                if (report.Count > 0) File.WriteAllLines(log, report.ToArray());
+                else File.Delete(log);
+            }
             catch (IOException) { }
             if (report.Count == 0) return (int)WDB_ERROR.SUCCESS;
             err = string.Format("{0} entries were imported, {1} lines could not be converted.", added, report.Count);

@@ -277,7 +277,9 @@ namespace TalriTia
 				for (int i = 0; i < count; ++i)
 				{
 					wdbdefs.ReadQWORD(lst, (uint)i, ref qword);
-					CWdbIP ip = new CWdbIP(qword);
+					// a network holds its mask; a range's end is no mask over its start
+					uint m = (uint)(qword >> 32);
+					CWdbIP ip = new CWdbIP(qword, (~m & (~m + 1)) != 0 || ((uint)qword & ~m) != 0 ? WDBIPPair.IPPR_IPADDRRANGE : WDBIPPair.IPPR_IPADDR);
 					ListViewItem lvi = new ListViewItem(ip.ToString());
 					lvi.Tag = ip;
 					group[itcount] = lvi;

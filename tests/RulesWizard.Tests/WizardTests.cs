@@ -97,7 +97,8 @@ namespace RulesWizard.Tests
             IWDBRec action = (IWDBRec)rec[WDBNET20.WDBConst.WDB_ID_ACTION];
             Assert.Equal((int)WDBOperationType.WDB_OP_DIRECT, action[WDBID.WDBFLD_OPER_ID]);
             Assert.Equal(7, action[WDBID.WDBFLD_SCL_ID]);
-            Assert.Equal(true, action[WDBNET20.WDBConst.WDB_ID_AC_DELETE]);
+            // nothing in the wizard asked to delete the email
+            Assert.Equal(false, action[WDBNET20.WDBConst.WDB_ID_AC_DELETE]);
         }
 
         [Fact]
@@ -172,6 +173,17 @@ namespace RulesWizard.Tests
                 Find<Button>(frm, "OKBtn").PerformClick();
                 Assert.Equal(new ulong[] { 0xFFFFFF000A010200 }, frm.IPListData);
                 Assert.Equal(WDBIPPair.WDB_IP_PAIR_IP_SUBNET, frm.IPPairType);
+            }
+
+            // The value dialog: a typed value is the one taken, as typed keys reach it.
+            using (NumericValueForm frm = new NumericValueForm(new ConditionRangeData { Minimum = 0, Maximum = 9 }))
+            {
+                frm.Show();
+                TextBox typed = frm.Controls.OfType<NumericUpDown>().Single().Controls.OfType<TextBox>().Single();
+                typed.SelectAll();
+                typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(typed, new object[] { Message.Create(typed.Handle, 0x0102 /* WM_CHAR */, (IntPtr)'6', IntPtr.Zero) });
+                Assert.Equal(6, frm.Value);
             }
 
             // The numeric dialog: a range whose end is not above its start is refused.

@@ -133,6 +133,12 @@ namespace TalriTia.Tests
                 m.Apply();
                 Assert.False(ApplyEnabled(m));
                 Assert.Equal("changed on the page", Stored());
+                // visiting a page without an edit changes nothing
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormSCLZero);
+                Pump(50);
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormDetails);
+                Pump(50);
+                Assert.False(ApplyEnabled(m));
                 // a change left at closing is saved when the question is answered Yes
                 Field<TextBox>(tree.SelectedNode.Tag, "m_txtComment").Text = "changed again";
                 m_answer = "Yes";

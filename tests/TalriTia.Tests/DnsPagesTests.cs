@@ -109,6 +109,8 @@ namespace TalriTia.Tests
         {
             RunConsole(delegate (MainForm m)
             {
+                SetServers(m, "not-an-ip");
+                Assert.Contains("\"not-an-ip\" is not an IP address.", m_msgs);
                 SetServers(m, "127.0.0.1\r\n127.0.0.9");
                 m.Apply();
             });

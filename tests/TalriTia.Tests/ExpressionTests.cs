@@ -2,14 +2,13 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using TalriTia;
-using wdbnet20;
 using Xunit;
 
 namespace TalriTia.Tests
 {
     /// <summary>
-    /// The expression builder's match kinds and the IP ranges of the exception lists, from the
-    /// console's start across Apply and a restart (with the shared console harness).
+    /// The expression builder's match kinds, from the console's start across Apply and a restart
+    /// (with the shared console harness).
     /// </summary>
     public class ExpressionTests : ConsoleHarness
     {
@@ -50,25 +49,6 @@ namespace TalriTia.Tests
                 Dialog<ExpressionBuilderForm>(sbj, "toolbtnEditExpressionClick", f =>
                     Assert.Equal(new[] { "::EB_EXCT::\"free money\"", "cheap", "::EB_ONE::pills", "::EB_NONE::news" },
                         Field<ListBox>(f, "m_lstExpressionParts").Items.Cast<string>()));
-            });
-        }
-
-        [Fact]
-        public void ExceptionListsKeepRangesAsRangeComposites()
-        {
-            RunConsole(delegate (MainForm m)
-            {
-                object bl = Except(m, ExceptFormType.ExceptDNSBLIP);
-                Entries(bl, "toolbtnAddClick", "10.2.0.1-10.2.0.9");
-                Assert.Equal("10.2.0.1-10.2.0.9", Field<ListView>(bl, "m_lvExcept").Items.Cast<ListViewItem>().Single().Text);
-                m.Apply();
-            });
-            RunConsole(delegate (MainForm m)
-            {
-                object bl = Except(m, ExceptFormType.ExceptDNSBLIP);
-                Assert.Equal("10.2.0.1 (10.2.0.9)", Field<ListView>(bl, "m_lvExcept").Items.Cast<ListViewItem>().Single().Text);
-                Assert.Equal(new object[] { (decimal)CWdbIP.IP2COMP(0x0A020001, 0x0A020009) },
-                    ((IWDBCollection)DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].get_PropDat(WDBID.WP_EXCEPT_DNSBL_IP_LIST)).Cast<object>());
             });
         }
     }

@@ -85,14 +85,18 @@ namespace TalriTia.Tests
             RunConsole(delegate (MainForm m)
             {
                 UIFormExceptList bl = Except(m, ExceptFormType.ExceptDNSBLIP);
-                Entries(bl, "toolbtnAddClick", "10.1.0.0/16\r\n172.16.5.5\r\nnot an address");
+                Entries(bl, "toolbtnAddClick", "10.1.0.0/16\r\n172.16.5.5\r\n172.16.0.1-172.16.0.9");
                 ListView lv = Field<ListView>(bl, "m_lvExcept");
-                Assert.Equal(new[] { "10.1.0.0/255.255.0.0", "172.16.5.5" }, Texts(lv));
+                Assert.Equal(new[] { "10.1.0.0/255.255.0.0", "172.16.0.1-172.16.0.9", "172.16.5.5" }, Texts(lv));
                 // an edit keeps the entry as the validation wrote it, and its composite
                 int i = lv.Items.Cast<ListViewItem>().First(x => x.Text == "172.16.5.5").Index;
                 bl.GetType().GetMethod("m_lvExcept_AfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance)
                     .Invoke(bl, new object[] { lv, new LabelEditEventArgs(i, "172.16.5.0/24") });
                 Assert.Equal("172.16.5.0/255.255.255.0", lv.Items[i].Text);
+                Entries(Except(m, ExceptFormType.ExceptDNSWLIP), "toolbtnAddClick", "999.1.1.1");
+                Assert.Contains("\"999.1.1.1\" is not an IP address, network or range.", m_msgs);
+                Entries(Except(m, ExceptFormType.ExceptAWL), "toolbtnAddClick", "not an address");
+                Assert.Contains("\"not an address\" is not an email address or domain.", m_msgs);
                 Entries(Except(m, ExceptFormType.ExceptDNSBLURI), "toolbtnAddClick", "Bad.Example.COM");
                 Entries(Except(m, ExceptFormType.ExceptAWL), "toolbtnAddClick", "boss@example.com");
                 m.Apply();
@@ -100,9 +104,10 @@ namespace TalriTia.Tests
 
             RunConsole(delegate (MainForm m)
             {
-                Assert.Equal(new[] { "10.1.0.0 (255.255.0.0)", "172.16.5.0 (255.255.255.0)" },
+                Assert.Equal(new[] { "10.1.0.0 (255.255.0.0)", "172.16.0.1/172.16.0.9", "172.16.5.0 (255.255.255.0)" },
                     Texts(Field<ListView>(Except(m, ExceptFormType.ExceptDNSBLIP), "m_lvExcept")));
-                Assert.Equal(new object[] { (decimal)CWdbIP.IP2COMP(0x0A010000, 0xFFFF0000), (decimal)CWdbIP.IP2COMP(0xAC100500, 0xFFFFFF00) },
+                Assert.Empty(Field<ListView>(Except(m, ExceptFormType.ExceptDNSWLIP), "m_lvExcept").Items);
+                Assert.Equal(new object[] { (decimal)CWdbIP.IP2COMP(0xAC100001, 0xAC100009), (decimal)CWdbIP.IP2COMP(0x0A010000, 0xFFFF0000), (decimal)CWdbIP.IP2COMP(0xAC100500, 0xFFFFFF00) },
                     ((IWDBCollection)Home.get_PropDat(WDBID.WP_EXCEPT_DNSBL_IP_LIST)).Cast<object>().OrderBy(x => x));
                 Assert.Equal(new[] { "bad.example.com" }, Texts(Field<ListView>(Except(m, ExceptFormType.ExceptDNSBLURI), "m_lvExcept")));
                 Assert.Equal(new[] { "boss@example.com" }, Texts(Field<ListView>(Except(m, ExceptFormType.ExceptAWL), "m_lvExcept")));
@@ -115,6 +120,8 @@ namespace TalriTia.Tests
             string import = Path.Combine(Config, "listimport.txt");
             string sel = Path.Combine(Config, "sel.txt"), all = Path.Combine(Config, "all.txt");
             File.WriteAllLines(import, new[] { "good@ok.example", "not an address", "@domain.example" });
+            string sel0 = Path.Combine(Config, "sel0.txt");
+            File.WriteAllLines(sel0, new[] { "spam@bad.example" });
             RunConsole(delegate (MainForm m)
             {
                 UIFormWLBL ips = List(m, UIFormWLBL.ActionTypes.Block, UIFormWLBL.DataTypes.IPs);
@@ -125,6 +132,13 @@ namespace TalriTia.Tests
                 lv.SelectedItems.Clear();
                 lv.Items.Cast<ListViewItem>().First(x => x.Text == "10.0.0.1/10.0.0.9").Selected = true;
                 IPEntry(ips, "toolbtnEditClick", "10.0.0.1-10.0.0.20");
+                lv.SelectedItems.Clear();
+                FileDialog(ips, "toolbtnExportClick", Path.Combine(Config, "none", "ips.txt"));
+                Assert.Contains("The export file cannot be created.", m_msgs);
+                FileDialog(ips, "toolbtnExportClick", Path.Combine(Config, "ips.txt"));
+                UIFormWLBL okips = List(m, UIFormWLBL.ActionTypes.Accept, UIFormWLBL.DataTypes.IPs);
+                FileDialog(okips, "toolbtnImportClick", Path.Combine(Config, "ips.txt"));
+                Assert.Equal(Texts(lv), Texts(Field<ListView>(okips, "m_lvitems")));
 
                 UIFormWLBL from = List(m, UIFormWLBL.ActionTypes.Accept, UIFormWLBL.DataTypes.Senders);
                 Field<CheckBox>(from, "m_chkEnable").Checked = true;
@@ -133,6 +147,10 @@ namespace TalriTia.Tests
                 FileDialog(from, "toolbtnImportClick", import);
                 Assert.Contains(m_msgs, s => s.StartsWith("2 entries were imported, 1 lines"));
                 Assert.Contains("not an address", File.ReadAllText(Path.Combine(Base, "ImportReport.log")));
+                m_msgs.Clear();
+                FileDialog(from, "toolbtnImportClick", sel0);
+                Assert.Equal(new[] { "The file was imported." }, m_msgs);
+                Assert.False(File.Exists(Path.Combine(Base, "ImportReport.log")));
                 lv = Field<ListView>(from, "m_lvitems");
                 lv.SelectedItems.Clear();
                 lv.Items.Cast<ListViewItem>().First(x => x.Text == "@junk.example").Selected = true;

@@ -111,7 +111,13 @@ namespace ZaldeRia.RulesWizard
 	/// <summary>Asks for one whole number within the value data's Minimum and Maximum.</summary>
 	internal class NumericValueForm : Form
 	{
-		private NumericUpDown ValueUD = new NumericUpDown();
+		/// <summary>Takes the typed text into Value when read (Mono's NumericUpDown does not before OK).</summary>
+		private class TypedUpDown : NumericUpDown
+		{
+			public decimal TypedValue { get { ValidateEditText(); return Value; } }
+		}
+
+		private TypedUpDown ValueUD = new TypedUpDown();
 
 		public NumericValueForm(ConditionRangeData valuedata)
 		{
@@ -134,7 +140,7 @@ namespace ZaldeRia.RulesWizard
 
 		public int Value
 		{
-			get { return (int)ValueUD.Value; }
+			get { return (int)ValueUD.TypedValue; }
 		}
 	}
 

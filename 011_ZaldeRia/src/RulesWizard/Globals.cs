@@ -93,7 +93,7 @@ namespace ZaldeRia.RulesWizard
 			m_dbexce=(IWDBCollection)DBMain[WDBConst.WDB_ID_COLL_RULEEXCR];
 
 			// Default new rule
-			if(bnewrule)
+			if(dbrec==null)
 				DBAction[WDBConst.WDB_ID_AC_DELETE]=true;
 		}
 

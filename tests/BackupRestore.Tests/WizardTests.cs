@@ -194,6 +194,28 @@ namespace BackupRestore.Tests
         }
 
         [Fact]
+        public void RestoreReplacesADamagedStore()
+        {
+            RunWizard(true, delegate
+            {
+                Ctl<TextBox>("m_txtDestinationFolder").Text = m_dir;
+                Click("m_btnNext");
+                Run();
+            });
+            byte[] saved = File.ReadAllBytes(Settings);
+            File.WriteAllText(Settings, "damaged");
+            RunWizard(false, delegate
+            {
+                Ctl<TextBox>("m_txtSourceFile").Text = Directory.GetFiles(m_dir, "*.ibak").Single();
+                Click("m_btnNext");
+                ChooseItems("Main configuration");
+                Run();
+            });
+            Assert.Empty(m_msgs);
+            Assert.Equal(saved, File.ReadAllBytes(Settings));
+        }
+
+        [Fact]
         public void RefusesBadFolderNoItemAndNoBackup()
         {
             bool stayed = false;

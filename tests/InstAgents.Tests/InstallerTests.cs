@@ -88,6 +88,13 @@ namespace InstAgents.Tests
             return recs.ToArray();
         }
 
+        // the console's start-up Exchange check (configtypes.cfgdefs) starts InstAgents40.exe
+        [Fact]
+        public void Built_under_the_name_that_the_console_start_up_check_runs()
+        {
+            Assert.Equal("InstAgents40.exe", Path.GetFileName(typeof(InstallJob).Assembly.Location));
+        }
+
         [Fact]
         public void Install_puts_the_agents_after_the_content_filter_and_uninstall_removes_them()
         {

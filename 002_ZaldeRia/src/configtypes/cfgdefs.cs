@@ -128,7 +128,7 @@ namespace configtypes
                 }
                 else if (exv == wdbexchver_enum.WDBEXCHVER_E2007)
                 {
-                    sFile = System.IO.Path.DirectorySeparatorChar + "instagents40.exe";
+                    sFile = System.IO.Path.DirectorySeparatorChar + "InstAgents40.exe";
                 }
                 if (sFile != null && findex > 0)
                 {

@@ -412,7 +412,7 @@ namespace WDBUIHlps
             QDBUsers.QRET qret = QDBUsers.QUSRCFG.UserObjPicker((ulong)(((Form)WizardParent).Handle.ToInt64()), objRec);
             switch (qret)
             {
-                case QDBUsers.QRET.CLOSEDBYUSER: //User didn't pick anything
+                case QDBUsers.QRET.ErrUsrCancel: //User didn't pick anything
                     break;
                 case QDBUsers.QRET.OK: //Success...
                     try

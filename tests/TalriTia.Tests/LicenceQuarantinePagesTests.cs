@@ -164,6 +164,17 @@ namespace TalriTia.Tests
             RunConsole(m => Assert.Equal(-1, Home.get_PropDat(WDBID.WDBFLD_QDB_SRVREC_ID)));
         }
 
+        [Fact]
+        public void EachUserListErrorShowsItsOwnString()
+        {
+            // each line of [QuarUsers|QRETErrors] is shown for the error that it names; one line an error
+            string[] ini = System.IO.File.ReadAllLines(System.IO.Path.Combine(Base, "TalriTia.Tests.ini"))
+                .SkipWhile(l => l != "[QuarUsers|QRETErrors]").Skip(1).TakeWhile(l => l.Contains("=")).ToArray();
+            Assert.Equal(ini.Select(l => l.Split('=')[1]), ini.Select(l => WDBUIHlps.QuarantineUserHlps.QRETError(
+                (QDBUsers.QRET)Enum.Parse(typeof(QDBUsers.QRET), l.Split('=')[0]), "QuarUsers")));
+            Assert.Equal(Enum.GetValues(typeof(QDBUsers.QRET)).Cast<int>().Max(), ini.Length);
+        }
+
         /// <summary>The console's users after a start, as the users page lists them (login and role).</summary>
         static string[] Users(MainForm m, out UIFormQuarantineUsers page)
         {
@@ -179,15 +190,15 @@ namespace TalriTia.Tests
         [Fact]
         public void UsersAreAddedEditedAndRemovedThroughTheWizardsAndWrittenToTheDatabase()
         {
-            // the service account that the user list is read and written with (ReadSrvCred)
-            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune"))
-            {
-                k.SetValue("QuarantineUser", Env("QDB_USER", "quarsrv"));
-                k.SetValue("QuarantinePassword", Env("QDB_PASS", "quarsrv"));
-            }
             UIFormQuarantineUsers page;
             RunConsole(delegate (MainForm m)
             {
+                // the SQL login that the user list is read and written with (ReadSrvCred) comes from the registration
+                using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune"))
+                {
+                    k.DeleteValue("QuarantineUser", false);
+                    k.DeleteValue("QuarantinePassword", false);
+                }
                 Registration(Page<UIFormQuarantineDB>(m), "btnRegister");
                 m.Apply();
                 foreach (string u in Users(m, out page))

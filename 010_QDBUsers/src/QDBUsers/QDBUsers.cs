@@ -30,17 +30,10 @@ namespace QDBUsers
         ErrPicker,
         ERR_INTERNAL,
 
-        // the callers' other names: the wizard and the console (OK, CLOSEDBYUSER), the quarantine
-        // server library (ok), the reader (its codes 3 to 8)
+        // the callers' other names for Success: the wizard and the console (OK), the quarantine
+        // server library (ok); each error keeps its one name, the key of its message
         ok = Success,
-        OK = Success,
-        CLOSEDBYUSER = ErrUsrCancel,
-        ConnectTimeout = ErrDBOpen,
-        UsrSrvErr4 = ErrReadServers,
-        UsrUsrErr5 = ErrReadUsers,
-        UsrUsrEmlErr6 = ErrReadUserEmls,
-        UsrObjEmlErr7 = ErrReadObjEmls,
-        UsrObjErr8 = ErrReadUserObjs
+        OK = Success
     };  // enum QRET
 
     internal static class NativeMethods

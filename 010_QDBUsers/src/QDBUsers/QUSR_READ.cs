@@ -239,7 +239,7 @@ namespace QDBUsers
                 oConn = new OdbcConnection(ServerConnString);
                 oConn.Open();
                 // Set after Open so that an ODBC failure can be told apart: before this point it
-                // is reported as ConnectTimeout, after it as a query error.
+                // is reported as ErrDBOpen, after it as a query error.
                 bEntryPoint = true;
 
                 OdbcCommand oCmd = new OdbcCommand("{CALL UserEmlsGet("
@@ -310,7 +310,7 @@ namespace QDBUsers
 
                 // An ODBC error is turned into a status code instead of an exception; any other
                 // exception still propagates because ret is still Success.
-                ret = bEntryPoint ? QRET.UsrUsrEmlErr6 : QRET.ConnectTimeout;
+                ret = bEntryPoint ? QRET.ErrReadUserEmls : QRET.ErrDBOpen;
             }
             catch (System.Exception)
             {
@@ -412,7 +412,7 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.Warning, "  Message:  " + ex.Message);
                 QH.m_log.LogMessage(LogType.Warning, "  Source:   " + ex.Source);
 
-                ret = bEntryPoint ? QRET.UsrObjEmlErr7 : QRET.ConnectTimeout;
+                ret = bEntryPoint ? QRET.ErrReadObjEmls : QRET.ErrDBOpen;
             }
             catch (System.Exception)
             {
@@ -524,7 +524,7 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.Warning, "  Message:  " + ex.Message);
                 QH.m_log.LogMessage(LogType.Warning, "  Source:   " + ex.Source);
 
-                ret = bEntryPoint ? QRET.UsrObjErr8 : QRET.ConnectTimeout;
+                ret = bEntryPoint ? QRET.ErrReadUserObjs : QRET.ErrDBOpen;
             }
             catch (System.Exception)
             {
@@ -663,7 +663,7 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.Warning, "  Message:  " + ex.Message);
                 QH.m_log.LogMessage(LogType.Warning, "  Source:   " + ex.Source);
 
-                ret = bEntryPoint ? QRET.UsrSrvErr4 : QRET.ConnectTimeout;
+                ret = bEntryPoint ? QRET.ErrReadServers : QRET.ErrDBOpen;
             }
             catch (System.Exception)
             {
@@ -788,7 +788,7 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.Warning, "  Message:  " + ex.Message);
                 QH.m_log.LogMessage(LogType.Warning, "  Source:   " + ex.Source);
 
-                ret = bEntryPoint ? QRET.UsrUsrErr5 : QRET.ConnectTimeout;
+                ret = bEntryPoint ? QRET.ErrReadUsers : QRET.ErrDBOpen;
             }
             catch (System.Exception)
             {

@@ -259,7 +259,8 @@ namespace wdbnet20
         internal void Write(BinaryWriter w)
         {
             // a field that reads as it reads unset (a list or sub-record made empty on first
-            // use, a value written as its default) is no content
+            // use, a list holding only empty sub-records, a value written as its default) is no
+            // content
             List<KeyValuePair<int, object>> fields = new List<KeyValuePair<int, object>>();
             foreach (KeyValuePair<int, object> f in m_fields)
                 if (!IsEmpty(f.Key, f.Value)) fields.Add(f);
@@ -273,7 +274,12 @@ namespace wdbnet20
 
         private static bool IsEmpty(int key, object v)
         {
-            if (v is WDBCollection) return ((WDBCollection)v).Items.Count == 0;
+            if (v is WDBCollection)
+            {
+                foreach (object o in ((WDBCollection)v).Items)
+                    if (!(o is WDBRecClass) || !IsEmpty(0, o)) return false;
+                return true;
+            }
             if (!(v is WDBRecClass)) return Equals(v, WDBKind.Default(WDBKind.Of(key)));
             foreach (KeyValuePair<int, object> f in ((WDBRecClass)v).m_fields)
                 if (!IsEmpty(f.Key, f.Value)) return false;

@@ -134,10 +134,14 @@ namespace TalriTia.Tests
                 Assert.False(ApplyEnabled(m));
                 Assert.Equal("changed on the page", Stored());
                 // visiting a page without an edit changes nothing
-                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormSCLZero);
-                Pump(50);
-                tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Tag is UIFormDetails);
-                Pump(50);
+                foreach (TreeNode n in new[] {
+                    Nodes(tree.Nodes).First(x => x.Tag is UIFormSCLZero),
+                    Nodes(tree.Nodes).First(x => x.Tag is UIFormWLBL && ((UIFormWLBL)x.Tag).DataType == UIFormWLBL.DataTypes.Senders),
+                    Nodes(tree.Nodes).First(x => x.Tag is UIFormDetails) })
+                {
+                    tree.SelectedNode = n;
+                    Pump(50);
+                }
                 Assert.False(ApplyEnabled(m));
                 // a change left at closing is saved when the question is answered Yes
                 Field<TextBox>(tree.SelectedNode.Tag, "m_txtComment").Text = "changed again";

@@ -268,10 +268,10 @@ namespace wdbnet20
 
         #region file lock
 
-        private const int O_RDONLY = 0, LOCK_SH = 1, LOCK_EX = 2, LOCK_NB = 4;
+        private const int O_RDONLY = 0, O_CREAT = 0x40, MODE_0666 = 0x1B6, LOCK_SH = 1, LOCK_EX = 2, LOCK_NB = 4;
 
         [DllImport("libc", SetLastError = true)]
-        private static extern int open(string pathname, int flags);
+        private static extern int open(string pathname, int flags, int mode);
 
         [DllImport("libc", SetLastError = true)]
         private static extern int flock(int fd, int operation);
@@ -281,7 +281,23 @@ namespace wdbnet20
 
         private void Lock(string path, bool exclusive)
         {
-            int fd = open(path, O_RDONLY);
+            m_lockfd = LockFile(path, exclusive);
+        }
+
+        private void Unlock()
+        {
+            if (m_lockfd >= 0)
+                UnlockFile(m_lockfd);
+            m_lockfd = -1;
+        }
+
+        /// <summary>
+        /// Takes the lock that an open takes on a store file (made empty when missing) without
+        /// reading it, as a restore that replaces the file needs; UnlockFile gives it back.
+        /// </summary>
+        public static int LockFile(string path, bool exclusive)
+        {
+            int fd = open(path, O_RDONLY | O_CREAT, MODE_0666);
             if (fd < 0)
                 throw new COMException("Cannot open the database file: " + path, E_ACCESS_DENIED);
             if (flock(fd, (exclusive ? LOCK_EX : LOCK_SH) | LOCK_NB) != 0)
@@ -289,14 +305,12 @@ namespace wdbnet20
                 close(fd);
                 throw new COMException("The database file is in use by another process: " + path, E_SHARING_VIOLATION);
             }
-            m_lockfd = fd;
+            return fd;
         }
 
-        private void Unlock()
+        public static void UnlockFile(int fd)
         {
-            if (m_lockfd >= 0)
-                close(m_lockfd);
-            m_lockfd = -1;
+            close(fd);
         }
 
         #endregion

@@ -17,17 +17,6 @@ namespace peltatix
 
         public const string BAK_FILE_EXT = ".ibak";
 
-        private const int O_RDONLY = 0, O_CREAT = 0x40, MODE_0666 = 0x1B6, LOCK_EX = 2, LOCK_NB = 4;
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int open(string pathname, int flags, int mode);
-
-        [DllImport("libc", SetLastError = true)]
-        private static extern int flock(int fd, int operation);
-
-        [DllImport("libc")]
-        private static extern int close(int fd);
-
         private static readonly object[,] s_bakstores =
         {
             { IMFBackup.IMFBackup_Settings, CFGDAT_CFGDIRV8 + WDB_MAINCFG_FILE },
@@ -145,23 +134,16 @@ namespace peltatix
                         byte[] data = Convert.FromBase64String((string)rec.get_PropDat(WDBID.WDBFLD_BAKSTORE_DATA_ID));
                         string spath = BakStorePath(srel);
                         Directory.CreateDirectory(Path.GetDirectoryName(spath));
-                        // An exclusive lock, as the engine takes it (flock), fails while the console or
-                        // the engine holds the store; the store is not read, so a damaged one is replaced.
-                        int fd = open(spath, O_RDONLY | O_CREAT, MODE_0666);
-                        if (fd < 0)
-                            throw new IOException("Cannot open the database file: " + spath);
-                        if (flock(fd, LOCK_EX | LOCK_NB) != 0)
-                        {
-                            close(fd);
-                            throw new IOException("The database file is in use by another process: " + spath);
-                        }
+                        // The engine's exclusive lock fails while the console or the engine holds the
+                        // store; the store is not read, so a damaged one is replaced.
+                        int fd = WDBFileClass.LockFile(spath, true);
                         try
                         {
                             File.WriteAllBytes(spath, data);
                         }
                         finally
                         {
-                            close(fd);
+                            WDBFileClass.UnlockFile(fd);
                         }
                         restored.Add(srel);
                         cb(srel + ": restored, " + data.Length + " bytes\r\n", lParam);

@@ -173,13 +173,19 @@ namespace peltatix
             }
             else if (!ParseIPv4(p[1], out b)) return 1;
             if (type == WDBValidType.IpRange && b < a) return 1;
-            if (type == WDBValidType.WV_IP && (~b & (~b + 1)) != 0) return 1;     // not a mask
+            if (type == WDBValidType.WV_IP && !IsMask(b)) return 1;
             if (type == WDBValidType.WV_IP) a &= b;
             normalized = p.Length == 1 && (type == WDBValidType.IpRange || b == 0xFFFFFFFF)
                 ? IPText(a)
                 : IPText(a) + (type == WDBValidType.IpRange ? "-" : "/") + IPText(b);
             value = ((ulong)b << 32) | a;
             return 0;
+        }
+
+        /// <summary>True for a network mask: its set bits are the leading ones.</summary>
+        public static bool IsMask(uint m)
+        {
+            return (~m & (~m + 1)) == 0;
         }
 
         static bool ParseIPv4(string s, out uint ip)

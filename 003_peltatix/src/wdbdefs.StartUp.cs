@@ -40,7 +40,7 @@ namespace peltatix
         /// </summary>
         public static int ReadSrvCred(ref string sUser, ref string sPass)
         {
-            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune"))
+            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(SrvCredKey))
             {
                 string user = k == null ? null : k.GetValue("QuarantineUser") as string;
                 string pass = k == null ? null : k.GetValue("QuarantinePassword") as string;
@@ -51,5 +51,17 @@ namespace peltatix
                 return 0;
             }
         }
+
+        /// <summary>Stores the SQL login that ReadSrvCred reads (the registration's).</summary>
+        public static void WriteSrvCred(string sUser, string sPass)
+        {
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(SrvCredKey))
+            {
+                k.SetValue("QuarantineUser", sUser);
+                k.SetValue("QuarantinePassword", sPass);
+            }
+        }
+
+        const string SrvCredKey = @"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune";
     }
 }

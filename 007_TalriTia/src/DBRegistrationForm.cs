@@ -1,10 +1,10 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Microsoft.Win32;
 
 using wdbnet20;
 using FenraLor;
+using peltatix;
 using WDBUIHlps.Data;
 using WDBUIHlps.UI.Helpers;
 
@@ -168,13 +168,9 @@ namespace TalriTia
 			Set(WDBID.QTNSAV_TYP_PROVIDER, QDBTyp.QDB_HOME_QTYP_MSQL);
 			Set(WDBID.WDBFLD_QDB_WINSEC_ID, m_chkWinAuth.Checked);
 			Set(DBIDs.QDB_RegHandle, id);
-			// the SQL login, where wdbdefs.ReadSrvCred reads it for the start-up checks and the users
+			// the SQL login that the start-up checks and the users page read
 			if (!m_chkWinAuth.Checked)
-				using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZaldeRia Software\ZaldeRia IMF Tune"))
-				{
-					k.SetValue("QuarantineUser", m_txtUser.Text);
-					k.SetValue("QuarantinePassword", m_txtPassword.Text);
-				}
+				wdbdefs.WriteSrvCred(m_txtUser.Text, m_txtPassword.Text);
 			MainForm.Modified();
 			DialogResult = DialogResult.OK;
 		}

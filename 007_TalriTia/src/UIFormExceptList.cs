@@ -279,7 +279,7 @@ namespace TalriTia
 					wdbdefs.ReadQWORD(lst, (uint)i, ref qword);
 					// a network holds its mask; a range's end is no mask over its start
 					uint m = (uint)(qword >> 32);
-					CWdbIP ip = new CWdbIP(qword, (~m & (~m + 1)) != 0 || ((uint)qword & ~m) != 0 ? WDBIPPair.IPPR_IPADDRRANGE : WDBIPPair.IPPR_IPADDR);
+					CWdbIP ip = new CWdbIP(qword, !wdbdefs.IsMask(m) || ((uint)qword & ~m) != 0 ? WDBIPPair.IPPR_IPADDRRANGE : WDBIPPair.IPPR_IPADDR);
 					ListViewItem lvi = new ListViewItem(ip.ToString());
 					lvi.Tag = ip;
 					group[itcount] = lvi;

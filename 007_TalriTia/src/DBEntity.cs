@@ -250,11 +250,10 @@ namespace TalriTia
 		{
 			foreach(MD5Record md5rec in this.m_firstRecordCache.Values)
 			{
-				if (md5rec.Changed)
-					SaveRecord(md5rec.DBR);
-				// Saved() runs even when SaveRecord returned false, so a failed save is not
-				// retried on the next call.
-				md5rec.Saved();
+				// Saved() runs only when nothing changed or SaveRecord succeeded, so a failed
+				// save is retried on the next call.
+				if (!md5rec.Changed || SaveRecord(md5rec.DBR))
+					md5rec.Saved();
 			}
 		}
 

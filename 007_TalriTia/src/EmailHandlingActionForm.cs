@@ -448,7 +448,7 @@ namespace TalriTia
 			// Read before the list is cleared, so a choice the user already made survives a change
 			// of level when it is still offered.
 			EmailActionItem		ea = (EmailActionItem)m_cmbAction.SelectedItem;
-			m_chkAcceptSCL.Enabled = m_chkRerouteSCL.Enabled = false;
+			m_chkAcceptSCL.Enabled = m_chkRerouteSCL.Enabled = true;
 			m_cmbAction.Items.Clear();
 
 			// Special bands offer only Accept and lock the level, the action and the attachment

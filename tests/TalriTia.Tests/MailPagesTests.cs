@@ -112,13 +112,15 @@ namespace TalriTia.Tests
         }
 
         [Fact]
-        public void EmailHandlingStoresTheSubjectTag()
+        public void EmailHandlingStoresTheSubjectTagAndTheSCLHeader()
         {
             RunConsole<UIFormEmailHandling>(page =>
                 WithDialog<EmailHandlingActionForm>(() => Call(page, "toolbtnAddClick"), d =>
                 {
                     d.m_cmbSCLfrom.SelectedItem = d.m_cmbSCLfrom.Items.Cast<EmailSCLItem>().First(i => i.m_sclid == 3);
                     Field<CheckBox>(d, "m_chkAcceptTag").Checked = true;
+                    Assert.True(Field<CheckBox>(d, "m_chkAcceptSCL").Enabled);
+                    Field<CheckBox>(d, "m_chkAcceptSCL").Checked = true;
                     WithDialog<TagFormatForm>(() => Call(d, "m_btnAcceptTagFormat_Click"), t =>
                     {
                         t.m_radFixedText.Checked = true;
@@ -138,6 +140,7 @@ namespace TalriTia.Tests
             Assert.True((bool)rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAG));
             Assert.True((bool)rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGFIXED));
             Assert.Equal("[SPAM]", rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGFIXEDTEXT));
+            Assert.True((bool)rec.get_PropDat(WDBID.WDBID_EMAILHANDLER_RECIPIENT_ACTION_TAGSCL));
         }
 
         /// <summary>

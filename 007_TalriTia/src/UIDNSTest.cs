@@ -85,6 +85,10 @@ namespace TalriTia
 				}
 				m_iPos++;
 		    }
+			else
+			{
+				m_Timer.Stop();
+			}
 		}
 
 		private void m_btnCancel_Click(object sender, System.EventArgs e)
@@ -95,6 +99,11 @@ namespace TalriTia
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				m_Timer.Stop();
+				m_Timer.Dispose();
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();

@@ -356,7 +356,7 @@ namespace InstAgents
                 wdb = NewWDB();
                 // The database is opened with WDB_INIT_IGNORE_LOCK, so an existing lock on the
                 // file does not stop the import.
-                wdb.Initialize(sDBFile, WDBInitFlags.WDB_INIT_READONLY | WDBInitFlags.WDB_INIT_NORMAL | WDBInitFlags.WDB_INIT_IGNORE_LOCK);
+                wdb.Initialize(sDBFile, WDBInitFlags.WDB_INIT_NORMAL | WDBInitFlags.WDB_INIT_IGNORE_LOCK);
 
                 cfgRec = NewWDBRec();
 

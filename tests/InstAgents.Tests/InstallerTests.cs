@@ -187,7 +187,7 @@ namespace InstAgents.Tests
         }
 
         [Fact]
-        public void An_installed_agent_is_replaced_but_a_leftover_route_agent_fails_the_install()
+        public void An_installed_agent_or_a_leftover_route_agent_is_replaced_and_uninstall_removes_a_leftover_route_agent()
         {
             Ex07 ex = new Ex07();
             Assert.True(ex.InstallIMFTAgent(m_dir + "/"));
@@ -196,9 +196,14 @@ namespace InstAgents.Tests
             Assert.Equal(5, Prio(ex, Tune));
 
             DropSection("Identity=" + Tune);
-            Assert.False(ex.InstallIMFTAgent(m_dir + "/"));
+            Assert.True(ex.InstallIMFTAgent(m_dir + "/"));
+            Assert.Single(Regex.Matches(File.ReadAllText(StateFile), "Identity=" + Route + "\n"));
+            Assert.Equal(5, Prio(ex, Tune));
+
+            DropSection("Identity=" + Tune);
+            Assert.Equal(0, new InstallJob().UnInstAgent(false));
             int prio;
-            Assert.False(ex.IMFTAgentInstalled(out prio));
+            Assert.False(ex.IMFTAgentRouteInstalled(out prio));
         }
 
         [Fact]

@@ -119,7 +119,7 @@ namespace InstAgents
                 if (false == ExContentFilterInstalled(out prIMFAgt)) throw new System.Exception("MS Content Filter, Not Found");
                 
                 // Detect any previous installational presence
-                if (IMFTAgentInstalled(out prIMFTAgt))
+                if (IMFTAgentInstalled(out prIMFTAgt) || IMFTAgentRouteInstalled(out prIMFTAgt))
                 { 
                     // Uninstall all agents
                     UnInstallIMFTAgent();
@@ -164,17 +164,18 @@ namespace InstAgents
         }
 
         /// <summary>
-        /// Removes the tune agent before the route agent. Because each call throws on error, a
-        /// failure on the first leaves the second in place.
+        /// Removes the tune agent, when it is there, before the route agent. Because each call
+        /// throws on error, a failure on the first leaves the second in place.
         /// </summary>
         public bool UnInstallIMFTAgent()
         {
             bool bRes = false;
+            int iPrio;
             
             try
             {
                 m_log.LogMessage(LogType.WDEV_INF, "Begin UnInstallIMFTAgent()");
-                RunCmdlet("uninstall-transportagent -Identity \"ZaldeRia IMF Tune\" -Confirm:$false");
+                if (IMFTAgentInstalled(out iPrio)) RunCmdlet("uninstall-transportagent -Identity \"ZaldeRia IMF Tune\" -Confirm:$false");
                 RunCmdlet("uninstall-transportagent -Identity \"ZaldeRia IMF Tune Route\" -Confirm:$false");
                 bRes = true;
             }

@@ -89,6 +89,20 @@ namespace FenraLor
         }
 
         /// <summary>
+        /// Builds the connection string for the given user database.
+        /// </summary>
+        /// <param name="sDatabase">User Database.</param>
+        /// <returns>The connection string.</returns>
+        private String UserDbConnectionString(String sDatabase)
+        {
+            SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder(_bWinAuth ?
+                "Data Source=" + _sSrvName + "; Integrated Security=SSPI;" :
+                "Data Source=" + _sSrvName + "; User Id=" + _sSrvUser + "; Password=" + _sSrvPass + ";");
+            csb.InitialCatalog = (sDatabase == null ? "" : sDatabase);
+            return csb.ConnectionString;
+        }
+
+        /// <summary>
         /// Initializes the user access control engine for the current Module.
         /// </summary>
         /// <param name="dbTyp">Server Database Type.</param>
@@ -212,9 +226,7 @@ namespace FenraLor
                 _log.LogMessage(LogType.logINFO, "Begin ModQuarUsers::MSSQL2005User('" + sName + "'," + bGrant.ToString() + ")");
                 // Connects straight to the target database, where the database user must be
                 // created or dropped.
-                using (SqlConnection admin = new SqlConnection(_bWinAuth ?
-                    "Data Source=" + _sSrvName + "; Initial Catalog=" + sDatabase + "; Integrated Security=SSPI;" :
-                    "Data Source=" + _sSrvName + "; Initial Catalog=" + sDatabase + "; User Id=" + _sSrvUser + "; Password=" + _sSrvPass + ";"))
+                using (SqlConnection admin = new SqlConnection(UserDbConnectionString(sDatabase)))
                 {
                     admin.Open();
                     if (bGrant)

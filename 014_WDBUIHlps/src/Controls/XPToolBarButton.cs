@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace WDBUIHlps.Controls
 {
@@ -21,6 +22,7 @@ namespace WDBUIHlps.Controls
         string m_tooltip;
         string m_text = String.Empty;
         internal Rectangle m_bounds = Rectangle.Empty;
+        Assembly m_callingassembly = null;
 
         public XPToolBarButton()
         {
@@ -42,8 +44,10 @@ namespace WDBUIHlps.Controls
             this.m_text = stext;
             this.m_buttonclickhandler = clickhandler;
         }
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public XPToolBarButton(string simageresourcename, string stext, EventHandler clickhandler)
         {
+            m_callingassembly = Assembly.GetCallingAssembly();
             Stream s = GetResourceStream(simageresourcename);
             if (s == null)
                 throw new Exception("Resource not found.");
@@ -59,7 +63,7 @@ namespace WDBUIHlps.Controls
             // match is returned.
             if ((ss = GetResourceStreamFromAssembly(Assembly.GetEntryAssembly(), sresourcename)) != null)
                 return ss;
-            if ((ss = GetResourceStreamFromAssembly(Assembly.GetCallingAssembly(), sresourcename)) != null)
+            if ((ss = GetResourceStreamFromAssembly(m_callingassembly, sresourcename)) != null)
                 return ss;
             if ((ss = GetResourceStreamFromAssembly(Assembly.GetExecutingAssembly(), sresourcename)) != null)
                 return ss;

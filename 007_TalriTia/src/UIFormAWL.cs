@@ -685,7 +685,7 @@ namespace TalriTia
 			e.CancelEdit = true;
 			if(!CheckEntryHandler(ref newlabel)) return;
 			ListViewItem lviResult = this.EditAWLUsers(
-				(ListViewItem)m_lvAWLUsers.Items[e.Item], newlabel);
+				m_lvAWLUsers.Items[e.Item], newlabel);
 
 			if(lviResult==null)
 			{

@@ -400,7 +400,7 @@ namespace TalriTia {
             // Adding is refused when every level already belongs to a profile, since a new profile
             // could not archive any level.
             if (freeids.Count <= 0) {
-                msg.MsgBoxError((string)Res["errorNoMoreFreeSCLs"].Value);
+                msg.MsgBoxError(Res["errorNoMoreFreeSCLs"].Value);
                 return;
             }
             WDBRecClass newrec = new WDBRecClass();
@@ -456,7 +456,7 @@ namespace TalriTia {
             // Toolbar clicks and keys both end up here, so the empty selection check is needed
             // even when the button is disabled.
             if (m_lvitems.SelectedItems.Count <= 0) return;
-            if (!msg.MsgBoxQuestion((string)Res["questionDelete"].Value)) return;
+            if (!msg.MsgBoxQuestion(Res["questionDelete"].Value)) return;
             foreach (ListViewItem lvi in m_lvitems.SelectedItems) {
                 lvi.Remove();
                 m_modified = true;

@@ -290,7 +290,7 @@ namespace TalriTia
 
                 foreach(ListViewItem lvi in m_lvitems.Items)
                 {
-                    DBMan.MainCfg.WDB.Append((WDBRec)(WDBRecClass)lvi.Tag);
+                    DBMan.MainCfg.WDB.Append((WDBRecClass)lvi.Tag);
                 }
 			}
 

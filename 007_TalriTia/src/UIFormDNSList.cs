@@ -275,7 +275,7 @@ namespace TalriTia
 					DBMan.MainCfg.DeleteRecord(r);
 
 				foreach (ListViewItem lvi in m_lvitems.Items)
-					DBMan.MainCfg.WDB.Append((WDBRec)((WDBRecClass)lvi.Tag));
+					DBMan.MainCfg.WDB.Append((WDBRecClass)lvi.Tag);
 			}
 
 			ListViewStatePersist.SaveState(m_sresname, m_lvitems);

@@ -334,7 +334,7 @@ namespace TalriTia
 				{
 					foreach (ListViewItem lvi in m_lvExcept.Items)
 					{
-						lst.Add((String)(lvi.Text));
+						lst.Add(lvi.Text);
 					}
 				}
 			}

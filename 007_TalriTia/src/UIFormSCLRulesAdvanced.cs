@@ -301,7 +301,7 @@ namespace TalriTia
 				// every rule, not just a filtered view.
 				DBMan.AdvRules.WDB.DeleteAll();
 				foreach(ListViewItem lvi in m_lvRules.Items)
-					DBMan.AdvRules.WDB.Append((WDBRec)((WDBRecClass)lvi.Tag));
+					DBMan.AdvRules.WDB.Append((WDBRecClass)lvi.Tag);
 			}
 
 			ListViewStatePersist.SaveState(this, m_lvRules);

@@ -467,7 +467,7 @@ namespace TalriTia {
 
 			// IP items keep a CWdbIP in Tag. The save code and the description code cast Tag, so
 			// every IP item must have one.
-			if ((int)ItemType == (int)ItemTypes.IPs) {	// The DataType being edited is an IP address
+			if (ItemType == ItemTypes.IPs) {	// The DataType being edited is an IP address
 				#region IP_Rules
 				// IPs are stored as separate rule records, one per header type, while the other
 				// lists use the one rule subrecord read further down.
@@ -560,7 +560,7 @@ namespace TalriTia {
 				// Single IPs and IP ranges go into two rule records with different header and
 				// condition types. The importer reads them back in that same order: index 0 holds
 				// singles and index 1 holds ranges.
-				if ((int)ItemType == (int)ItemTypes.IPs) {	// Accept IPs or Block IPs
+				if (ItemType == ItemTypes.IPs) {	// Accept IPs or Block IPs
 					#region IP_RULES
 					WDBRecClass rec1 = new WDBRecClass();	// Single IP addresses
 					WDBRecClass rec2 = new WDBRecClass();	// IP address ranges
@@ -642,7 +642,7 @@ namespace TalriTia {
 			// Single-value item types get one Add button with a plain entry dialog. Expressions
 			// get an expression builder button and also an "Add list" button that opens the
 			// multiple-entry dialog.
-			if (ItemType == ItemTypes.Emails || ItemType == ItemTypes.Filenames || (int)ItemType == (int)ItemTypes.IPs) {
+			if (ItemType == ItemTypes.Emails || ItemType == ItemTypes.Filenames || ItemType == ItemTypes.IPs) {
 				m_toolbtnAdd = new XPToolBarButton("new_24x24.png","Add",new System.EventHandler (this.toolbtnAddClick));
 				m_utilitytoolbar.AddButton(m_toolbtnAdd);
 			}
@@ -657,7 +657,7 @@ namespace TalriTia {
 			// A button made with no arguments is added here as a separator between groups.
 			m_utilitytoolbar.AddButton(new XPToolBarButton());
 
-			if (ItemType == ItemTypes.Emails || ItemType == ItemTypes.Filenames || (int)ItemType == (int)ItemTypes.IPs) {
+			if (ItemType == ItemTypes.Emails || ItemType == ItemTypes.Filenames || ItemType == ItemTypes.IPs) {
 				m_toolbtnEdit = new XPToolBarButton("edit_24x24.png","Edit",new System.EventHandler (this.toolbtnEditClick));
 				m_utilitytoolbar.AddButton(m_toolbtnEdit);
 			}
@@ -713,7 +713,7 @@ namespace TalriTia {
 					m_lvitems.Focus();
 				}
 			}
-			else if ((int)ItemType == (int)ItemTypes.IPs) {
+			else if (ItemType == ItemTypes.IPs) {
 				using (IPEditForm items = new IPEditForm()) {
 					if (items.ShowDialog() != System.Windows.Forms.DialogResult.OK)
 						return;
@@ -772,7 +772,7 @@ namespace TalriTia {
 				m_lvitems.LabelEdit = true;
 				lvi.BeginEdit();
 			}
-			else if ((int)ItemType == (int)ItemTypes.IPs) {
+			else if (ItemType == ItemTypes.IPs) {
 				ListViewItem newlvi;
 				using (IPEditForm items = new IPEditForm()) {
 					// The dialog opens again with the original value until the user cancels or
@@ -864,7 +864,7 @@ namespace TalriTia {
 				string serror = null;
 				// IP lists import under the single-IP header. The import fills rec with the single
 				// and range records itself.
-				err = (WDB_ERROR)peltatix.wdbdefs.ListImport(((int)DataType == (int)DataTypes.IPs) ? "::IP::" : m_header_id,
+				err = (WDB_ERROR)peltatix.wdbdefs.ListImport((DataType == DataTypes.IPs) ? "::IP::" : m_header_id,
 					ofd.FileName,rec,ref serror);
 				switch ((int)err) {
 					case (int)WDB_ERROR.SUCCESS:
@@ -893,7 +893,7 @@ namespace TalriTia {
 					dict.Add(lvi, lvi);
 				}
 
-				if ((int)ItemType == (int)ItemTypes.IPs) {
+				if (ItemType == ItemTypes.IPs) {
 					IWDBCollection iprecs = (IWDBCollection)rec[RulesWizardConstants.IF_ID];
 					WDBIPPair pType = WDBIPPair.IPPR_IPADDR;
 					IWDBCollection iprecs0 = null;
@@ -996,7 +996,7 @@ namespace TalriTia {
 			}
 			ListViewItem lvi = m_lvitems.SelectedItems[0];
 			string stext = null;
-			if ((int)ItemType == (int)ItemTypes.IPs) {
+			if (ItemType == ItemTypes.IPs) {
 				CWdbIP cip = (CWdbIP)lvi.Tag;
 				wdbdefs.IPTxtDesc(cip.IPComposite, cip.PType, ref stext);
 			}

@@ -250,7 +250,7 @@ namespace TalriTia
 			sclid = (int)ehi.m_dbrec.get_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID);
 			// Only SCL 0-9 can form a range. The special values are shown by name and have no
 			// upper bound.
-			if( sclid >= (int)0 && sclid <= (int)9 )
+			if( sclid >= 0 && sclid <= 9 )
 			{
 				sclhi = ehi.m_sclhi;
 				if((sclhi != -1) && (sclhi != sclid))
@@ -345,7 +345,7 @@ namespace TalriTia
 			foreach(EmailHandlingItem ehi in m_aitems)
 			{
 				// -1 means "no range", so AddSCLItem shows a single SCL value.
-				ehi.m_sclhi = (int)-1;
+				ehi.m_sclhi = -1;
 			}
 
 			int sclid;
@@ -429,7 +429,7 @@ namespace TalriTia
 				// The previous SCL 0-9 rule covers every SCL up to the one before this rule. A
 				// special entry above 9 caps it at 9. Example: rules 0, 4 and 999 give 0-3, 4-9
 				// and 999.
-				if(sclid >= (int)0 && sclid <= (int)9)
+				if(sclid >= 0 && sclid <= 9)
 				{
 					if(isrecord)
 					{
@@ -443,7 +443,7 @@ namespace TalriTia
 					{
 						// Sorting puts 999 after 9, so the last 0-9 rule reaches 9 only when such
 						// an entry follows it.
-						ehiprev.m_sclhi = (int)9;
+						ehiprev.m_sclhi = 9;
 					}
 					isrecord = false;
 				}
@@ -546,17 +546,17 @@ namespace TalriTia
 			{
 				ehi = (EmailHandlingItem)lvi.Tag;
 				int sclid = (int)ehi.m_dbrec.get_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID);
-				if(sclid >= (int)0 && sclid <= (int)9)
+				if(sclid >= 0 && sclid <= 9)
 				{
 					// intentional
-					aitems[sclid].m_sclid = (int)-1;
+					aitems[sclid].m_sclid = -1;
 					aitems[sclid].m_prioraction = datprioraction;
 				}
 
 				// prior action
 				datprioraction = (WDBEmailAction)ehi.m_dbrec.get_PropDat(
 					(WDBID)WDBSpamEmailID.WDBM_ACTION);
-				if(sclid >= (int)0 && sclid <= (int)9)
+				if(sclid >= 0 && sclid <= 9)
 				{
 					// propagate it down
 					for(int i = 0 + sclid + 1; i <= 9; i++)
@@ -570,7 +570,7 @@ namespace TalriTia
 			bfreespace = false;
 			foreach(EmailSCLItem o in aitems)
 			{
-				if(o.m_sclid != (int)-1)
+				if(o.m_sclid != -1)
 				{
 					bfreespace = true;
 				}
@@ -588,7 +588,7 @@ namespace TalriTia
 			WDBRecClass rec = new WDBRecClass();
 			rec.SetType(WDBID.WDB_TUNE_SUSPECT_EMAIL_ID);
 			// Placeholder SCL; the dialog sets the chosen value from the combo box.
-			rec.set_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID, (int)1);
+			rec.set_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID, 1);
 			ehi = new EmailHandlingItem(rec);
 
 			// open the window
@@ -597,7 +597,7 @@ namespace TalriTia
 				foreach(EmailSCLItem o in aitems)
 				{
 					// offer only the free SCL slots
-					if(o.m_sclid != (int)-1)
+					if(o.m_sclid != -1)
 					{
 						eha.m_cmbSCLfrom.Items.Add(o);
 					}
@@ -638,7 +638,7 @@ namespace TalriTia
 				int sclid = (int)ehi.m_dbrec.get_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID);
 				// SCL 0 and the special SCLs count as reserved and are kept; only rules for SCL
 				// 1-9 can be removed.
-				if(sclid <= (int)0 || sclid > (int)9)
+				if(sclid <= 0 || sclid > 9)
 				{
 					bhasreserved = true;
 					continue;
@@ -671,7 +671,7 @@ namespace TalriTia
 			int sclidtarget = (int)ehi.m_dbrec.get_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID);
 			// Only rules for SCL 1-9 get the SCL choice. For SCL 0 and the special SCLs, the
 			// dialog opens without filling the combo box.
-			if(sclidtarget > (int)0 && sclidtarget <= (int)9)
+			if(sclidtarget > 0 && sclidtarget <= 9)
 			{
 				// only fill in other items when required
 				WDBEmailAction datprioraction;
@@ -685,17 +685,17 @@ namespace TalriTia
 				{
 					EmailHandlingItem ehiitem = (EmailHandlingItem)lvi.Tag;
 					int sclid = (int)ehiitem.m_dbrec.get_PropDat((WDBID)WDBSpamEmailID.WDBM_SCLID);
-					if(sclid >= (int)0 && sclid <= (int)9)
+					if(sclid >= 0 && sclid <= 9)
 					{
 						// intentional
-						aitems[sclid].m_sclid = (int)-1;
+						aitems[sclid].m_sclid = -1;
 						aitems[sclid].m_prioraction = datprioraction;
 					}
 
 					// prior action
 					datprioraction = (WDBEmailAction)ehiitem.m_dbrec.get_PropDat(
 						(WDBID)WDBSpamEmailID.WDBM_ACTION);
-					if(sclid >= (int)0 && sclid <= (int)9)
+					if(sclid >= 0 && sclid <= 9)
 					{
 						// propagate it down
 						for(int i = 0 + sclid + 1; i <= 9; i++)
@@ -716,12 +716,12 @@ namespace TalriTia
 			// open the window
 			using(EmailHandlingActionForm eha = new EmailHandlingActionForm(ehi))
 			{
-				if(sclidtarget > (int)0 && sclidtarget <= (int)9)
+				if(sclidtarget > 0 && sclidtarget <= 9)
 				{
 					foreach(EmailSCLItem o in aitems)
 					{
 						// offer only the free SCL slots
-						if(o.m_sclid != (int)-1)
+						if(o.m_sclid != -1)
 						{
 							eha.m_cmbSCLfrom.Items.Add(o);
 						}

@@ -100,9 +100,7 @@ namespace TalriTia
             // This reverses the byte order on little-endian hosts, so the result matches the
             // address bytes as they sit in memory.
             Int32 iTmp = System.Net.IPAddress.HostToNetworkOrder((Int32)ui);
-            UInt32 uiret = (UInt32)iTmp;
-
-            return uiret;
+            return (UInt32)iTmp;
   
         }
         /// <summary>

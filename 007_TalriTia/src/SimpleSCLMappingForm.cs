@@ -1105,9 +1105,7 @@ namespace TalriTia
 				txtType = headeritem.Header;
 			}
 
-			bool val = DBMan.ValidateTextData(txtType,ref sentry);
-			
-			return val;
+			return DBMan.ValidateTextData(txtType,ref sentry);
 		}
 
 		private void m_btnAdvanced_Click(object sender, System.EventArgs e)

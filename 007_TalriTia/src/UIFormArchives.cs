@@ -487,8 +487,7 @@ namespace TalriTia {
 
 				// An index outside 0 to 3, such as -1 for no selection, leaves the stored week
 				// unchanged.
-				int weekindex = f.m_cmbWeek.SelectedIndex;
-				switch (weekindex) {
+				switch (f.m_cmbWeek.SelectedIndex) {
 					case 0:
 						DBMan.MainCfg[WDBID.quar_issues__vdirs].set_PropDat(WDBID.archive_maint__sched_wom, WDBMainSchedWeek.first);
 						break;

@@ -360,8 +360,7 @@ namespace TalriTia
 
 		private void UpdateRule(ListViewItem lvi, WDBRecClass dbrec)
 		{
-			string sentryVal = (string)dbrec.get_PropDat(WDBID.WDBIDDNSBLLISTDNSBL);
-			lvi.Text = sentryVal;
+			lvi.Text = (string)dbrec.get_PropDat(WDBID.WDBIDDNSBLLISTDNSBL);
 
 			lvi.SubItems[1].Text = (bool)dbrec.get_PropDat(WDBID.WDBIDDNSBLLISTENABLED) ? Res["statOn"].Value : Res["statOff"].Value;
 

@@ -277,9 +277,7 @@ namespace TalriTia
 
 			m_txtsave.Text = buff.ToString();
 			
-			string str = (string)DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.OVERRIDEFOLDER ) ;
-
-			m_txtoverridefolder.Text = str;
+			m_txtoverridefolder.Text = (string)DBMan.MainCfg[(WDBID)(uint)WDBMAIN.WDBMAIN_KEYWORDREPORTING_ENABLED].get_PropDat( (WDBID)IniDB.KeywordRepFlagIds.OVERRIDEFOLDER ) ;
 
 			// set the controls
 			m_chkEnable_CheckedChanged(null, null);

@@ -734,8 +734,7 @@ namespace TalriTia {
 			// The first argument is false only for subject lists.
 			using (ExpressionBuilderForm expressionForm = new ExpressionBuilderForm (DataType != DataTypes.Subjects,
 				new ExpressionBuilderForm.CheckEntryEvent(CheckEntryHandler))) {
-				DialogResult result = expressionForm.ShowDialog();
-				if (result == DialogResult.OK) {
+				if (expressionForm.ShowDialog() == DialogResult.OK) {
 					m_lvitems.SelectedItems.Clear();
 					ListViewItem lvi = AddRule(expressionForm.Expression);
 					lvi.Selected = true;

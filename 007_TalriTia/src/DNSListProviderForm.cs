@@ -107,12 +107,12 @@ namespace TalriTia
             // nine as the reduced count.
             if (m_at != DnsActTypes.Block)
                 m_cmbSCLChange.Items.AddRange(new object[] {
-                    new CSCLItem(Res["strWhitelisted"].Value, -1),
+                    new CSCLItem(Res["strWhitelisted"].Value, WDBCONST.SCL_WHITELISTED),
                     new CSCLItem(               "0",           0)});
             for (int i = 1; i < 10; i++)
                 m_cmbSCLChange.Items.Add(new CSCLItem(i.ToString(), i));
             if (m_at == DnsActTypes.Block)
-                m_cmbSCLChange.Items.Add(new CSCLItem(Res["strBlacklisted"].Value, 999));
+                m_cmbSCLChange.Items.Add(new CSCLItem(Res["strBlacklisted"].Value, WDBCONST.SCL_BLACKLISTED));
             // The default is the 999 entry for Block and the -1 entry otherwise. The Load handler
             // replaces this default with the stored value.
             m_cmbSCLChange.SelectedIndex = (m_at == DnsActTypes.Block) ? m_cmbSCLChange.Items.Count - 1 : 0;
@@ -399,11 +399,11 @@ namespace TalriTia
                 if (m_cmbSCLChange.Items.Count == 9)
                 {
                     if (m_at == DnsActTypes.Block)
-                        m_cmbSCLChange.Items.Add(new CSCLItem(                            Res["strBlacklisted"].Value, 999));
+                        m_cmbSCLChange.Items.Add(new CSCLItem(                            Res["strBlacklisted"].Value, WDBCONST.SCL_BLACKLISTED));
                     else
                     {
                         m_cmbSCLChange.Items.Insert(0, new CSCLItem(               "0",           0));
-                        m_cmbSCLChange.Items.Insert(0, new CSCLItem(Res["strWhitelisted"].Value, -1));
+                        m_cmbSCLChange.Items.Insert(0, new CSCLItem(Res["strWhitelisted"].Value, WDBCONST.SCL_WHITELISTED));
                     }
                 }
             }

@@ -529,20 +529,20 @@ namespace TalriTia
 			// marked special, so it gets the full action list.
 			switch(isclhi)
 			{
-				case -2:
+				case WDBCONST.SCL_UNPROCESSED:
 					m_cmbSCLfrom.Items.Add(Res["strUnprocessed"].Value);
 					m_txtSCLto.Text = Res["strUnprocessed"].Value;
 					m_cmbSCLfrom.SelectedIndex = 0;
 					m_bspecial = true;
 					m_bunprocessed = true;
 					break;
-				case -1:
+				case WDBCONST.SCL_WHITELISTED:
 					m_cmbSCLfrom.Items.Add(Res["strWhitelisted"].Value);
 					m_txtSCLto.Text = Res["strWhitelisted"].Value;
 					m_cmbSCLfrom.SelectedIndex = 0;
 					m_bspecial = true;
 					break;
-				case 999:
+				case WDBCONST.SCL_BLACKLISTED:
 					m_cmbSCLfrom.Items.Add(Res["strBlacklisted"].Value);
 					m_txtSCLto.Text = Res["strBlacklisted"].Value;
 					m_cmbSCLfrom.SelectedIndex = 0;

@@ -1011,9 +1011,9 @@ namespace TalriTia
 					m_cmbSCLChange.Items.Insert(0, new CSCLItem("0", 0));
 					// Both inserts go at index 0, so the final order is Whitelisted (-1), 0, 1..9,
 					// Blacklisted (999): 12 items in all.
-					m_cmbSCLChange.Items.Insert(0, new CSCLItem(this.Res["strWhitelisted"].Value, -1));
+					m_cmbSCLChange.Items.Insert(0, new CSCLItem(this.Res["strWhitelisted"].Value, WDBCONST.SCL_WHITELISTED));
 					//end item
-					m_cmbSCLChange.Items.Add(new CSCLItem(this.Res["strBlacklisted"].Value, 999));
+					m_cmbSCLChange.Items.Add(new CSCLItem(this.Res["strBlacklisted"].Value, WDBCONST.SCL_BLACKLISTED));
 				}
 			}
 			else

@@ -223,19 +223,16 @@ namespace TalriTia
 		public string SCL2String(int sclid)
 		{
 			// -2, -1 and 999 are the special SCL values. Any other value is shown as its number.
-			if( sclid == (int)-2 )
+			if( sclid == WDBCONST.SCL_UNPROCESSED )
 			{
-				// unprocessed
 				return Res["strUnprocessed"].Value;
 			}
-			if( sclid == (int)-1 )
+			if( sclid == WDBCONST.SCL_WHITELISTED )
 			{
-				// whitelist
 				return Res["strWhitelisted"].Value;
 			}
-			if ( sclid == (int)999 )
+			if ( sclid == WDBCONST.SCL_BLACKLISTED )
 			{
-				// blacklist
 				return Res["strBlacklisted"].Value;
 			}
 			return sclid.ToString();

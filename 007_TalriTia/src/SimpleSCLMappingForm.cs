@@ -1069,8 +1069,8 @@ namespace TalriTia
 				if ( m_cmbSCLChange.Items.Count == 9 )
 				{
 					m_cmbSCLChange.Items.Insert(0,new CSCLItem("0",0));
-					m_cmbSCLChange.Items.Insert(0,new CSCLItem(Res["strWhitelisted"].Value,-1));
-					m_cmbSCLChange.Items.Add(new CSCLItem(Res["strBlacklisted"].Value,999));
+					m_cmbSCLChange.Items.Insert(0,new CSCLItem(Res["strWhitelisted"].Value,WDBCONST.SCL_WHITELISTED));
+					m_cmbSCLChange.Items.Add(new CSCLItem(Res["strBlacklisted"].Value,WDBCONST.SCL_BLACKLISTED));
 				}
 			}
 			else

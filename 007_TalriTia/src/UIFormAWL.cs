@@ -67,7 +67,7 @@ namespace TalriTia
 
 			// Item order is fixed: the whitelisted entry (-1) first, then 0..9. The operation
 			// handler relies on this layout and on these counts.
-			this.m_cmbSCLChange.Items.Add(new CSCLItem(Res["strWhitelisted"].Value, -1));
+			this.m_cmbSCLChange.Items.Add(new CSCLItem(Res["strWhitelisted"].Value, WDBCONST.SCL_WHITELISTED));
 			for(int i=0; i<10; i++)
 			{
 				this.m_cmbSCLChange.Items.Add(new CSCLItem(i.ToString(), i));
@@ -856,7 +856,7 @@ namespace TalriTia
 					this.m_cmbSCLChange.Items.Insert(0, 
 						new CSCLItem("0", 0));
 					this.m_cmbSCLChange.Items.Insert(0, 
-						new CSCLItem(Res["strWhitelisted"].Value, -1));
+						new CSCLItem(Res["strWhitelisted"].Value, WDBCONST.SCL_WHITELISTED));
 				}
 			}
 			else

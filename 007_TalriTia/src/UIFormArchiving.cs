@@ -235,13 +235,13 @@ namespace TalriTia {
         // End of IUIForm members
 
         public string SCL2String(int sclid) {
-            if (sclid == - 2) {
+            if (sclid == WDBCONST.SCL_UNPROCESSED) {
                 return Res["strUnprocessed"].Value; 
             }
-            if (sclid == - 1) {
+            if (sclid == WDBCONST.SCL_WHITELISTED) {
                 return Res["strWhitelisted"].Value; 
             }
-            if (sclid == 999) {
+            if (sclid == WDBCONST.SCL_BLACKLISTED) {
                 return Res["strBlacklisted"].Value; 
             }
             return sclid.ToString();
@@ -320,8 +320,8 @@ namespace TalriTia {
                 uit.m_chkAddToQuarantine.Checked = (bool)dbrec.get_PropDat(WDBID.WDBFLD_EMLARC_QUAR_ID);
                 // map each SCL id to its check box
                 SortedList sl = new SortedList();
-                sl.Add(-2,uit.m_chkSCLUnprocessed);
-                sl.Add(-1,uit.m_chkSCLWhitelisted);
+                sl.Add(WDBCONST.SCL_UNPROCESSED,uit.m_chkSCLUnprocessed);
+                sl.Add(WDBCONST.SCL_WHITELISTED,uit.m_chkSCLWhitelisted);
                 sl.Add(0,uit.m_chkSCL0);
                 sl.Add(1,uit.m_chkSCL1);
                 sl.Add(2,uit.m_chkSCL2);
@@ -332,7 +332,7 @@ namespace TalriTia {
                 sl.Add(7,uit.m_chkSCL7);
                 sl.Add(8,uit.m_chkSCL8);
                 sl.Add(9,uit.m_chkSCL9);
-                sl.Add(999,uit.m_chkSCLBlacklisted);
+                sl.Add(WDBCONST.SCL_BLACKLISTED,uit.m_chkSCLBlacklisted);
                 // First disable all
                 foreach (DictionaryEntry de in sl) {
                     ((CheckBox)de.Value).Enabled = false;
@@ -424,9 +424,9 @@ namespace TalriTia {
         private ArrayList GetFreeSCLs() {
             SortedList used = new SortedList();
             // Initialize all to available
-            used[-2] = true;
-            used[-1] = true;
-            used[999] = true;
+            used[WDBCONST.SCL_UNPROCESSED] = true;
+            used[WDBCONST.SCL_WHITELISTED] = true;
+            used[WDBCONST.SCL_BLACKLISTED] = true;
             // Levels 0 to 9, plus -2 (unprocessed), -1 (whitelisted) and 999 (blacklisted), give
             // thirteen ids in all.
             for (int i = 0;i<10;i++) {

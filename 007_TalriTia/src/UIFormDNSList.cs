@@ -396,13 +396,13 @@ namespace TalriTia
 		/// </summary>
 		public string SCL2String(int sclid)
 		{
-			if (sclid == -2)
+			if (sclid == WDBCONST.SCL_UNPROCESSED)
 				return Res["strUnprocessed"].Value;
 
-			if (sclid == -1)
+			if (sclid == WDBCONST.SCL_WHITELISTED)
 				return Res["strWhitelisted"].Value;
 
-			if (sclid == 999)
+			if (sclid == WDBCONST.SCL_BLACKLISTED)
 				return Res["strBlacklisted"].Value;
 			
 			return sclid.ToString();
@@ -415,9 +415,7 @@ namespace TalriTia
 			dbrec.SetType(WDBID.WDBIDDNSBLLIST);
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTTYP, WdbListType);
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTOPERATION, WDBOperationType.WDBOperationTypeSetVal);
-			// New entries default to -1 on allow lists and 999 on block lists, the values
-			// SCL2String names.
-			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTVALUE, ActionType == DnsActTypes.Accept ? -1 : 999);
+			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTVALUE, ActionType == DnsActTypes.Accept ? WDBCONST.SCL_WHITELISTED : WDBCONST.SCL_BLACKLISTED);
 			// Times are stored as Windows file times converted to decimal.
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTCREATED, (decimal)DateTime.Now.ToFileTime());
 			dbrec.set_PropDat(WDBID.WDBIDDNSBLLISTMODIFIED, (decimal)DateTime.Now.ToFileTime());

@@ -418,15 +418,15 @@ namespace TalriTia
 		/// </summary>
 		public string SCL2String(int sclid)
 		{
-			if (sclid == -2)
+			if (sclid == WDBCONST.SCL_UNPROCESSED)
 			{
 				return Res["strUnprocessed"].Value;
 			}
-			if (sclid == -1)
+			if (sclid == WDBCONST.SCL_WHITELISTED)
 			{
 				return Res["strWhitelisted"].Value;
 			}
-			if (sclid == 999)
+			if (sclid == WDBCONST.SCL_BLACKLISTED)
 			{
 				return Res["strBlacklisted"].Value;
 			}

@@ -107,7 +107,7 @@ namespace TalriTia {
             if (ActionType == ActionTypes.Accept) {
 				// Accept lists write -1 as the rule's control ID and block lists write 999,
 				// through RULE_CONTROLID_ID in OnDeactivate.
-				m_scl_id = -1;
+				m_scl_id = WDBCONST.SCL_WHITELISTED;
                 switch (DataType) {
 					case DataTypes.IPs:
 						m_header_id = "::IP::";
@@ -157,7 +157,7 @@ namespace TalriTia {
 				}
             }
             else {
-				m_scl_id = 999;
+				m_scl_id = WDBCONST.SCL_BLACKLISTED;
                 switch (DataType) {
 					case DataTypes.IPs:
 						m_header_id = "::IP::";

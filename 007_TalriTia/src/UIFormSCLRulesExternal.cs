@@ -264,11 +264,11 @@ namespace TalriTia
 			{
 				// fill listview
 				// check if rule is activated
-				m_chkEnable.Checked = (bool)DBMan.KeySets.WDB[(WDBID)135185];
+				m_chkEnable.Checked = (bool)DBMan.KeySets.WDB[WDBID.WDB_CFG_ENABLED];
 
 				// The list view is hidden and disabled while it is filled, and sorted once at the
 				// end rather than after every insert.
-				ArrayList rulelist = DBMan.KeySets.GetRecordList((WDBID)1048579);
+				ArrayList rulelist = DBMan.KeySets.GetRecordList(WDBID.WDBREC_RULESET_ID);
 				m_lvRules.Enabled = m_lvRules.Visible = false;
 				m_lvRules.Items.Clear();
 				foreach(wdbnet20.WDBRecClass rulerec in rulelist)
@@ -293,9 +293,9 @@ namespace TalriTia
 		public bool OnDeactivate()
 		{
 			// check if rule is enabled
-			if (((bool)DBMan.KeySets.WDB[(WDBID)135185])!=m_chkEnable.Checked)
+			if (((bool)DBMan.KeySets.WDB[WDBID.WDB_CFG_ENABLED])!=m_chkEnable.Checked)
 			{
-				DBMan.KeySets.WDB[(WDBID)135185] = m_chkEnable.Checked;
+				DBMan.KeySets.WDB[WDBID.WDB_CFG_ENABLED] = m_chkEnable.Checked;
 			}
 			if (m_modified)
 			{
@@ -343,7 +343,7 @@ namespace TalriTia
 		private void UpdateRule(ListViewItem lvi, wdbnet20.WDBRecClass dbrec)
 		{
 			// Update display
-			string s = (string)dbrec[(WDBID)196708];
+			string s = (string)dbrec[WDBID.WDBFLD_HEADER_ID];
 			if (s!=null)
 			{
 				// A header value with no case here is shown as stored. IP and IP range share one
@@ -373,7 +373,7 @@ namespace TalriTia
 			}
 
 			lvi.Text = s;
-			switch ((WDBCondType)dbrec[(WDBID)65638])
+			switch ((WDBCondType)dbrec[WDBID.WDBFLD_COND_ID])
 			{
 				case WDBCondType.WDBMatchContains:
 					lvi.SubItems[1].Text = Res["matchContains"].Value;
@@ -388,9 +388,9 @@ namespace TalriTia
 					lvi.SubItems[1].Text = "???";
 					break;
 			}
-			string extmsgpath = (string)dbrec[(WDBID)196658];
+			string extmsgpath = (string)dbrec[WDBID.WDBFLD_SET_STR0_ID];
 			lvi.SubItems[2].Text = Path.GetFileName(extmsgpath);
-			switch ((WDBOperationType)dbrec[(WDBID)65639])
+			switch ((WDBOperationType)dbrec[WDBID.WDBFLD_OPER_ID])
 			{
 				case WDBOperationType.WDBOperSetVal:
 					lvi.SubItems[3].Text = Res["operSetVal"].Value;
@@ -405,7 +405,7 @@ namespace TalriTia
 					lvi.SubItems[3].Text = "???";
 					break;
 			}
-			lvi.SubItems[4].Text = SCL2String((int)dbrec[(WDBID)65640]);
+			lvi.SubItems[4].Text = SCL2String((int)dbrec[WDBID.WDBFLD_SCL_ID]);
 			
 			// The Tag carries the record itself. OnDeactivate and edit read it back from here.
 			lvi.Tag = dbrec;
@@ -453,7 +453,7 @@ namespace TalriTia
 
 		private void toolbtnImportClick(object sender, EventArgs e)
 		{
-			if (DBMan.ListViewSCLRulesImport(m_lvRules, "keysets.dat", (WDBID)1048579, new DBMan.AddRuleDelegate(AddRule))>0)
+			if (DBMan.ListViewSCLRulesImport(m_lvRules, "keysets.dat", WDBID.WDBREC_RULESET_ID, new DBMan.AddRuleDelegate(AddRule))>0)
 			{
 				m_modified = true;
 				// tell main form that data has been modified
@@ -469,14 +469,14 @@ namespace TalriTia
 			// A new rule starts as "Subject", contains, set to level 0, with both timestamps set
 			// to now. It reaches the list only if the dialog returns OK.
 			wdbnet20.WDBRecClass dbrec = new wdbnet20.WDBRecClass();
-			dbrec.SetType((WDBID)1048579);
-			dbrec[(WDBID)196708] = "Subject";
-			dbrec[(WDBID)65736] = WDBSetType.WDBAppend;
-			dbrec[(WDBID)65638] = WDBCondType.WDBMatchContains;
-			dbrec[(WDBID)65639] = WDBOperationType.WDBOperSetVal;
-			dbrec[(WDBID)65640] = 0;
-			dbrec[(WDBID)393326] = (decimal)DateTime.Now.ToFileTime();
-			dbrec[(WDBID)393327] = (decimal)DateTime.Now.ToFileTime();
+			dbrec.SetType(WDBID.WDBREC_RULESET_ID);
+			dbrec[WDBID.WDBFLD_HEADER_ID] = "Subject";
+			dbrec[WDBID.WDBFLD_SETTYPE_ID] = WDBSetType.WDBAppend;
+			dbrec[WDBID.WDBFLD_COND_ID] = WDBCondType.WDBMatchContains;
+			dbrec[WDBID.WDBFLD_OPER_ID] = WDBOperationType.WDBOperSetVal;
+			dbrec[WDBID.WDBFLD_SCL_ID] = 0;
+			dbrec[WDBID.WDBFLD_CREATEDATE_ID] = (decimal)DateTime.Now.ToFileTime();
+			dbrec[WDBID.WDBFLD_CHANGEDATE_ID] = (decimal)DateTime.Now.ToFileTime();
 
 			if (EditEntry(dbrec)==false)
 				return;
@@ -609,22 +609,22 @@ namespace TalriTia
 			using(ExternalSCLMappingForm etdlg = new ExternalSCLMappingForm())
 			{
 				// set operation data
-				peltatix.wdbdefs.ReadRecQWORD(dbrec, (WDBID)393326, ref ulval);
+				peltatix.wdbdefs.ReadRecQWORD(dbrec, WDBID.WDBFLD_CREATEDATE_ID, ref ulval);
 				// Both dates are stored as FILETIME values. ulval keeps its last value if a read
 				// does not set it, so a zero value shows as the FILETIME epoch.
 				etdlg.m_txtCreationDate.Text = DateTime.FromFileTime((long)ulval).ToString();
-				peltatix.wdbdefs.ReadRecQWORD(dbrec, (WDBID)393327, ref ulval);
+				peltatix.wdbdefs.ReadRecQWORD(dbrec, WDBID.WDBFLD_CHANGEDATE_ID, ref ulval);
 				etdlg.m_txtLastModified.Text = DateTime.FromFileTime((long)ulval).ToString();
-				etdlg.m_txtComment.Text = (string)dbrec[(WDBID)196717];
+				etdlg.m_txtComment.Text = (string)dbrec[WDBID.WDBFLD_COMMENT_ID];
 
-				etdlg.HeaderItem = new CHeaderItem("", (string)dbrec[(WDBID)196708]);
-				etdlg.MatchTypeItem = new CMatchTypeItem("", (WDBCondType)dbrec[(WDBID)65638], null, false);
-				etdlg.OperationItem = new COperationItem("", (WDBOperationType)dbrec[(WDBID)65639]);
-				etdlg.ExternalPath = (string)dbrec[(WDBID)196658];
-				etdlg.SCLItem = new CSCLItem("", (int)dbrec[(WDBID)65640]);
+				etdlg.HeaderItem = new CHeaderItem("", (string)dbrec[WDBID.WDBFLD_HEADER_ID]);
+				etdlg.MatchTypeItem = new CMatchTypeItem("", (WDBCondType)dbrec[WDBID.WDBFLD_COND_ID], null, false);
+				etdlg.OperationItem = new COperationItem("", (WDBOperationType)dbrec[WDBID.WDBFLD_OPER_ID]);
+				etdlg.ExternalPath = (string)dbrec[WDBID.WDBFLD_SET_STR0_ID];
+				etdlg.SCLItem = new CSCLItem("", (int)dbrec[WDBID.WDBFLD_SCL_ID]);
 
 				// advanced processing period
-				switch((WDBScheduleType)dbrec[(WDBID)65758])
+				switch((WDBScheduleType)dbrec[WDBID.WDBFLD_SCHEDTYPE_ID])
 				{
 					case WDBScheduleType.WDBScheduleFixed:
 						etdlg.m_radScheduleFixed.Checked = true;
@@ -633,9 +633,9 @@ namespace TalriTia
 						etdlg.m_radScheduleCustom.Checked = true;
 						break;
 				}
-				etdlg.m_ntbh_readevery.Value = (int)dbrec[(WDBID)65759];
+				etdlg.m_ntbh_readevery.Value = (int)dbrec[WDBID.WDBFLD_SCHEDTIME_ID];
 				// read day
-				WDBScheduleDay scheduleday = (WDBScheduleDay)dbrec[(WDBID)65760];
+				WDBScheduleDay scheduleday = (WDBScheduleDay)dbrec[WDBID.WDBFLD_SCHEDDAYS_ID];
 				// Monday to Saturday are bits 1 to 32 and Sunday is bit 64. The write side below
 				// uses the named flags, so those flags must keep these values.
 				etdlg.m_chkSunday.Checked = (((int)scheduleday & 64) == 64);
@@ -651,13 +651,13 @@ namespace TalriTia
 				// day index and fields must be used on the write side below. The same dwmask is
 				// passed to every day, so the mask that reaches the dialog comes from the last
 				// nonzero nibble found across all days.
-				ReadAdvScheduleValues(0, etdlg.m_custSchedule, (int)dbrec[(WDBID)65755], (int)dbrec[(WDBID)65756], (int)dbrec[(WDBID)65757], ref dwmask);
-				ReadAdvScheduleValues(1, etdlg.m_custSchedule, (int)dbrec[(WDBID)65737], (int)dbrec[(WDBID)65738], (int)dbrec[(WDBID)65739], ref dwmask);
-				ReadAdvScheduleValues(2, etdlg.m_custSchedule, (int)dbrec[(WDBID)65740], (int)dbrec[(WDBID)65741], (int)dbrec[(WDBID)65742], ref dwmask);
-				ReadAdvScheduleValues(3, etdlg.m_custSchedule, (int)dbrec[(WDBID)65743], (int)dbrec[(WDBID)65744], (int)dbrec[(WDBID)65745], ref dwmask);
-				ReadAdvScheduleValues(4, etdlg.m_custSchedule, (int)dbrec[(WDBID)65746], (int)dbrec[(WDBID)65747], (int)dbrec[(WDBID)65748], ref dwmask);
-				ReadAdvScheduleValues(5, etdlg.m_custSchedule, (int)dbrec[(WDBID)65749], (int)dbrec[(WDBID)65750], (int)dbrec[(WDBID)65751], ref dwmask);
-				ReadAdvScheduleValues(6, etdlg.m_custSchedule, (int)dbrec[(WDBID)65752], (int)dbrec[(WDBID)65753], (int)dbrec[(WDBID)65754], ref dwmask);
+				ReadAdvScheduleValues(0, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_SUN1_ID], (int)dbrec[WDBID.WDBFLD_SUN2_ID], (int)dbrec[WDBID.WDBFLD_SUN3_ID], ref dwmask);
+				ReadAdvScheduleValues(1, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_MON1_ID], (int)dbrec[WDBID.WDBFLD_MON2_ID], (int)dbrec[WDBID.WDBFLD_MON3_ID], ref dwmask);
+				ReadAdvScheduleValues(2, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_TUE1_ID], (int)dbrec[WDBID.WDBFLD_TUE2_ID], (int)dbrec[WDBID.WDBFLD_TUE3_ID], ref dwmask);
+				ReadAdvScheduleValues(3, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_WED1_ID], (int)dbrec[WDBID.WDBFLD_WED2_ID], (int)dbrec[WDBID.WDBFLD_WED3_ID], ref dwmask);
+				ReadAdvScheduleValues(4, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_THR1_ID], (int)dbrec[WDBID.WDBFLD_THR2_ID], (int)dbrec[WDBID.WDBFLD_THR3_ID], ref dwmask);
+				ReadAdvScheduleValues(5, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_FRI1_ID], (int)dbrec[WDBID.WDBFLD_FRI2_ID], (int)dbrec[WDBID.WDBFLD_FRI3_ID], ref dwmask);
+				ReadAdvScheduleValues(6, etdlg.m_custSchedule, (int)dbrec[WDBID.WDBFLD_SAT1_ID], (int)dbrec[WDBID.WDBFLD_SAT2_ID], (int)dbrec[WDBID.WDBFLD_SAT3_ID], ref dwmask);
 
 				etdlg.AdvScheduleMask = dwmask;
 
@@ -669,55 +669,55 @@ namespace TalriTia
 				// The mask is taken back from the dialog before packing, so every selected hour of
 				// every day gets the same nibble.
 				int[] times = GenAdvScheduleValues(0, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65755] = times[0];
-				dbrec[(WDBID)65756] = times[1];
-				dbrec[(WDBID)65757] = times[2];
+				dbrec[WDBID.WDBFLD_SUN1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_SUN2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_SUN3_ID] = times[2];
 				times = GenAdvScheduleValues(1, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65737] = times[0];
-				dbrec[(WDBID)65738] = times[1];
-				dbrec[(WDBID)65739] = times[2];
+				dbrec[WDBID.WDBFLD_MON1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_MON2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_MON3_ID] = times[2];
 				times = GenAdvScheduleValues(2, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65740] = times[0];
-				dbrec[(WDBID)65741] = times[1];
-				dbrec[(WDBID)65742] = times[2];
+				dbrec[WDBID.WDBFLD_TUE1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_TUE2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_TUE3_ID] = times[2];
 				times = GenAdvScheduleValues(3, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65743] = times[0];
-				dbrec[(WDBID)65744] = times[1];
-				dbrec[(WDBID)65745] = times[2];
+				dbrec[WDBID.WDBFLD_WED1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_WED2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_WED3_ID] = times[2];
 				times = GenAdvScheduleValues(4, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65746] = times[0];
-				dbrec[(WDBID)65747] = times[1];
-				dbrec[(WDBID)65748] = times[2];
+				dbrec[WDBID.WDBFLD_THR1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_THR2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_THR3_ID] = times[2];
 				times = GenAdvScheduleValues(5, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65749] = times[0];
-				dbrec[(WDBID)65750] = times[1];
-				dbrec[(WDBID)65751] = times[2];
+				dbrec[WDBID.WDBFLD_FRI1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_FRI2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_FRI3_ID] = times[2];
 				times = GenAdvScheduleValues(6, dwmask, etdlg.m_custSchedule);
-				dbrec[(WDBID)65752] = times[0];
-				dbrec[(WDBID)65753] = times[1];
-				dbrec[(WDBID)65754] = times[2];
+				dbrec[WDBID.WDBFLD_SAT1_ID] = times[0];
+				dbrec[WDBID.WDBFLD_SAT2_ID] = times[1];
+				dbrec[WDBID.WDBFLD_SAT3_ID] = times[2];
 				// The record is flagged as modified before its fields are written. Nothing between
 				// here and the return can cancel, so the order has no effect.
 				m_modified = true;
 				// tell main form that data has been modified
 				MainForm.Modified();
 
-				dbrec[(WDBID)196717] = etdlg.m_txtComment.Text;
-				dbrec[(WDBID)393327] = (decimal)DateTime.Now.ToFileTime();
-				dbrec[(WDBID)196658] = etdlg.ExternalPath;
-				dbrec[(WDBID)196708] = etdlg.HeaderItem.Header;
-				dbrec[(WDBID)65638] = etdlg.MatchTypeItem.WDBCondType;
-				dbrec[(WDBID)65639] = etdlg.OperationItem.WDBOperationType;
-				dbrec[(WDBID)65640] = etdlg.SCLItem.SCLID;
+				dbrec[WDBID.WDBFLD_COMMENT_ID] = etdlg.m_txtComment.Text;
+				dbrec[WDBID.WDBFLD_CHANGEDATE_ID] = (decimal)DateTime.Now.ToFileTime();
+				dbrec[WDBID.WDBFLD_SET_STR0_ID] = etdlg.ExternalPath;
+				dbrec[WDBID.WDBFLD_HEADER_ID] = etdlg.HeaderItem.Header;
+				dbrec[WDBID.WDBFLD_COND_ID] = etdlg.MatchTypeItem.WDBCondType;
+				dbrec[WDBID.WDBFLD_OPER_ID] = etdlg.OperationItem.WDBOperationType;
+				dbrec[WDBID.WDBFLD_SCL_ID] = etdlg.SCLItem.SCLID;
 				if (etdlg.m_radScheduleFixed.Checked)
 				{
-					dbrec[(WDBID)65758] = WDBScheduleType.WDBScheduleFixed;
+					dbrec[WDBID.WDBFLD_SCHEDTYPE_ID] = WDBScheduleType.WDBScheduleFixed;
 				}
 				else
 				{
-					dbrec[(WDBID)65758] = WDBScheduleType.WDBScheduleCustom;
+					dbrec[WDBID.WDBFLD_SCHEDTYPE_ID] = WDBScheduleType.WDBScheduleCustom;
 				}
-				dbrec[(WDBID)65759] = etdlg.m_ntbh_readevery.Value;
+				dbrec[WDBID.WDBFLD_SCHEDTIME_ID] = etdlg.m_ntbh_readevery.Value;
 				WDBScheduleDay sday = 0;
 				if (etdlg.m_chkSunday.Checked)
 					sday |= WDBScheduleDay.WDBScheduleSUN;
@@ -734,7 +734,7 @@ namespace TalriTia
 				if (etdlg.m_chkSaturday.Checked)
 					sday |= WDBScheduleDay.WDBScheduleSAT;
 
-				dbrec[(WDBID)65760] = sday;
+				dbrec[WDBID.WDBFLD_SCHEDDAYS_ID] = sday;
 				return true;
 			}
 		}

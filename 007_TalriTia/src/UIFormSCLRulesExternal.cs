@@ -636,15 +636,13 @@ namespace TalriTia
 				etdlg.m_ntbh_readevery.Value = (int)dbrec[WDBID.WDBFLD_SCHEDTIME_ID];
 				// read day
 				WDBScheduleDay scheduleday = (WDBScheduleDay)dbrec[WDBID.WDBFLD_SCHEDDAYS_ID];
-				// Monday to Saturday are bits 1 to 32 and Sunday is bit 64. The write side below
-				// uses the named flags, so those flags must keep these values.
-				etdlg.m_chkSunday.Checked = (((int)scheduleday & 64) == 64);
-				etdlg.m_chkMonday.Checked = (((int)scheduleday & 1) == 1);
-				etdlg.m_chkTuesday.Checked = (((int)scheduleday & 2) == 2);
-				etdlg.m_chkWednesday.Checked = (((int)scheduleday & 4) == 4);
-				etdlg.m_chkThursday.Checked = (((int)scheduleday & 8) == 8);
-				etdlg.m_chkFriday.Checked = (((int)scheduleday & 16) == 16);
-				etdlg.m_chkSaturday.Checked = (((int)scheduleday & 32) == 32);
+				etdlg.m_chkSunday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleSUN) == WDBScheduleDay.WDBScheduleSUN);
+				etdlg.m_chkMonday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleMON) == WDBScheduleDay.WDBScheduleMON);
+				etdlg.m_chkTuesday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleTUE) == WDBScheduleDay.WDBScheduleTUE);
+				etdlg.m_chkWednesday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleWED) == WDBScheduleDay.WDBScheduleWED);
+				etdlg.m_chkThursday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleTHU) == WDBScheduleDay.WDBScheduleTHU);
+				etdlg.m_chkFriday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleFRI) == WDBScheduleDay.WDBScheduleFRI);
+				etdlg.m_chkSaturday.Checked = ((scheduleday & WDBScheduleDay.WDBScheduleSAT) == WDBScheduleDay.WDBScheduleSAT);
 				// advanced schedule
 				uint dwmask = 0;
 				// Day 0 is read from a different field group than days 1–6. The same pairing of

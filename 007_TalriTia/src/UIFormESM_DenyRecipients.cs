@@ -348,25 +348,25 @@ namespace TalriTia
 			m_populate = false;
 
 			// USG_DENY_RECIPIENTS
-			IWDBCollection colrec = (IWDBCollection)DBMan.ESM.get_PropDat((WDBID)1114953);
+			IWDBCollection colrec = (IWDBCollection)DBMan.ESM.get_PropDat(WDBID.WDBFLD_RECPDENY_OBJ_ID);
 			// Clearing first keeps repeated loads from duplicating rows.
 			m_lvItems.Items.Clear();
 			foreach (string srec in colrec)
 				m_lvItems.Items.Add(srec);
 
-			colrec = (IWDBCollection)DBMan.ESM.get_PropDat((WDBID)1114943);
+			colrec = (IWDBCollection)DBMan.ESM.get_PropDat(WDBID.WDBFLD_VS_LIST_OBJ_ID);
 			m_vsItems.Items.Clear();
 			foreach (IWDBRec rec in colrec)
 			{
-				ListViewItem item = m_vsItems.Items.Add((string)rec.get_PropDat((WDBID)197469));
-				item.SubItems.Add((string)rec.get_PropDat((WDBID)197471));
-				item.SubItems.Add((string)rec.get_PropDat((WDBID)197472));
+				ListViewItem item = m_vsItems.Items.Add((string)rec.get_PropDat(DBF.ESM_VirtualServerName));
+				item.SubItems.Add((string)rec.get_PropDat(DBF.ESM_VirtualServerIP));
+				item.SubItems.Add((string)rec.get_PropDat(DBF.ESM_VirtualServerPort));
 				// Tag must be false while Checked is set, so the ItemCheck handler accepts this
 				// change and then locks the row.
 				item.Tag = false;
 				// This is a bit test. A server is ticked only when the deny-recipient bit is set,
 				// whatever other action bits it carries.
-				item.Checked = ((((WDBExchConfig)rec.get_PropDat((WDBID)66402)) & WDBExchConfig.C_ACTION_DENY_RECIPIENT) == WDBExchConfig.C_ACTION_DENY_RECIPIENT);
+				item.Checked = ((((WDBExchConfig)rec.get_PropDat(DBF.ESM_VirtualServerFlags)) & WDBExchConfig.C_ACTION_DENY_RECIPIENT) == WDBExchConfig.C_ACTION_DENY_RECIPIENT);
 				// An unticked row sees no change from the line above, so it is locked here
 				// instead.
 				if (!item.Checked)

@@ -324,7 +324,7 @@ namespace TalriTia
 			if ((!m_populate) && (!DBMan.ESMRefreshed)) return true;
 			m_populate = false;
 
-			WDBExchConfig senderId = (WDBExchConfig)DBMan.ESM.get_PropDat((WDBID)66354);
+			WDBExchConfig senderId = (WDBExchConfig)DBMan.ESM.get_PropDat(WDBID.WDBFLD_SENDERID_ACT_ID);
 
 			// Only the three known actions set the buttons. Any other value leaves them as they
 			// were, which is all clear on the first load. AutoCheck is off, so clicks never change
@@ -350,20 +350,20 @@ namespace TalriTia
 					break;
 			}
 
-			IWDBCollection colrec = (IWDBCollection)DBMan.ESM.get_PropDat((WDBID)1114943);
+			IWDBCollection colrec = (IWDBCollection)DBMan.ESM.get_PropDat(WDBID.WDBFLD_VS_LIST_OBJ_ID);
 			// Clearing first keeps repeated loads from duplicating rows.
 			m_vsItems.Items.Clear();
 			foreach (IWDBRec rec in colrec)
 			{
-				ListViewItem item = m_vsItems.Items.Add((string)rec.get_PropDat((WDBID)197469));
-				item.SubItems.Add((string)rec.get_PropDat((WDBID)197471));
-				item.SubItems.Add((string)rec.get_PropDat((WDBID)197472));
+				ListViewItem item = m_vsItems.Items.Add((string)rec.get_PropDat(DBF.ESM_VirtualServerName));
+				item.SubItems.Add((string)rec.get_PropDat(DBF.ESM_VirtualServerIP));
+				item.SubItems.Add((string)rec.get_PropDat(DBF.ESM_VirtualServerPort));
 				// Tag must be false while Checked is set, so the ItemCheck handler accepts this
 				// change and then locks the row.
 				item.Tag = false;
 				// A server is ticked only when the sender-ID bit is set, whatever other action
 				// bits it carries.
-				item.Checked = ((((WDBExchConfig)rec.get_PropDat((WDBID)66402)) & WDBExchConfig.C_ACTION_VS_SENDER_ID) == WDBExchConfig.C_ACTION_VS_SENDER_ID);
+				item.Checked = ((((WDBExchConfig)rec.get_PropDat(DBF.ESM_VirtualServerFlags)) & WDBExchConfig.C_ACTION_VS_SENDER_ID) == WDBExchConfig.C_ACTION_VS_SENDER_ID);
 				// An unticked row sees no change from the line above, so it is locked here.
 				if (!item.Checked)
 					item.Tag = true;

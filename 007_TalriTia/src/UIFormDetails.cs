@@ -251,7 +251,7 @@ namespace TalriTia
 			
 			// Assigning Text raises TextChanged whenever the value differs, so loading a stored
 			// note also calls MainForm.Modified().
-			m_txtComment.Text = (string)DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].get_PropDat((WDBID)0x30035) ; //comment
+			m_txtComment.Text = (string)DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].get_PropDat(WDBID.WDBFLD_SET_STR3_ID) ; //comment
 
 			return true;
 		}
@@ -259,7 +259,7 @@ namespace TalriTia
 		public bool OnDeactivate()
 		{
 			// The note is written back only when the page is left, not as it is typed.
-			DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].set_PropDat((WDBID)0x30035,m_txtComment.Text); //comment
+			DBMan.MainCfg[WDBID.WDBREC_IMF_CFG_ID].set_PropDat(WDBID.WDBFLD_SET_STR3_ID,m_txtComment.Text); //comment
 
 			return true;
 		}

@@ -56,7 +56,7 @@ namespace TalriTia {
 
 #region Variables
 
-		private const WDBID TEXT_VALUES_ID = (WDBID)1114414;
+		private const WDBID TEXT_VALUES_ID = WDBID.WDBFLD_STRLIST_OBJ_ID;
 
 		private System.Windows.Forms.Panel m_mainpanel;
 		private System.Windows.Forms.Panel panel1;

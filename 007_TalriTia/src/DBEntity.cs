@@ -165,10 +165,9 @@ namespace TalriTia
 			} 
 			catch (COMException ex)
 			{
-				// 0x80070490 is the HRESULT wrapping Win32 ERROR_NOT_FOUND; only a missing record
-				// is turned into a fresh empty record of this type, any other COM error propagates
-				// to the caller.
-				if (ex.ErrorCode == unchecked((int)0x80070490))
+				// Only a missing record is turned into a fresh empty record of this type; any other
+				// COM error propagates to the caller.
+				if (ex.ErrorCode == WDBFileClass.WDB_E_NOT_FOUND)
 				{
 					dbrec.SetType(dbid);
 					if (dbid == WDBID.DID_PATHS)

@@ -469,15 +469,15 @@ namespace TalriTia
 			string svalid, serror;
 			// Result 0 adds the parts and clears the box. Result 1 shows the message, then does
 			// the same. Any other result shows the message and leaves the text for editing.
-			switch ((int)peltatix.wdbdefs.ValidateTextData(sheaderid, txtbox.Text, out svalid, out serror))
+			switch (peltatix.wdbdefs.ValidateTextData(sheaderid, txtbox.Text, out svalid, out serror))
 			{
-				case 0: // OK
+				case peltatix.RETCODE.DATA_OK:
 					AddItems(svalid);
 					txtbox.Text = string.Empty;
 					break;
-				case 1: // WARN
+				case peltatix.RETCODE.DATA_CORRECTED:
 					MsgBoxHlps.MsgBoxError(serror);
-					goto case 0;
+					goto case peltatix.RETCODE.DATA_OK;
 				default: // ERR
 					MsgBoxHlps.MsgBoxError(serror);
 					break;

@@ -324,13 +324,13 @@ namespace TalriTia
 			m_btnRemove.Text = Res["btnRemove"].Value;
 
 			m_lstExpressionParts.Items.Clear();
-			string sdummy;
+			string sparts;
 			// Only runs when Expression was set to non-blank text before the form loads. The
 			// classified result is split back into list parts.
 			if (m_sexpression != null && m_sexpression.Trim() != string.Empty)
 			{
-				peltatix.wdbdefs.ClassifyExpression(m_sexpression.Trim(), out sdummy);
-				AddItems(sdummy);
+				peltatix.wdbdefs.ClassifyExpression(m_sexpression.Trim(), out sparts);
+				AddItems(sparts);
 			}
 			// These handlers ignore their arguments. They are called here to set the starting
 			// enabled state of Remove and the Add buttons.

@@ -786,7 +786,7 @@ namespace TalriTia
 			// otherwise the text is based on combobox entries
 			if (this.HeaderItem != null)
 			{
-				bool autoBreak = false;
+				bool foundheader = false;
 				foreach (CHeaderItem item in m_cmbHeader.Items) 
 				{
 					// Compare on Header, not display text, so a stored "::IP::" finds the "<Remote
@@ -795,12 +795,12 @@ namespace TalriTia
 					{
 						// we found the item
 						m_cmbHeader.SelectedItem = item;
-						autoBreak = true;
+						foundheader = true;
 						break; 
 					}
 				}
 				// No list entry matched, so the stored header is shown as raw typed text.
-				if (!autoBreak)
+				if (!foundheader)
 					m_cmbHeader.Text = HeaderItem.Header;
 			}
 

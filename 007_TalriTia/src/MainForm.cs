@@ -582,10 +582,10 @@ namespace TalriTia
             FormAdd(m_uifrm_blacklists.RootTreeNodes, new UIFormWLBL(UIFormWLBL.ActionTypes.Block, UIFormWLBL.DataTypes.Attachments));
             FormAdd(m_uifrm_blacklists.RootTreeNodes, new UIFormForeignLanguages());
 
-            System.Windows.Forms.TreeNodeCollection dnsrootrootframe = FormAdd(m_uifrm_root.RootTreeNodes, new UIFormDNS());
-            FormAdd(FormAdd(dnsrootrootframe, new UIFormDNSList(DnsActTypes.Accept, DnsListTypes.IPs)), new UIFormExceptList(ExceptFormType.ExceptDNSWLIP));
-            FormAdd(FormAdd(dnsrootrootframe, new UIFormDNSList(DnsActTypes.Block, DnsListTypes.IPs)), new UIFormExceptList(ExceptFormType.ExceptDNSBLIP));
-            FormAdd(FormAdd(dnsrootrootframe, new UIFormDNSList(DnsActTypes.Block, DnsListTypes.URIs)), new UIFormExceptList(ExceptFormType.ExceptDNSBLURI));
+            System.Windows.Forms.TreeNodeCollection dnsnodes = FormAdd(m_uifrm_root.RootTreeNodes, new UIFormDNS());
+            FormAdd(FormAdd(dnsnodes, new UIFormDNSList(DnsActTypes.Accept, DnsListTypes.IPs)), new UIFormExceptList(ExceptFormType.ExceptDNSWLIP));
+            FormAdd(FormAdd(dnsnodes, new UIFormDNSList(DnsActTypes.Block, DnsListTypes.IPs)), new UIFormExceptList(ExceptFormType.ExceptDNSBLIP));
+            FormAdd(FormAdd(dnsnodes, new UIFormDNSList(DnsActTypes.Block, DnsListTypes.URIs)), new UIFormExceptList(ExceptFormType.ExceptDNSBLURI));
 
             m_uifrm_sclrules = new UIFormRootFolder(UIFormRootFolder.ImgSel.SCLRules);
             m_uifrm_sclrules.RootTreeNodes = FormAdd(m_uifrm_root.RootTreeNodes, m_uifrm_sclrules);

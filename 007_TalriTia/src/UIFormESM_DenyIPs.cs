@@ -316,9 +316,9 @@ namespace TalriTia
 
             // Each entry in the deny collection is cast to a plain string and shown as one row, so
             // a non-string entry would throw.
-            foreach (string rblrec1 in val)
+            foreach (string ip in val)
             {
-                m_lvItems.Items.Add(rblrec1);
+                m_lvItems.Items.Add(ip);
             }
 
 

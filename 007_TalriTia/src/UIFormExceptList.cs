@@ -453,9 +453,9 @@ namespace TalriTia
 			}
 			else
 			{
-				String hdr_id = (m_formtype == ExceptFormType.ExceptDNSBLURI) ? "URIsForm" : "AddressesForm";
+				String sressection = (m_formtype == ExceptFormType.ExceptDNSBLURI) ? "URIsForm" : "AddressesForm";
 
-				using (MultipleEntryForm mef = new MultipleEntryForm(hdr_id, new MultipleEntryForm.CheckEntryEvent(CheckEntryHandler)))
+				using (MultipleEntryForm mef = new MultipleEntryForm(sressection, new MultipleEntryForm.CheckEntryEvent(CheckEntryHandler)))
 				{
 					if (mef.ShowDialog() != DialogResult.OK) return;
 

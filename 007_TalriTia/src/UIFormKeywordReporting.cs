@@ -349,31 +349,31 @@ namespace TalriTia
 
 		private void m_btnBrowse_Click(object sender, System.EventArgs e)
 		{
-			using (SaveFileDialog opfd = new SaveFileDialog())
+			using (SaveFileDialog sfd = new SaveFileDialog())
 			{
 				// The filter holds description|pattern pairs, with semicolons separating the
 				// extensions inside one pattern.
-				opfd.Filter = "HTML Files (*.htm; *.html)|*.htm;*.html|All files (*.*)|*.*||";
+				sfd.Filter = "HTML Files (*.htm; *.html)|*.htm;*.html|All files (*.*)|*.*||";
 	
 
 				//retrieve current file
-				opfd.FileName = m_txtoverridefolder.Text;
+				sfd.FileName = m_txtoverridefolder.Text;
 				// Repeats until a local path is picked or the dialog is cancelled. Cancel leaves
 				// the current path unchanged.
 				while (true)
 				{
-					if (opfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					if (sfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
 						return;
 
 					// Leading spaces are trimmed first, so a path starting with two backslashes is
 					// refused even with spaces in front of it.
-					if (!opfd.FileName.Trim().StartsWith("\\\\"))
+					if (!sfd.FileName.Trim().StartsWith("\\\\"))
 						break;
 					else
 						MsgBoxHlps.MsgBoxError( Res["errorNoUNC"].Value );
 				}
 			
-				m_txtoverridefolder.Text = opfd.FileName;
+				m_txtoverridefolder.Text = sfd.FileName;
 				TalriTia.MainForm.Modified();
 			}
 		}

@@ -193,9 +193,7 @@ namespace TalriTia
 		{
 			// A state of -1 keeps the list and toolbar disabled.
 			int state = (int)(DBMan.MainCfg[WDBID.WDBIDTUNEMAINQRTNCTL].get_PropDat(WDBID.WDBIDTUNEMAINQRTNCTLSTATE));
-			// Despite its name, true here means the controls end up disabled; it is cleared only
-			// after the user list loads without error.
-			bool bEnabled = true;
+			bool bDisabled = true;
 
 			//  Only enable it if quarantine is enabled.
 			if (state != -1 && DBMan.QuarantineUserList != null)
@@ -211,14 +209,14 @@ namespace TalriTia
 					IWDBCollection userlist = (IWDBCollection)DBMan.QuarantineUserList.get_PropDat(WDBID.WDBIDTUNEMAINQRTNCTLIDENT);
 					foreach (IWDBRec c in userlist)
 						AddItem(c);
-					bEnabled = false;
+					bDisabled = false;
 				}
 				catch (Exception)
 				{
 				}
 			}
 
-			m_utilitytoolbar.Enabled = m_lvitems.Enabled = !bEnabled;
+			m_utilitytoolbar.Enabled = m_lvitems.Enabled = !bDisabled;
 			UpdateEnablement();
 
 			return true;

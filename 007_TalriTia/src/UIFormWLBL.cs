@@ -699,13 +699,13 @@ namespace TalriTia {
 						scaption = "ExpressionsForm";
 						break;
 				}
-				using (MultipleEntryForm items = new MultipleEntryForm(scaption,new MultipleEntryForm.CheckEntryEvent(CheckEntryHandler))) {
-					if (items.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+				using (MultipleEntryForm dlg = new MultipleEntryForm(scaption,new MultipleEntryForm.CheckEntryEvent(CheckEntryHandler))) {
+					if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
 						return;
 					m_modified = true;
 					MainForm.Modified();
 					m_lvitems.SelectedItems.Clear();
-					foreach (string s in items.Entries) {
+					foreach (string s in dlg.Entries) {
 						ListViewItem lvi = AddRule(s);
 						lvi.Selected = true;
 					}
@@ -714,16 +714,16 @@ namespace TalriTia {
 				}
 			}
 			else if (ItemType == ItemTypes.IPs) {
-				using (IPEditForm items = new IPEditForm()) {
-					if (items.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+				using (IPEditForm dlg = new IPEditForm()) {
+					if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
 						return;
 					m_modified = true;
 					MainForm.Modified();
 					m_lvitems.SelectedItems.Clear();
-					ListViewItem lvi = AddRule(items.AddressEntry.ToString());
+					ListViewItem lvi = AddRule(dlg.AddressEntry.ToString());
 					// Tag is set after AddRule, so when the address already existed, its Tag is
 					// replaced with the newly entered value.
-					lvi.Tag = new CWdbIP(items.AddressEntry);
+					lvi.Tag = new CWdbIP(dlg.AddressEntry);
 					lvi.Selected = true;
 					m_lvitems.Sort();
 					m_lvitems.Focus();
@@ -773,23 +773,23 @@ namespace TalriTia {
 			}
 			else if (ItemType == ItemTypes.IPs) {
 				ListViewItem newlvi;
-				using (IPEditForm items = new IPEditForm()) {
+				using (IPEditForm dlg = new IPEditForm()) {
 					// The dialog opens again with the original value until the user cancels or
 					// enters a value that no other item has. Canceling leaves the item and the
 					// modified flag unchanged.
 					while (true) {
-						items.AddressEntry = new CWdbIP((CWdbIP)lvi.Tag);
-						if (items.ShowDialog() != System.Windows.Forms.DialogResult.OK) {
+						dlg.AddressEntry = new CWdbIP((CWdbIP)lvi.Tag);
+						if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK) {
 							return;
 						}
-						if (null != (newlvi = EditRule(lvi, items.AddressEntry.ToString()))) {
+						if (null != (newlvi = EditRule(lvi, dlg.AddressEntry.ToString()))) {
 							break;
 						}
 						WDBUIHlps.UI.Helpers.MsgBoxHlps.MsgBoxError(Res["errorSameItem"].Value);
 					}
 					m_modified = true;
 					MainForm.Modified();
-					newlvi.Tag = new CWdbIP(items.AddressEntry);
+					newlvi.Tag = new CWdbIP(dlg.AddressEntry);
 				}
 				m_lvitems_SelectedIndexChanged(null,null);
 				m_lvitems.Sort();

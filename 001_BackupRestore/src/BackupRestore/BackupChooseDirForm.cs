@@ -128,8 +128,7 @@ namespace BackupRestore
 		/// </summary>
 		public bool Skip
 		{
-			// 1 is the backup mode
-			get { return (int)m_parent["g_backupmode"] != 1; }
+			get { return (int)m_parent["g_backupmode"] != (int)BackupDlg.BackupModeEnum.Export; }
 		}
 
 		public void OnActivated()

@@ -84,9 +84,8 @@ namespace BackupRestore {
         }
 
         public bool OnNext() {
-            // 1 when backup is checked, otherwise 0, which includes the case where neither button
-            // is checked.
-            m_parent["g_backupmode"] = (m_radBackup.Checked ? 1 : 0);
+            // Import includes the case where neither button is checked.
+            m_parent["g_backupmode"] = (int)(m_radBackup.Checked ? BackupDlg.BackupModeEnum.Export : BackupDlg.BackupModeEnum.Import);
             return true;
         }
 

@@ -117,8 +117,7 @@ namespace BackupRestore
 				string serrormessage = null;
 				uint rv = 0;
 
-				// 1 is the backup mode
-				if ((int)m_parent["g_backupmode"] == 1)
+				if ((int)m_parent["g_backupmode"] == (int)BackupDlg.BackupModeEnum.Export)
 				{
 				    WDBUIHlps.Log.Log.I("Starting backup...");
 					rv = peltatix.wdbdefs.DoBackup((string)m_parent["g_backupdir"], ref srollbackfile, ref serrormessage, new peltatix.wdbdefs.BackProgress(BackProgress), IntPtr.Zero);

@@ -78,7 +78,7 @@ namespace BackupRestore {
             // The progress form
             m_progressform = new BackupRestoreProgressForm();
             // Default global variable settings
-            this["g_backupmode"] = 1;
+            this["g_backupmode"] = (int)BackupDlg.BackupModeEnum.Export;
             // These defaults are set before any page is added or activated, so a page reading them
             // finds a value instead of null.
             this["g_backupdir"] = string.Empty;

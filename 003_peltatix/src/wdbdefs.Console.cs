@@ -64,7 +64,7 @@ namespace peltatix
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
-                if (ex.ErrorCode != unchecked((int)0x80070490)) throw;
+                if (ex.ErrorCode != WDBFileClass.WDB_E_NOT_FOUND) throw;
                 return false;
             }
         }

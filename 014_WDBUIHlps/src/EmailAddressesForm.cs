@@ -59,7 +59,7 @@ namespace WDBUIHlps
 
                     foreach(object obj in colEA)
                     {
-                        string item = (string) ((IWDBRec)obj).get_PropDat((WDBID)264095);//EmailAddress
+                        string item = (string) ((IWDBRec)obj).get_PropDat(WDBID.WDBID_QEML_ADDR_SMTP);
                         m_lvitems.Items.Add(item);
                         originalAddresses.Add(item);
                     }
@@ -426,7 +426,7 @@ namespace WDBUIHlps
                         // exception is then ignored.
                         foreach (object obj in colEA)
                         {
-                            string item = (string)((IWDBRec)obj).get_PropDat((WDBID)264095); //EmailAddress
+                            string item = (string)((IWDBRec)obj).get_PropDat(WDBID.WDBID_QEML_ADDR_SMTP);
                             AddItem(item).Selected = true;
                         }
 

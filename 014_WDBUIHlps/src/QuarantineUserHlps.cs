@@ -30,10 +30,10 @@ namespace WDBUIHlps {
 				case (QDBRight.QDB_RIGHTS_ADMIN):
 					sKey = "Admin";
 					break;
-				case (QDBRight)0xE002:
+				case QDBRight.RR_ADMIN_SPAM_SUP:
 					sKey = "Admin_RD";
 					break;
-				case (QDBRight)0xC000:
+				case QDBRight.RR_REPORTING:
 					sKey = "Reporter";
 					break;
 			}

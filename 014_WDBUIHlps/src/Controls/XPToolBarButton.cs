@@ -199,7 +199,7 @@ namespace WDBUIHlps.Controls
                 m_disabledbuttonimg = new Bitmap(m_buttonimg);
 
                 Color pixelcolor;
-                int newblue;
+                int gray;
                 int newalpha;
                 for (int y = 0; y < m_disabledbuttonimg.Height; y++)
                 {
@@ -210,10 +210,10 @@ namespace WDBUIHlps.Controls
                         // The grey level is the pixel's HSL brightness (0 to 1) scaled to 0 to 255
                         // and written to red, green and blue alike, while alpha is halved. For
                         // example, brightness 0.6 with alpha 200 gives grey 153 at alpha 100.
-                        newblue = (int)(pixelcolor.GetBrightness() * 255);
+                        gray = (int)(pixelcolor.GetBrightness() * 255);
                         newalpha = (int)(pixelcolor.A * .5f);
 
-                        m_disabledbuttonimg.SetPixel(x, y, Color.FromArgb(newalpha, newblue, newblue, newblue));
+                        m_disabledbuttonimg.SetPixel(x, y, Color.FromArgb(newalpha, gray, gray, gray));
                     }
                 }
             }

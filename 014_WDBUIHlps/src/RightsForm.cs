@@ -104,7 +104,7 @@ namespace WDBUIHlps {
 					return QDBRight.RR_REPORTING;
 			}
 
-			QDBRight rverse = 0;
+			QDBRight rights = 0;
 
 			// With email access unchecked, no viewing, deletion or resubmission bits are set. Only
 			// the two spam report flags can then apply.
@@ -112,53 +112,53 @@ namespace WDBUIHlps {
 				sel = m_cmbEmailViewing.SelectedIndex;
 				switch(sel) {
 					case 0:
-						rverse |= QDBRight.RR_ADMIN_RO;
+						rights |= QDBRight.RR_ADMIN_RO;
 						break;
 					case 1:
-						rverse |= QDBRight.RR_USER_RO;
+						rights |= QDBRight.RR_USER_RO;
 						break;
 				}
 
 				if(m_cmbMsgProcView.SelectedIndex == 1) {
-					rverse |= QDBRight.RR_GLOBSAM_READ;
+					rights |= QDBRight.RR_GLOBSAM_READ;
 				}
 
 				sel = m_cmbEmailDelRights.SelectedIndex;
 				switch(sel) {
 					case 1:
-						rverse |= QDBRight.RR_USER_DEL_ANY;
+						rights |= QDBRight.RR_USER_DEL_ANY;
 						break;
 					case 2:
-						rverse |= QDBRight.RR_USER_DEL_RECIP;
+						rights |= QDBRight.RR_USER_DEL_RECIP;
 						break;
 					case 3:
-						rverse |= QDBRight.RR_USER_DEL_ADDR;
+						rights |= QDBRight.RR_USER_DEL_ADDR;
 						break;
 				}
 
 				sel = m_cmbEmailResubRights.SelectedIndex;
 				switch(sel) {
 					case 1:
-						rverse |= QDBRight.RR_USER_RESUB_ANY;
+						rights |= QDBRight.RR_USER_RESUB_ANY;
 						break;
 					case 2:
-						rverse |= QDBRight.RR_USER_RESUB_RECIP;
+						rights |= QDBRight.RR_USER_RESUB_RECIP;
 						break;
 					case 3:
-						rverse |= QDBRight.RR_USER_RESUB_ADDR;
+						rights |= QDBRight.RR_USER_RESUB_ADDR;
 						break;
 				}
 			}
 
 			if(m_chkGeneralSpamRep.Checked) {
-				rverse |= QDBRight.RR_USER_SPAM_GEN;
+				rights |= QDBRight.RR_USER_SPAM_GEN;
 			}
 
 			if(m_chkDetailedSpamRep.Checked) {
-				rverse |= QDBRight.RR_USER_SPAM_DETAIL;
+				rights |= QDBRight.RR_USER_SPAM_DETAIL;
 			}
 
-			return rverse;
+			return rights;
 		}
 
 		private void UpdateCustomRights(QDBRight r) {

@@ -32,11 +32,10 @@ namespace RulWizCom {
             bool bnewrule;
             if (File.Exists(spath)) {
                 dbrec = new WDBRecClass();
-                WDBID anyid = WDBID.WDBID_GPREMOTEFILTERFILE;
 
                 WDBFileClass dbfile = new WDBFileClass();
                 dbfile.Initialize(spath, WDBInitFlags.WDB_CFLAG_READ);
-                dbfile.ReadFirst(dbrec, anyid, 0);
+                dbfile.ReadFirst(dbrec, WDBID.WDBID_GPREMOTEFILTERFILE, 0);
 
                 bnewrule = false;
             }

@@ -106,7 +106,7 @@ namespace ZaldeRia.RulesWizard
 			// least one header; otherwise the list stays as it was and the call still succeeds.
 			if (propheaders.Count >= 1)
 			{
-				String sheaderid = (String) (String) wdbrec[WDBID.phid];
+				String sheaderid = (String) wdbrec[WDBID.phid];
 				// The form name comes from the format string with the record's header id as
 				// argument, so FormFormat must be set before loading.
 				WordsCLID wc = new WordsCLID(String.Format(m_formformat, sheaderid));

@@ -302,7 +302,7 @@ namespace ZaldeRia.RulesWizard
 			numeric.CategoryType=WDBCategoryType.WDBX_CAT_SCL;
 			numeric.RangeData.Minimum=0;
 			// SCL conditions and actions are both bounded to 0..9.
-			numeric.RangeData.Maximum=9;
+			numeric.RangeData.Maximum=(int)WDBSCL.WDBVAL_TRUESCL_MAX;
 			numeric.SetLabelText("Specify the Spam Confidence Level (SCL) range:");
 			arrlist.Add(numeric);
 
@@ -341,16 +341,16 @@ namespace ZaldeRia.RulesWizard
 			noprop=new NoPropCLID("Whitelist");
 			// Whitelist and Blacklist both set the level directly, to -1 and 999, which lie
 			// outside the 0..9 range the user can enter.
-			noprop.CustomObj=new ActionData(WDBOperationType.WDB_OP_DIRECT, -1);
+			noprop.CustomObj=new ActionData(WDBOperationType.WDB_OP_DIRECT, (int)WDBSCL.WDBVAL_SCL_WHITE);
 			Actions.Add(noprop);
 
 			noprop=new NoPropCLID("Blacklist");
-			noprop.CustomObj=new ActionData(WDBOperationType.WDB_OP_DIRECT, 999);
+			noprop.CustomObj=new ActionData(WDBOperationType.WDB_OP_DIRECT, (int)WDBSCL.WDBVAL_SCL_BLACK);
 			Actions.Add(noprop);
 
 			numericv=new NumericValueCLID("Set Spam Confidence Level (SCL) to %%value%%");
 			numericv.ValueData.Minimum=0;
-			numericv.ValueData.Maximum=9;
+			numericv.ValueData.Maximum=(int)WDBSCL.WDBVAL_TRUESCL_MAX;
 			// For the numeric actions the stored 0 is only a starting point; the operation type
 			// decides whether the entered value replaces, adds to or subtracts from the level.
 			numericv.CustomObj=new ActionData(WDBOperationType.WDB_OP_DIRECT, 0);

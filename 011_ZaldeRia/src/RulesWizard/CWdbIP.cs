@@ -88,13 +88,13 @@ namespace ZaldeRia.RulesWizard
         {
             StringBuilder strDisplay = new StringBuilder();
             // At most ten entries go into the text, and any later ones are silently dropped.
-            int iWricks = 0;    // compulsive fixed size restriction
+            int iCount = 0;    // compulsive fixed size restriction
 
             foreach (ulong l in addresslist)
             {
-                if (iWricks >= 10)
+                if (iCount >= 10)
                     break;
-                iWricks++;
+                iCount++;
 
                 if (strDisplay.Length > 0)
                     strDisplay.Append(" OR ");

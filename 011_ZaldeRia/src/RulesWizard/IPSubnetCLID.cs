@@ -29,9 +29,9 @@ namespace ZaldeRia.RulesWizard
                 return false;
 
             IWDBCollection props = (IWDBCollection)wdbrec.get_PropDat(WDBID.wdbidProps);
-            int iKey = props.Count;
-            m_addresslist = new ulong[iKey];
-            for (int idat = 0; idat < iKey; idat++)
+            int iCount = props.Count;
+            m_addresslist = new ulong[iCount];
+            for (int idat = 0; idat < iCount; idat++)
                 wdbdefs.ReadQWORD(props, (uint)idat, ref m_addresslist[idat]);
 
             // "::IP::" loads as the cluster-name pair type and "::IPRANGE::" as the interval type.

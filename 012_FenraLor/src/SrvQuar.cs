@@ -10,6 +10,7 @@ using System.Collections;               //Not Used - Example Only
 using wdbnet20;
 using QDBUsers;
 using ZaldeRia.Diagnostics;
+using ZaldeRia.Quarantine;
 
 namespace FenraLor
 {
@@ -149,7 +150,7 @@ namespace FenraLor
                     // below must match the placeholder order: the return value first, then the
                     // nine procedure arguments, ending with the servID output at index 9.
                     srvCmd = new OdbcCommand("{? = CALL CreateServer(?, ?, ?, ?, ?, ?, ?, ?, ?)}", srvConn);
-                    srvCmd.CommandTimeout = 300;
+                    srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                     srvCmd.CommandType = CommandType.StoredProcedure;
 
                     srvCmd.Parameters.Add("@RETURN_VALUE", OdbcType.Int).Direction = ParameterDirection.ReturnValue;
@@ -217,7 +218,7 @@ namespace FenraLor
                     // Positional binding: return value at 0, then srvID, archDir, failExist, and
                     // the archID output at index 4.
                     srvCmd = new OdbcCommand("{? = CALL CreateArchive(?, ?, ?, ?)}", srvConn);
-                    srvCmd.CommandTimeout = 300;
+                    srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                     srvCmd.CommandType = CommandType.StoredProcedure;
 
                     srvCmd.Parameters.Add("@RETURN_VALUE", OdbcType.Int).Direction = ParameterDirection.ReturnValue;
@@ -278,7 +279,7 @@ namespace FenraLor
                     // Calls CreateServer, not a separate update procedure. Setting failNExist to
                     // true below makes it act on an existing server only.
                     srvCmd = new OdbcCommand("{? = CALL CreateServer(?, ?, ?, ?, ?, ?, ?, ?, ?)}", srvConn);
-                    srvCmd.CommandTimeout = 300;
+                    srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                     srvCmd.CommandType = CommandType.StoredProcedure;
 
                     srvCmd.Parameters.Add("@RETURN_VALUE", OdbcType.Int).Direction = ParameterDirection.ReturnValue;
@@ -346,7 +347,7 @@ namespace FenraLor
                     if (bMarkAsDel == true)
                     {
                         srvCmd = new OdbcCommand("{ CALL MarkSrvAsDeleted(?)}", srvConn);
-                        srvCmd.CommandTimeout = 300;
+                        srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                         srvCmd.CommandType = CommandType.StoredProcedure;
 
                         srvCmd.Parameters.Add("@servID", OdbcType.Int).Value = iSrvID;
@@ -355,7 +356,7 @@ namespace FenraLor
                     else
                     {
                         srvCmd = new OdbcCommand("{? = CALL RemoveSrv(?, ?)}", srvConn);
-                        srvCmd.CommandTimeout = 300;
+                        srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                         srvCmd.CommandType = CommandType.StoredProcedure;
 
                         srvCmd.Parameters.Add("@RETURN_VALUE", OdbcType.Int).Direction = ParameterDirection.ReturnValue;
@@ -560,7 +561,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 // Positional ODBC binding again. The Add order below fixes what each '?' receives,
                 // and it differs from the SELECT column order: LogPath, KRptPath and ARplyRpt come
                 // before Body. Reordering either list silently shifts values into the wrong
@@ -681,7 +682,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 // The '?' placeholders bind in Add order: ID, Size, EmailID, AttachName,
                 // MediaType.
                 srvCmdEmail.CommandText = "{ CALL CreateAttach (?, ?, ?, ?, ?) }";
@@ -765,7 +766,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmdEmail.CommandText = "{ CALL CreateHdr (?, ?, ?, ?) }";
                 srvCmdEmail.CommandType = CommandType.StoredProcedure;
                 if (txn != null)
@@ -844,7 +845,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmdEmail.CommandText = "{ CALL CreateRcp (?, ?, ?) }";
                 srvCmdEmail.CommandType = CommandType.StoredProcedure;
                 if (txn != null)
@@ -922,7 +923,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmdEmail.CommandText = "{ CALL CreateSender (?, ?, ?) }";
                 srvCmdEmail.CommandType = CommandType.StoredProcedure;
                 if (txn != null)
@@ -1005,7 +1006,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmdEmail.CommandText = "{ CALL CreateRule (?, ?, ?, ?, ?) }";
                 srvCmdEmail.CommandType = CommandType.StoredProcedure;
                 if (txn != null)
@@ -1091,7 +1092,7 @@ namespace FenraLor
 
                 OdbcCommand srvCmdEmail = new OdbcCommand();
                 srvCmdEmail.Connection = srvConn;
-                srvCmdEmail.CommandTimeout = 300;
+                srvCmdEmail.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmdEmail.CommandText = "{ Call CreateHit (?, ?, ?, ?, ?) }";
                 srvCmdEmail.CommandType = CommandType.StoredProcedure;
                 if (txn != null)
@@ -1233,7 +1234,7 @@ namespace FenraLor
                     // 0xA maps to sqlserver2008 below.
                     OdbcCommand srvCmd = new OdbcCommand("select @@microsoftversion / 0x01000000", srvConn);
                     srvCmd.CommandType = CommandType.Text;
-                    srvCmd.CommandTimeout = 300;
+                    srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
 
                     scalarOut = srvCmd.ExecuteScalar();
                 }
@@ -1305,7 +1306,7 @@ namespace FenraLor
                 srvConn.Open();
 
                 OdbcCommand srvCmd = new OdbcCommand("{CALL ModeratorInfoGet}", srvConn);
-                srvCmd.CommandTimeout = 300;
+                srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmd.CommandType = CommandType.StoredProcedure;
 
                 OdbcDataAdapter srvAdap = new OdbcDataAdapter(srvCmd);
@@ -1381,7 +1382,7 @@ namespace FenraLor
                 srvConn.Open();
 
                 OdbcCommand srvCmd = new OdbcCommand("{CALL ServerInfoGet(?)}", srvConn);
-                srvCmd.CommandTimeout = 300;
+                srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmd.CommandType = CommandType.StoredProcedure;
                 srvCmd.Parameters.Add("@servName", OdbcType.NVarChar).Value = sSrvName;
 
@@ -1461,7 +1462,7 @@ namespace FenraLor
 
                 // Create and Fill Data Sets
                 OdbcCommand srvCmd = new OdbcCommand("{CALL ServerInfoGet(?)}", srvConn);
-                srvCmd.CommandTimeout = 300;
+                srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmd.CommandType = CommandType.StoredProcedure;
                 srvCmd.Parameters.Add("@servName", OdbcType.NVarChar).Value = sName;
 
@@ -1536,7 +1537,7 @@ namespace FenraLor
                 srvConn.Open();
                 
                 OdbcCommand srvCmd = new OdbcCommand("{CALL ServerNameGet(?)}", srvConn);
-                srvCmd.CommandTimeout = 300;
+                srvCmd.CommandTimeout = QConst.CMD_TIMEOUT;
                 srvCmd.CommandType = CommandType.StoredProcedure;
                 srvCmd.Parameters.Add("@servID", OdbcType.Int).Value = iSrvID;
 

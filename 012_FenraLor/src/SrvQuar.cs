@@ -1158,27 +1158,27 @@ namespace FenraLor
                         // Emails go first and rules go before matches, because later tables refer
                         // to EmailID or RuleID. Emails use batches of 100, likely because each row
                         // carries a body. The other tables use batches of 400.
-                        do { sLastID = UploadEmails(cacheConn, srvConn, sqlTxn, 100, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadEmails(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_EML_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         // Each table keeps its own ID sequence, so the cursor is reset to null
                         // before each loop.
                         sLastID = null;
-                        do { sLastID = UploadAttach(cacheConn, srvConn, sqlTxn, 400, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadAttach(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         sLastID = null;
-                        do { sLastID = UploadHeader(cacheConn, srvConn, sqlTxn, 400, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadHeader(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         sLastID = null;
-                        do { sLastID = UploadRecipient(cacheConn, srvConn, sqlTxn, 400, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadRecipient(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         sLastID = null;
-                        do { sLastID = UploadSender(cacheConn, srvConn, sqlTxn, 400, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadSender(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         sLastID = null;
-                        do { sLastID = UploadRule(cacheConn, srvConn, sqlTxn, 400, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadRule(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         sLastID = null;
-                        do { sLastID = UploadMatch(cacheConn, srvConn, sqlTxn, 400, sLastID); } while (sLastID != null);
+                        do { sLastID = UploadMatch(cacheConn, srvConn, sqlTxn, QConst.UPLOAD_BATCH_SIZE, sLastID); } while (sLastID != null);
 
                         // End Transaction: Update DB to reflect changes
                         sqlTxn.Commit();

@@ -423,20 +423,20 @@ namespace FenraLor
                 int index_ID = cacheTbl.Columns.IndexOf("ID");
                 int index_ArchPath = cacheTbl.Columns.IndexOf("ArchPath");
                 // Holds the server archive ID returned by CreateArchive, not a column index.
-                int index_newID = 0;
+                int iNewArchID = 0;
 
                 // Create new Archive paths on server
                 foreach (DataRow cacheRow in cacheTbl.Rows)
                 {
                     // Each call opens its own server connection outside the upload transaction.
-                    index_newID = CreateArchive((string)cacheRow[index_ArchPath], iSrvID);
-                    if (index_newID < 0)
+                    iNewArchID = CreateArchive((string)cacheRow[index_ArchPath], iSrvID);
+                    if (iNewArchID < 0)
                         throw new COMException("Unable to Read/Create Archive record for path: " + (string)cacheRow[index_ArchPath]);
 
                     // Overwriting ID marks the row Modified. The adapter Update below therefore
                     // runs UpdateCommand once for each row. Rows that are still unchanged would be
                     // skipped.
-                    cacheRow[index_ID] = index_newID;
+                    cacheRow[index_ID] = iNewArchID;
                 }
 
                 // Update Cache

@@ -298,11 +298,11 @@ namespace InstAgents
                 // default stays.
                 pSPI = pRes.Properties["Enabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    bEnabled = (bool)(System.Boolean)pSPI.Value;
+                    bEnabled = (bool)pSPI.Value;
 
                 pSPI = pRes.Properties["Priority"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Int32))
-                    iPrio = (int)(System.Int32)pSPI.Value;
+                    iPrio = (int)pSPI.Value;
 
                 pSPI = pRes.Properties["TransportAgentFactory"];
                 if (pSPI != null && pSPI.Value != null) sFactory = pSPI.Value.ToString();
@@ -399,31 +399,31 @@ namespace InstAgents
 
                 pSPI = pRes.Properties["Enabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    exchProps.bIMFOn = (bool)(System.Boolean)pSPI.Value;
+                    exchProps.bIMFOn = (bool)pSPI.Value;
 
                 pSPI = pRes.Properties["SCLQuarantineEnabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    exchProps.bQuarOn = (bool)(System.Boolean)pSPI.Value;
+                    exchProps.bQuarOn = (bool)pSPI.Value;
 
                 pSPI = pRes.Properties["SCLRejectEnabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    exchProps.bRejOn = (bool)(System.Boolean)pSPI.Value;
+                    exchProps.bRejOn = (bool)pSPI.Value;
 
                 pSPI = pRes.Properties["SCLDeleteEnabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    exchProps.bDelOn = (bool)(System.Boolean)pSPI.Value;
+                    exchProps.bDelOn = (bool)pSPI.Value;
 
                 pSPI = pRes.Properties["SCLQuarantineThreshold"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Int32))
-                    exchProps.iQuarLevel = (int)(System.Int32)pSPI.Value;
+                    exchProps.iQuarLevel = (int)pSPI.Value;
 
                 pSPI = pRes.Properties["SCLRejectThreshold"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Int32))
-                    exchProps.iRejLevel = (int)(System.Int32)pSPI.Value;
+                    exchProps.iRejLevel = (int)pSPI.Value;
 
                 pSPI = pRes.Properties["SCLDeleteThreshold"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Int32))
-                    exchProps.iDelLevel = (int)(System.Int32)pSPI.Value;
+                    exchProps.iDelLevel = (int)pSPI.Value;
 
                 pSPI = pRes.Properties["QuarantineMailbox"];
                 if (pSPI != null && pSPI.Value != null)
@@ -528,7 +528,7 @@ namespace InstAgents
                 
                 pSPI = pRes.Properties["ExternalDNSAdapterEnabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    exchProps.bAdaptorDns = (bool)(System.Boolean)pSPI.Value;
+                    exchProps.bAdaptorDns = (bool)pSPI.Value;
 
                 pSPI = pRes.Properties["ExternalDNSAdapterGuid"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Guid))
@@ -587,7 +587,7 @@ namespace InstAgents
 
                 pSPI = pRes.Properties["Enabled"];
                 if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                    bCFEnabled = (bool)(System.Boolean)pSPI.Value;
+                    bCFEnabled = (bool)pSPI.Value;
 
 
                 // Get List Providers Config State
@@ -605,15 +605,15 @@ namespace InstAgents
 
                         pSPI = pObj.Properties["Enabled"];
                         if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                            lProvider.bEnabled = (bool)(System.Boolean)pSPI.Value & bCFEnabled;
+                            lProvider.bEnabled = (bool)pSPI.Value & bCFEnabled;
 
                         pSPI = pObj.Properties["AnyMatch"];
                         if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Boolean))
-                            lProvider.bAnyMatch = (bool)(System.Boolean)pSPI.Value;
+                            lProvider.bAnyMatch = (bool)pSPI.Value;
 
                         pSPI = pObj.Properties["Name"];
                         if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.String))
-                            lProvider.sProviderName = (string)(System.String)pSPI.Value;
+                            lProvider.sProviderName = (string)pSPI.Value;
 
                         pSPI = pObj.Properties["LookupDomain"];
                         if (pSPI != null && pSPI.Value != null)
@@ -626,7 +626,7 @@ namespace InstAgents
                         
                         pSPI = pObj.Properties["Priority"];
                         if (pSPI != null && pSPI.Value != null && pSPI.Value.GetType() == typeof(System.Int32))
-                            lProvider.iPriority = (int)(System.Int32)pSPI.Value;
+                            lProvider.iPriority = (int)pSPI.Value;
 
                         pSPI = pObj.Properties["IPAddressesMatch"];
                         if (pSPI != null && pSPI.Value != null && pSPI.Value is ICollection<IPAddress>)

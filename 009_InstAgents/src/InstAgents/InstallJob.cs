@@ -135,7 +135,7 @@ namespace InstAgents
                     "SOFTWARE\\Microsoft\\Powershell\\1");
                 if (hKey != null)
                 {
-                    object regValue = (object)hKey.GetValue("Install");
+                    object regValue = hKey.GetValue("Install");
 
                     if (regValue != null && hKey.GetValueKind("Install")
                         == RegistryValueKind.DWord)

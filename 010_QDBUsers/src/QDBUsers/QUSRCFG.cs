@@ -36,14 +36,14 @@ namespace QDBUsers
                 //loop over users from master collection...
                 foreach (IWDBRec master in lpMaster)
                 {
-                    iMasterId = (int)master.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ID);
+                    iMasterId = (int)master.get_PropDat(WDBID.WDBID_QUSR_USR_ID);
 
                     if (iMasterId != -1)
                     {
                         //loop over users from new collection, matching ids
                         foreach (IWDBRec newRec in lpNew)
                         {
-                            iNewId = (int)newRec.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ID);
+                            iNewId = (int)newRec.get_PropDat(WDBID.WDBID_QUSR_USR_ID);
 
                             if (iMasterId == iNewId)
                                 break;
@@ -78,12 +78,12 @@ namespace QDBUsers
             {
                 // When SRV_ACC is true no per-server rows are written, because the user already
                 // has access to all servers; CreateUser sets it to true by default.
-                if (!(bool)usrRec.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_ACC))
+                if (!(bool)usrRec.get_PropDat(WDBID.WDBID_QUSR_SRV_ACC))
                 {
                     //iterate over servers...
-                    foreach (Object s in (IWDBCollection)usrRec.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_LST))
+                    foreach (Object s in (IWDBCollection)usrRec.get_PropDat(WDBID.WDBID_QUSR_SRV_LST))
                     {
-                        iSrvId = (int)(((IWDBRec)s).get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_ID));
+                        iSrvId = (int)(((IWDBRec)s).get_PropDat(WDBID.WDBID_QUSR_SRV_ID));
 
                         // A negative server id marks a server that was never saved to the
                         // database, so a user linked to it cannot be written and InvalidData is
@@ -102,7 +102,7 @@ namespace QDBUsers
                 }
 
                 //iterate over ad-objects...
-                foreach (IWDBRec obj in (IWDBCollection)usrRec.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_LST))
+                foreach (IWDBRec obj in (IWDBCollection)usrRec.get_PropDat(WDBID.WDBID_QUSR_OBJ_LST))
                 {
                     // iObjId from this insert links each address of the object to its object row
                     // in the inner loop, so the object row must be written before its addresses.
@@ -112,7 +112,7 @@ namespace QDBUsers
                         throw new System.Exception("Exit");
 
                     //iterate over obj explicit email list...
-                    foreach (IWDBRec em in (IWDBCollection)obj.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST))
+                    foreach (IWDBRec em in (IWDBCollection)obj.get_PropDat(WDBID.WDBID_QEML_ADDR_LST))
                     {
                         retVal = qusrWrite.AddUsrEml(srvConn, txn, iUserId, iObjId, em, out iEmlId);
 
@@ -122,12 +122,12 @@ namespace QDBUsers
                 }
 
                 //iterate over user explicit email list...
-                foreach (IWDBRec em in (IWDBCollection)usrRec.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST))
+                foreach (IWDBRec em in (IWDBCollection)usrRec.get_PropDat(WDBID.WDBID_QEML_ADDR_LST))
                 {
                     // Read-only addresses belong to a directory object and are written in the
                     // object loop above; skipping them here keeps each address from being inserted
                     // twice.
-                    if (!(bool)em.get_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO))
+                    if (!(bool)em.get_PropDat(WDBID.WDBID_QEML_OBJ_RO))
                     {
                         // -1 as the object id marks an address that was entered by hand and does
                         // not belong to any directory object.
@@ -166,11 +166,11 @@ namespace QDBUsers
                 //loop over users from new collection...
                 foreach (IWDBRec newUsr in lpNew)
                 {
-                    iNewId = (int)newUsr.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ID);
+                    iNewId = (int)newUsr.get_PropDat(WDBID.WDBID_QUSR_USR_ID);
 
                     // A negative id means the user is not in the database yet; an empty password
                     // also skips the user, so a new user is never inserted without one.
-                    if (iNewId < 0 && ((String)newUsr.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_PASSWD)).Length != 0)
+                    if (iNewId < 0 && ((String)newUsr.get_PropDat(WDBID.WDBID_QUSR_USR_PASSWD)).Length != 0)
                     {
                         using (System.Data.Odbc.OdbcTransaction qTran = srvConn.BeginTransaction())
                         {
@@ -211,20 +211,20 @@ namespace QDBUsers
                 //loop over users from master collection...
                 foreach (IWDBRec master in lpMaster)
                 {
-                    iMasterId = (int)master.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ID);
+                    iMasterId = (int)master.get_PropDat(WDBID.WDBID_QUSR_USR_ID);
 
                     if (iMasterId >= 0)
                     {
                         //loop over users from new collection, matching ids
                         foreach (IWDBRec newRec in lpNew)
                         {
-                            iNewId = (int)newRec.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ID);
+                            iNewId = (int)newRec.get_PropDat(WDBID.WDBID_QUSR_USR_ID);
 
                             if (iMasterId == iNewId)
                             {
                                 // Equal row versions mean the user has not changed since it was
                                 // read, so nothing is written for it.
-                                if (((String)master.get_PropDat((WDBID)WDBID.WDBID_QUSR_ROW_VER)).CompareTo((String)newRec.get_PropDat((WDBID)WDBID.WDBID_QUSR_ROW_VER)) == 0)
+                                if (((String)master.get_PropDat(WDBID.WDBID_QUSR_ROW_VER)).CompareTo((String)newRec.get_PropDat(WDBID.WDBID_QUSR_ROW_VER)) == 0)
                                     break;
 
                                 //delete and re-add any users who were changed...
@@ -281,8 +281,8 @@ namespace QDBUsers
                     throw new System.Exception("Unable to login to the Quarantine DB.");
                 }
 
-                IWDBCollection qMaster = (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_MST_LST);
-                IWDBCollection qUsers = (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_LST);
+                IWDBCollection qMaster = (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_MST_LST);
+                IWDBCollection qUsers = (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_USR_LST);
 
                 // The connection always uses SQL login with the service account credentials read
                 // above; Windows authentication is not used for writes.
@@ -381,11 +381,11 @@ namespace QDBUsers
 
                 // TAR_LIST is set to the value of USR_LST_REF so that it holds the list of users
                 // just read.
-                recQUsrs.set_PropDat((WDBID)WDBID.WDBID_QUSR_TAR_LIST, recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_LST_REF));
+                recQUsrs.set_PropDat(WDBID.WDBID_QUSR_TAR_LIST, recQUsrs.get_PropDat(WDBID.WDBID_QUSR_USR_LST_REF));
 
                 if (QH.m_log.Enable)
                 {
-                    bool bDirty = (bool)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_DIRTY);
+                    bool bDirty = (bool)recQUsrs.get_PropDat(WDBID.WDBID_DIRTY);
                 }
             }
             catch (System.Exception ex)
@@ -457,13 +457,13 @@ namespace QDBUsers
 
         static private void removeObjEmls(IWDBRec user, String sADDN)
         {
-            IWDBCollection adEmls = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST);
+            IWDBCollection adEmls = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QEML_ADDR_LST);
 
             // The loop walks backwards, so removing index i - 1 leaves the lower, unvisited
             // indexes where they are; a forward loop would skip the element after each removal.
             for (int i = adEmls.Count; i > 0; i--)
             {
-                if (String.Compare((String)((IWDBRec)adEmls[i - 1]).get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_DN), sADDN, true) == 0)
+                if (String.Compare((String)((IWDBRec)adEmls[i - 1]).get_PropDat(WDBID.WDBID_QEML_ADDR_DN), sADDN, true) == 0)
                     adEmls.Remove(i - 1);
             }
         }//removeObjEmls()...
@@ -472,8 +472,8 @@ namespace QDBUsers
         {
             QRET retVal = QRET.Success;
 
-            String sADDN = (String)adObj.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN);
-            IWDBCollection objEmls = (IWDBCollection)adObj.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST);
+            String sADDN = (String)adObj.get_PropDat(WDBID.WDBID_QUSR_OBJ_DN);
+            IWDBCollection objEmls = (IWDBCollection)adObj.get_PropDat(WDBID.WDBID_QEML_ADDR_LST);
 
             // All addresses tied to this DN are removed before the current list is added again, so
             // addresses that the object no longer has disappear.
@@ -481,7 +481,7 @@ namespace QDBUsers
 
             foreach (IWDBRec em in objEmls)
             {
-                retVal = AddUserEml(user, sADDN, (String)em.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP));
+                retVal = AddUserEml(user, sADDN, (String)em.get_PropDat(WDBID.WDBID_QEML_ADDR_SMTP));
 
                 if (retVal != QRET.Success)
                     break;
@@ -505,7 +505,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -525,7 +525,7 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.logDETAIL, "ADDING Email: " + sEmail);
                 
                 //IWDBCollection -firsts see if we can re-use a recored collection item w/o adding a new record...
-                IWDBCollection adEmls = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST);
+                IWDBCollection adEmls = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QEML_ADDR_LST);
                 IWDBRec adEmail = null;
                 int iEmlCnt = adEmls.Count;
                 int i = 0;
@@ -536,14 +536,14 @@ namespace QDBUsers
 
                     // Addresses are matched without regard to case, so "A@x" and "a@x" count as
                     // one entry.
-                    if (String.Compare((String)adEmail.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP), sEmail, true) == 0)
+                    if (String.Compare((String)adEmail.get_PropDat(WDBID.WDBID_QEML_ADDR_SMTP), sEmail, true) == 0)
                         break;
                 }
 
                 if (i < iEmlCnt)
                 {
                     // found existing email record...
-                    bReadOnly = (bool)adEmail.get_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO);
+                    bReadOnly = (bool)adEmail.get_PropDat(WDBID.WDBID_QEML_OBJ_RO);
 
                     // An existing address is replaced when it is added by hand (empty DN) or when
                     // the stored one is read-only, so a directory entry can take over any address.
@@ -552,11 +552,11 @@ namespace QDBUsers
                     if (sADDN.Length == 0 || bReadOnly)
                     {
                         adEmail.Clear();
-                        adEmail.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP, sEmail);
+                        adEmail.set_PropDat(WDBID.WDBID_QEML_ADDR_SMTP, sEmail);
                         // RO is true exactly when a DN is given, so a directory address is
                         // read-only and a hand-entered one is editable.
-                        adEmail.set_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO, sADDN.Length > 0);
-                        adEmail.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_DN, sADDN);
+                        adEmail.set_PropDat(WDBID.WDBID_QEML_OBJ_RO, sADDN.Length > 0);
+                        adEmail.set_PropDat(WDBID.WDBID_QEML_ADDR_DN, sADDN);
                     }
                     else
                     {
@@ -569,9 +569,9 @@ namespace QDBUsers
                     adEmail = new WDBRecClass();
 
                     adEmail.SetType(WDBID.WDBID_QEML_REC);
-                    adEmail.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP, sEmail);
-                    adEmail.set_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO, sADDN.Length > 0);
-                    adEmail.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_DN, sADDN);
+                    adEmail.set_PropDat(WDBID.WDBID_QEML_ADDR_SMTP, sEmail);
+                    adEmail.set_PropDat(WDBID.WDBID_QEML_OBJ_RO, sADDN.Length > 0);
+                    adEmail.set_PropDat(WDBID.WDBID_QEML_ADDR_DN, sADDN);
 
                     adEmls.Add(adEmail);
                 }
@@ -609,19 +609,19 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
                 }
 
-                if ((int)adObj.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_OBJ_REC)
+                if ((int)adObj.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_OBJ_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("AD Object Record Expected.");
                 }
 
-                ADDN = (String)adObj.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN);
+                ADDN = (String)adObj.get_PropDat(WDBID.WDBID_QUSR_OBJ_DN);
                 if (ADDN.Length == 0)
                 {
                     retVal = QRET.InvalidData;
@@ -630,7 +630,7 @@ namespace QDBUsers
 
                 QH.m_log.LogMessage(LogType.logDETAIL, "ADDING AD Object: " + ADDN);
 
-                IWDBCollection adObjs = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_LST);
+                IWDBCollection adObjs = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QUSR_OBJ_LST);
                 IWDBRec matchObj = null;
                 int iSrvCnt = adObjs.Count;
                 int i = 0;
@@ -639,14 +639,14 @@ namespace QDBUsers
                 {
                     matchObj = (IWDBRec)adObjs[i];
 
-                    if (String.Compare((String)matchObj.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN), ADDN, true) == 0)
+                    if (String.Compare((String)matchObj.get_PropDat(WDBID.WDBID_QUSR_OBJ_DN), ADDN, true) == 0)
                         break;
                 }
 
                 if (i < iSrvCnt)
                 {
-                    String matchHash = (String)matchObj.get_PropDat((WDBID)WDBID.WDBID_QEML_ROW_VER);
-                    String curSrvrHash = (String)adObj.get_PropDat((WDBID)WDBID.WDBID_QEML_ROW_VER);
+                    String matchHash = (String)matchObj.get_PropDat(WDBID.WDBID_QEML_ROW_VER);
+                    String curSrvrHash = (String)adObj.get_PropDat(WDBID.WDBID_QEML_ROW_VER);
 
                     // The existing object is replaced only when its row version differs; it is
                     // removed and appended, so it moves to the end of the list.
@@ -698,13 +698,13 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
+                if ((int)recQUsrs.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User List Record Expected.");
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -717,7 +717,7 @@ namespace QDBUsers
                 }
 
                 //look up the specified server...
-                IWDBCollection qSrvrs = (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_LST);
+                IWDBCollection qSrvrs = (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_SRV_LST);
                 IWDBRec qSrvr = null;
                 int iSrvCnt = qSrvrs.Count;
                 int i = 0;
@@ -726,7 +726,7 @@ namespace QDBUsers
                 {
                     qSrvr = (IWDBRec)qSrvrs[i];
 
-                    if (String.Compare((String)qSrvr.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_QNAME), sSrvQName, true) == 0)
+                    if (String.Compare((String)qSrvr.get_PropDat(WDBID.WDBID_QUSR_SRV_QNAME), sSrvQName, true) == 0)
                         break;
                 }
 
@@ -741,7 +741,7 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.logDETAIL, "ADDING Server: " + sSrvQName);
 
                 //lookup the server from the user...
-                IWDBCollection userSrvs = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_LST);
+                IWDBCollection userSrvs = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QUSR_SRV_LST);
                 IWDBRec userSrv = null;
                 iSrvCnt = userSrvs.Count;
                 i = 0;
@@ -750,14 +750,14 @@ namespace QDBUsers
                 {
                     userSrv = (IWDBRec)userSrvs[i];
 
-                    if (String.Compare((String)userSrv.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_QNAME), sSrvQName, true) == 0)
+                    if (String.Compare((String)userSrv.get_PropDat(WDBID.WDBID_QUSR_SRV_QNAME), sSrvQName, true) == 0)
                         break;
                 }
 
                 if (i < iSrvCnt)
                 {
-                    String currSrvHash = (String)userSrv.get_PropDat((WDBID)WDBID.WDBID_QEML_ROW_VER);
-                    String curSrvrHash = (String)qSrvr.get_PropDat((WDBID)WDBID.WDBID_QEML_ROW_VER);
+                    String currSrvHash = (String)userSrv.get_PropDat(WDBID.WDBID_QEML_ROW_VER);
+                    String curSrvrHash = (String)qSrvr.get_PropDat(WDBID.WDBID_QEML_ROW_VER);
 
                     // The server is replaced only when its row version differs; a changed server
                     // moves to the end of the user's list.
@@ -803,7 +803,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -817,7 +817,7 @@ namespace QDBUsers
 
                 QH.m_log.LogMessage(LogType.logDETAIL, "REMOVING Email: " + sEmail);
 
-                IWDBCollection adEmls = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST);
+                IWDBCollection adEmls = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QEML_ADDR_LST);
                 IWDBRec adEmail = null;
                 int iEmlCnt = adEmls.Count;
                 int i = 0;
@@ -826,7 +826,7 @@ namespace QDBUsers
                 {
                     adEmail = (IWDBRec)adEmls[i];
 
-                    if (String.Compare((String)adEmail.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP), sEmail, true) == 0)
+                    if (String.Compare((String)adEmail.get_PropDat(WDBID.WDBID_QEML_ADDR_SMTP), sEmail, true) == 0)
                         break;
                 }
 
@@ -834,7 +834,7 @@ namespace QDBUsers
                 {
                     // Read-only addresses come from a directory object and are kept; they go away
                     // only when the object is removed or refreshed.
-                    if (!(bool)adEmail.get_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO))
+                    if (!(bool)adEmail.get_PropDat(WDBID.WDBID_QEML_OBJ_RO))
                     {
                         adEmls.Remove(i);
                     }
@@ -875,7 +875,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -890,13 +890,13 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.logDETAIL, "REMOVING AD Object: " + sAD_DN);
 
                 //look up the specified ad object...
-                IWDBCollection adObjs = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_LST);
+                IWDBCollection adObjs = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QUSR_OBJ_LST);
                 int iSrvCnt = adObjs.Count;
                 int i = 0;
 
                 for (; i < iSrvCnt; i++)
                 {
-                    if (String.Compare((String)((IWDBRec)adObjs[i]).get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN), sAD_DN, true) == 0)
+                    if (String.Compare((String)((IWDBRec)adObjs[i]).get_PropDat(WDBID.WDBID_QUSR_OBJ_DN), sAD_DN, true) == 0)
                     {
                         adObjs.Remove(i);
                         break;
@@ -941,7 +941,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -956,13 +956,13 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.logDETAIL, "REMOVING Server: " + sSrvQName);
 
                 //look up the specified server...
-                IWDBCollection userSrvs = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_LST);
+                IWDBCollection userSrvs = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QUSR_SRV_LST);
                 int iSrvCnt = userSrvs.Count;
                 int i = 0;
 
                 for (; i < iSrvCnt; i++)
                 {
-                    if (String.Compare((String)((IWDBRec)userSrvs[i]).get_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_QNAME), sSrvQName, true) == 0)
+                    if (String.Compare((String)((IWDBRec)userSrvs[i]).get_PropDat(WDBID.WDBID_QUSR_SRV_QNAME), sSrvQName, true) == 0)
                     {
                         userSrvs.Remove(i);
                         break;
@@ -1001,7 +1001,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -1016,13 +1016,13 @@ namespace QDBUsers
                 QH.m_log.LogMessage(LogType.logDETAIL, "DETACHING AD Object: " + sAD_DN);
 
                 //look up the specified ad object...
-                IWDBCollection adObjs = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_LST);
+                IWDBCollection adObjs = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QUSR_OBJ_LST);
                 int iSrvCnt = adObjs.Count;
                 int i = 0;
 
                 for (; i < iSrvCnt; i++)
                 {
-                    if (String.Compare((String)((IWDBRec)adObjs[i]).get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN), sAD_DN, true) == 0)
+                    if (String.Compare((String)((IWDBRec)adObjs[i]).get_PropDat(WDBID.WDBID_QUSR_OBJ_DN), sAD_DN, true) == 0)
                     {
                         adObjs.Remove(i);
                         break;
@@ -1034,7 +1034,7 @@ namespace QDBUsers
                 if (i < iSrvCnt)
                 {
                     //have to edit the objs in collection so client can know to send edits next time...
-                    adObjs = (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST);
+                    adObjs = (IWDBCollection)user.get_PropDat(WDBID.WDBID_QEML_ADDR_LST);
                     IWDBRec adObj = null;
                     iSrvCnt = adObjs.Count;
                     i = 0;
@@ -1043,10 +1043,10 @@ namespace QDBUsers
                     {
                         adObj = (IWDBRec)adObjs[i];
 
-                        if (String.Compare((String)adObj.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_DN), sAD_DN, true) == 0)
+                        if (String.Compare((String)adObj.get_PropDat(WDBID.WDBID_QEML_ADDR_DN), sAD_DN, true) == 0)
                         {
-                            adObj.set_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO, false);
-                            adObj.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_DN, "");
+                            adObj.set_PropDat(WDBID.WDBID_QEML_OBJ_RO, false);
+                            adObj.set_PropDat(WDBID.WDBID_QEML_ADDR_DN, "");
                         }
                     }
                 }
@@ -1092,15 +1092,15 @@ namespace QDBUsers
 
                     // A password change marks the user dirty so the new password is saved.
                     user.set_PropDat(propId, value);
-                    user.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_DIRTY, true);
-                    user.set_PropDat((WDBID)WDBID.WDBID_QUSR_ROW_VER, Guid.NewGuid().ToString());
+                    user.set_PropDat(WDBID.WDBID_QUSR_USR_DIRTY, true);
+                    user.set_PropDat(WDBID.WDBID_QUSR_ROW_VER, Guid.NewGuid().ToString());
                 }
                 else // pass all other property changes through..
                 {
                     // A changed user gets a new row version, which EditQDBUsers compares with the
                     // version read.
                     user.set_PropDat(propId, value);
-                    user.set_PropDat((WDBID)WDBID.WDBID_QUSR_ROW_VER, Guid.NewGuid().ToString());
+                    user.set_PropDat(WDBID.WDBID_QUSR_ROW_VER, Guid.NewGuid().ToString());
                 }
             }
             finally
@@ -1126,15 +1126,15 @@ namespace QDBUsers
                 retVal = new WDBRecClass();
 
                 retVal.SetType(WDBID.WDBID_QUSR_USR_REC);
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ID, -1);
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_NAME, sName);
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_PASSWD, sPass);
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_DIRTY, true);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_ID, -1);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_NAME, sName);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_PASSWD, sPass);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_DIRTY, true);
                 // New users start with id -1, so AddQDBUsers sees them as not yet in the database;
                 // they are enabled and have access to all servers.
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_ACC, 4612);
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_USR_EN, true);
-                retVal.set_PropDat((WDBID)WDBID.WDBID_QUSR_SRV_ACC, true);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_ACC, 4612);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_EN, true);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_SRV_ACC, true);
             }
             finally
             {
@@ -1159,7 +1159,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
+                if ((int)recQUsrs.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Config Record Expected.");
@@ -1172,7 +1172,7 @@ namespace QDBUsers
                 }
 
                 //look up the specified user...
-                IWDBCollection adUsers = (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_LST);
+                IWDBCollection adUsers = (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_USR_LST);
                 IWDBRec adUsr = null;
                 int iUsrCnt = adUsers.Count;
                 int i = 0;
@@ -1181,7 +1181,7 @@ namespace QDBUsers
                 {
                     adUsr = (IWDBRec)adUsers[i];
 
-                    if (String.Compare((String)adUsr.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_NAME), sName, true) == 0)
+                    if (String.Compare((String)adUsr.get_PropDat(WDBID.WDBID_QUSR_USR_NAME), sName, true) == 0)
                     {
                         // Names are compared without regard to case, and the first match wins;
                         // null is returned when no user matches.
@@ -1222,23 +1222,23 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
+                if ((int)recQUsrs.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User List Record Expected.");
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
                 }
 
-                String addUsrName = (String)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_NAME);
+                String addUsrName = (String)user.get_PropDat(WDBID.WDBID_QUSR_USR_NAME);
 
                 QH.m_log.LogMessage(LogType.logDETAIL, "ADDING User: " + addUsrName);
 
-                IWDBCollection adUsers = (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_LST);
+                IWDBCollection adUsers = (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_USR_LST);
                 IWDBRec matchUsr = null;
                 int iUsrCnt = adUsers.Count;
                 int i = 0;
@@ -1247,14 +1247,14 @@ namespace QDBUsers
                 {
                     matchUsr = (IWDBRec)adUsers[i];
 
-                    if (String.Compare((String)matchUsr.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_NAME), addUsrName, true) == 0)
+                    if (String.Compare((String)matchUsr.get_PropDat(WDBID.WDBID_QUSR_USR_NAME), addUsrName, true) == 0)
                         break;
                 }
 
                 if (i < iUsrCnt)
                 {
-                    String matchHash = (String)matchUsr.get_PropDat((WDBID)WDBID.WDBID_QEML_ROW_VER);
-                    String curSrvrHash = (String)user.get_PropDat((WDBID)WDBID.WDBID_QEML_ROW_VER);
+                    String matchHash = (String)matchUsr.get_PropDat(WDBID.WDBID_QEML_ROW_VER);
+                    String curSrvrHash = (String)user.get_PropDat(WDBID.WDBID_QEML_ROW_VER);
 
                     // The stored user is replaced only when its row version differs; a matching
                     // name with the same version leaves the list unchanged.
@@ -1300,7 +1300,7 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
+                if ((int)recQUsrs.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
@@ -1314,13 +1314,13 @@ namespace QDBUsers
 
                 QH.m_log.LogMessage(LogType.logDETAIL, "REMOVING User: " + sName);
 
-                IWDBCollection adUsers = (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_LST);
+                IWDBCollection adUsers = (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_USR_LST);
                 int iUsrCnt = adUsers.Count;
                 int i = 0;
 
                 for (; i < iUsrCnt; i++)
                 {
-                    if (String.Compare((String)((IWDBRec)adUsers[i]).get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_NAME), sName, true) == 0)
+                    if (String.Compare((String)((IWDBRec)adUsers[i]).get_PropDat(WDBID.WDBID_QUSR_USR_NAME), sName, true) == 0)
                     {
                         adUsers.Remove(i);
                         break;
@@ -1359,13 +1359,13 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)adObj.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_OBJ_REC)
+                if ((int)adObj.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_OBJ_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("AD Object Record Expected.");
                 }
 
-                String sADDN = (String)adObj.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN);
+                String sADDN = (String)adObj.get_PropDat(WDBID.WDBID_QUSR_OBJ_DN);
                 DirectoryEntry ADObj = new DirectoryEntry(String.Concat("LDAP://", sADDN));
 
                 // The display name is taken from displayName, then name, then cn, using the first
@@ -1375,7 +1375,7 @@ namespace QDBUsers
 
                 if (sDispName != null && sDispName.Length > 0)
                 {
-                    adObj.set_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DISPNAME, sDispName);
+                    adObj.set_PropDat(WDBID.WDBID_QUSR_OBJ_DISPNAME, sDispName);
                 }
                 else
                 {
@@ -1383,18 +1383,18 @@ namespace QDBUsers
 
                     if (sDispName != null && sDispName.Length > 0)
                     {
-                        adObj.set_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DISPNAME, sDispName);
+                        adObj.set_PropDat(WDBID.WDBID_QUSR_OBJ_DISPNAME, sDispName);
                     }
                     else
                     {
                         sDispName = (String)ADObj.Properties["cn"].Value;
 
                         if (sDispName != null && sDispName.Length > 0)
-                            adObj.set_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DISPNAME, sDispName);
+                            adObj.set_PropDat(WDBID.WDBID_QUSR_OBJ_DISPNAME, sDispName);
                     }
                 }
 
-                IWDBCollection objAddr = (IWDBCollection)adObj.get_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_LST);
+                IWDBCollection objAddr = (IWDBCollection)adObj.get_PropDat(WDBID.WDBID_QEML_ADDR_LST);
 
                 // The loop counts down from Count to 1 and removes index i - 1, so removal never
                 // shifts an element that has not been visited yet.
@@ -1407,9 +1407,9 @@ namespace QDBUsers
                 WDBRecClass rec = new WDBRecClass();
 
                 rec.SetType(WDBID.WDBID_QEML_REC);
-                rec.set_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_ID, -1);
-                rec.set_PropDat((WDBID)WDBID.WDBID_QEML_OBJ_RO, true);
-                rec.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_DN, sADDN);
+                rec.set_PropDat(WDBID.WDBID_QEML_OBJ_ID, -1);
+                rec.set_PropDat(WDBID.WDBID_QEML_OBJ_RO, true);
+                rec.set_PropDat(WDBID.WDBID_QEML_ADDR_DN, sADDN);
 
                 //repopulate addresses into the collection...
                 PropertyValueCollection proxyAddrs = ADObj.Properties["proxyAddresses"];
@@ -1425,7 +1425,7 @@ namespace QDBUsers
                         // are ignored.
                         if (S.StartsWith("smtp:", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            rec.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP, S.Substring("smtp:".Length).Trim());
+                            rec.set_PropDat(WDBID.WDBID_QEML_ADDR_SMTP, S.Substring("smtp:".Length).Trim());
                             objAddr.Add(rec);
                         }
                     }
@@ -1439,7 +1439,7 @@ namespace QDBUsers
 
                     if (sMail != null && sMail.Length > 0)
                     {
-                        rec.set_PropDat((WDBID)WDBID.WDBID_QEML_ADDR_SMTP, sMail);
+                        rec.set_PropDat(WDBID.WDBID_QEML_ADDR_SMTP, sMail);
                         objAddr.Add(rec);
                     }
                 }
@@ -1451,8 +1451,8 @@ namespace QDBUsers
                 // halves in the USN_DW and USN_SDW properties.
                 NativeMethods.HrReadADLargeInt(ADObj.Properties["usnChanged"].Value, out usnDw, out usnSdw);
 
-                adObj.set_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_USN_DW, usnDw);
-                adObj.set_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_USN_SDW, usnSdw);
+                adObj.set_PropDat(WDBID.WDBID_QUSR_OBJ_USN_DW, usnDw);
+                adObj.set_PropDat(WDBID.WDBID_QUSR_OBJ_USN_SDW, usnSdw);
             }
             catch (System.DirectoryServices.DirectoryServicesCOMException com)
             {
@@ -1492,14 +1492,14 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)user.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
+                if ((int)user.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_USR_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Record Expected.");
                 }
 
                 //iterate over all ad objects...
-                foreach (IWDBRec adObj in (IWDBCollection)user.get_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_LST))
+                foreach (IWDBRec adObj in (IWDBCollection)user.get_PropDat(WDBID.WDBID_QUSR_OBJ_LST))
                 {
                     tmpVal = RefreshADObj(adObj);
 
@@ -1551,14 +1551,14 @@ namespace QDBUsers
                     throw new System.ArgumentNullException();
                 }
 
-                if ((int)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
+                if ((int)recQUsrs.get_PropDat(WDBID.WDBID_T) != (int)WDBID.WDBID_QUSR_CFG_REC)
                 {
                     retVal = QRET.InvalidData;
                     throw new System.Exception("User Config Record Expected.");
                 }
 
                 //iterate over all users...
-                foreach (Object o in (IWDBCollection)recQUsrs.get_PropDat((WDBID)WDBID.WDBID_QUSR_USR_LST))
+                foreach (Object o in (IWDBCollection)recQUsrs.get_PropDat(WDBID.WDBID_QUSR_USR_LST))
                 {
                     retVal = RefreshUsrObj((IWDBRec)o);
 
@@ -1609,7 +1609,7 @@ namespace QDBUsers
                 // holding only the picked DN and the values read from the directory.
                 adObj.Clear();
                 adObj.SetType(WDBID.WDBID_QUSR_OBJ_REC);
-                adObj.set_PropDat((WDBID)WDBID.WDBID_QUSR_OBJ_DN, sRetDN);
+                adObj.set_PropDat(WDBID.WDBID_QUSR_OBJ_DN, sRetDN);
 
                 retVal = RefreshADObj(adObj);
             }

@@ -21,9 +21,7 @@ namespace QDBUsers
                 // Location can be empty when the assembly was loaded from bytes; any failure here
                 // yields null instead of an exception, because this runs inside the static field
                 // initializer.
-                System.Reflection.Assembly oMod = System.Reflection.Assembly.GetExecutingAssembly();
-
-                sFileName = oMod.Location;
+                sFileName = System.Reflection.Assembly.GetExecutingAssembly().Location;
             }
             catch
             {

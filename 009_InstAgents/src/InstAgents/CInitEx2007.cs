@@ -46,9 +46,7 @@ namespace InstAgents
             }
             catch (COMException e)
             {
-                // 0x80070490 is the HRESULT form of Win32 error 1168 (element not found), which is
-                // the only code treated as "no record".
-                if (e.ErrorCode == unchecked((int)0x80070490))
+                if (e.ErrorCode == WDBFileClass.WDB_E_NOT_FOUND)
                     return false;
                 throw;
             }

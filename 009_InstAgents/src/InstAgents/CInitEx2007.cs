@@ -83,7 +83,7 @@ namespace InstAgents
 
             // Add quarantine if set
             if (exchProps.bQuarOn && 
-                    exchProps.iQuarLevel > 0 && exchProps.iQuarLevel <= 9)
+                    exchProps.iQuarLevel > 0 && exchProps.iQuarLevel <= (int)WDBSCL.WDBVAL_TRUESCL_MAX)
             {
                 // Quarantine is only imported when it takes effect below any enabled reject or
                 // delete level. For example, quarantine 5 with reject 7 is kept, but quarantine 7
@@ -107,7 +107,7 @@ namespace InstAgents
             }
 
             if (exchProps.bRejOn && 
-                    exchProps.iRejLevel > 0 && exchProps.iRejLevel <= 9)
+                    exchProps.iRejLevel > 0 && exchProps.iRejLevel <= (int)WDBSCL.WDBVAL_TRUESCL_MAX)
             {
                 // Reject is only imported when it is below an enabled delete level, for the same
                 // reason as quarantine.
@@ -123,7 +123,7 @@ namespace InstAgents
             }
 
             if (exchProps.bDelOn && 
-                    exchProps.iDelLevel > 0 && exchProps.iDelLevel <= 9)
+                    exchProps.iDelLevel > 0 && exchProps.iDelLevel <= (int)WDBSCL.WDBVAL_TRUESCL_MAX)
             {
                 rec[WDBID.WDBFLD_SCLLO_ID] = exchProps.iDelLevel;
                 rec[WDBID.WDBFLD_EMLHND_ACTION_ID] = WDBEmailAction.WDBVAL_EMAIL_DELETE;

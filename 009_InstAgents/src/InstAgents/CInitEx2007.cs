@@ -176,21 +176,19 @@ namespace InstAgents
         {
             IWDBRecList recList = (IWDBRecList)cfgRec;
 
-            // DNS source 0 is an adapter lookup with the all-zero GUID, 1 is a named adapter, and
-            // 2 is any other case. Only source 1 stores the adapter GUID.
             if(exchProps.bAdaptorDns && exchProps.sAdaptorGUID.CompareTo("{00000000-0000-0000-0000-000000000000}") == 0)
             {
-                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)0;
+                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)WDBDnsSrc.WDBDnsSrc_AllAdapters;
                 cfgRec[WDBID.WDBFLD_DNS_NIC_ID] = "";
             }
             else if(exchProps.bAdaptorDns)
             {
-                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)1;
+                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)WDBDnsSrc.WDBDnsSrc_ThisAdapter;
                 cfgRec[WDBID.WDBFLD_DNS_NIC_ID] = exchProps.sAdaptorGUID;
             }
             else
             {
-                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)2;
+                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)WDBDnsSrc.WDBDnsSrc_Custom;
                 cfgRec[WDBID.WDBFLD_DNS_NIC_ID] = "";
             }
 

@@ -191,13 +191,13 @@ namespace InstAgents
                         "Setup - ZaldeRia IMF Tune", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 
                     if (res == DialogResult.No)
-                        return 1;
+                        return CNST.RET_FAILED;
                 }
 
-                return 0;
+                return CNST.RET_SUCCESS;
             }
 
-            return 1;
+            return CNST.RET_FAILED;
         }
 
         /// <summary>
@@ -206,9 +206,9 @@ namespace InstAgents
         public int UnInstReq()
         {
             if (!IsCfgRunning())
-                return 0;
+                return CNST.RET_SUCCESS;
 
-            return 1;
+            return CNST.RET_FAILED;
         }
 
         /// <summary>
@@ -325,9 +325,9 @@ namespace InstAgents
             }
 
             if (!bInst)
-                return 1;
+                return CNST.RET_FAILED;
 
-            return 0;
+            return CNST.RET_SUCCESS;
         }
 
         public int UnInstAgent(bool bFull)
@@ -344,9 +344,9 @@ namespace InstAgents
             }
 
             if (!bUnInst)
-                return 1;
+                return CNST.RET_FAILED;
 
-            return 0;
+            return CNST.RET_SUCCESS;
         }
 
         public int UpdatePriority()
@@ -374,9 +374,9 @@ namespace InstAgents
             }
 
             if (!bUpdate)
-                return 1;
+                return CNST.RET_FAILED;
 
-            return 0;
+            return CNST.RET_SUCCESS;
         }
 
         /// <summary>
@@ -455,9 +455,9 @@ namespace InstAgents
             }
 
             if (!bAIOp)
-                return 1;
+                return CNST.RET_FAILED;
 
-            return 0;
+            return CNST.RET_SUCCESS;
         }
 
         /// <summary>
@@ -559,7 +559,7 @@ namespace InstAgents
                 default: break;
             }
 
-            return 0;
+            return CNST.RET_SUCCESS;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace InstAgents
         /// <summary>
         /// The exit code defaults to 1 (failure) until ProcessMain returns.
         /// </summary>
-        public int m_iMainRet = 1;
+        public int m_iMainRet = CNST.RET_FAILED;
 
         public void Dispose()
         {
@@ -72,11 +72,11 @@ namespace InstAgents
 
             // With no arguments the program exits with failure and shows no UI.
             if (args.Length == 0)
-                return 1;
+                return CNST.RET_FAILED;
             Application.EnableVisualStyles();
 
             ThrdDat.m_args = args;
-            ThrdDat.m_iMainRet = 1;
+            ThrdDat.m_iMainRet = CNST.RET_FAILED;
             ThrdDat.m_evtReady.Reset();
             // Main pumps messages while it polls every 10ms for the worker, so the STA thread
             // stays responsive. The thread is foreground, so the process also waits for it.
@@ -154,7 +154,7 @@ namespace InstAgents
 
             // On failure the warning blocks until the user presses OK, unless -noprogress was
             // given.
-            if (ThrdDat.m_iMainRet == 1)
+            if (ThrdDat.m_iMainRet == CNST.RET_FAILED)
                 SplashScreen.UdpateWarningText("Operation Failed!");
 
             SplashScreen.CloseSplashScreen();
@@ -221,7 +221,7 @@ namespace InstAgents
                     return job.UpdatePriority();
 
                 default:
-                    return 1;
+                    return CNST.RET_FAILED;
             }
         }
 

@@ -1132,7 +1132,7 @@ namespace QDBUsers
                 retVal.set_PropDat(WDBID.WDBID_QUSR_USR_DIRTY, true);
                 // New users start with id -1, so AddQDBUsers sees them as not yet in the database;
                 // they are enabled and have access to all servers.
-                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_ACC, 4612);
+                retVal.set_PropDat(WDBID.WDBID_QUSR_USR_ACC, (int)QDBRight.QDB_RIGHTS_USER);
                 retVal.set_PropDat(WDBID.WDBID_QUSR_USR_EN, true);
                 retVal.set_PropDat(WDBID.WDBID_QUSR_SRV_ACC, true);
             }

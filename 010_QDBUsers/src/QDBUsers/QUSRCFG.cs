@@ -96,7 +96,7 @@ namespace QDBUsers
 
                         retVal = qusrWrite.AddUsrSrv(srvConn, txn, iUserId, iSrvId);
 
-                        if (retVal != 0)
+                        if (retVal != QRET.Success)
                             throw new System.Exception("Exit");
                     }
                 }
@@ -108,7 +108,7 @@ namespace QDBUsers
                     // in the inner loop, so the object row must be written before its addresses.
                     retVal = qusrWrite.AddUsrObj(srvConn, txn, iUserId, obj, out iObjId);
 
-                    if (retVal != 0)
+                    if (retVal != QRET.Success)
                         throw new System.Exception("Exit");
 
                     //iterate over obj explicit email list...
@@ -116,7 +116,7 @@ namespace QDBUsers
                     {
                         retVal = qusrWrite.AddUsrEml(srvConn, txn, iUserId, iObjId, em, out iEmlId);
 
-                        if (retVal != 0)
+                        if (retVal != QRET.Success)
                             throw new System.Exception("Exit");
                     }
                 }
@@ -133,7 +133,7 @@ namespace QDBUsers
                         // not belong to any directory object.
                         retVal = qusrWrite.AddUsrEml(srvConn, txn, iUserId, -1, em, out iEmlId);
 
-                        if (retVal != 0)
+                        if (retVal != QRET.Success)
                             throw new System.Exception("Exit");
                     }
                 }
@@ -143,7 +143,7 @@ namespace QDBUsers
                 // Every planned failure sets retVal before it throws "Exit", so a nonzero retVal
                 // means the throw only ended the loops and the code is returned; an unexpected
                 // exception leaves retVal at Success and is rethrown.
-                if (retVal == 0)
+                if (retVal == QRET.Success)
                     throw;
             }
 
@@ -177,8 +177,8 @@ namespace QDBUsers
                             // AddUser must succeed before the sub-records are written because it
                             // produces iUsrId; short-circuit evaluation skips AddQDBUserSubRecs
                             // when AddUser fails.
-                            if (qusrWrite.AddUser(srvConn, qTran, newUsr, out iUsrId) != 0 ||
-                                AddQDBUserSubRecs(srvConn, qTran, qusrWrite, iUsrId, newUsr) != 0)
+                            if (qusrWrite.AddUser(srvConn, qTran, newUsr, out iUsrId) != QRET.Success ||
+                                AddQDBUserSubRecs(srvConn, qTran, qusrWrite, iUsrId, newUsr) != QRET.Success)
                             {
                                 qTran.Rollback();
                                 // A failed user is rolled back and skipped, and the next user is
@@ -234,9 +234,9 @@ namespace QDBUsers
                                     // sub-records and inserts them again from the new record, all
                                     // in one transaction, so a failure at any step restores the
                                     // old rows.
-                                    if (qusrWrite.EditUser(srvConn, qTran, newRec) != 0 ||
-                                        qusrWrite.DeleteUserSubRec(srvConn, qTran, iNewId) != 0 ||
-                                        AddQDBUserSubRecs(srvConn, qTran, qusrWrite, iNewId, newRec) != 0)
+                                    if (qusrWrite.EditUser(srvConn, qTran, newRec) != QRET.Success ||
+                                        qusrWrite.DeleteUserSubRec(srvConn, qTran, iNewId) != QRET.Success ||
+                                        AddQDBUserSubRecs(srvConn, qTran, qusrWrite, iNewId, newRec) != QRET.Success)
                                     {
                                         qTran.Rollback();
                                         break;
@@ -308,7 +308,7 @@ namespace QDBUsers
 
                 // An ODBC failure that set no code of its own is reported as ErrDBOpen instead of
                 // being thrown, so the caller gets a return code.
-                if (retVal == 0)
+                if (retVal == QRET.Success)
                     retVal = QRET.ErrDBOpen;
             }
             catch (System.Exception ex)
@@ -319,7 +319,7 @@ namespace QDBUsers
 
                 // Exceptions raised on purpose already set retVal and are turned into a return
                 // code; any other exception is logged and rethrown.
-                if (retVal == 0)
+                if (retVal == QRET.Success)
                     throw;
             }
             finally
@@ -366,15 +366,15 @@ namespace QDBUsers
                 QUSR_READ qusrRead = new QUSR_READ();
 
                 retVal = qusrRead.Init(dbTyp, sSQLSrv, sSQLDB, sSrvUser, sSrvPass, false);
-                if (retVal != 0)
+                if (retVal != QRET.Success)
                     throw new System.Exception("FAILED: qusrRead.Init()");
 
                 retVal = qusrRead.ReadServers(-1, recQUsrs);
-                if (retVal != 0)
+                if (retVal != QRET.Success)
                     throw new System.Exception("FAILED: qusrRead.ReadServers()");
 
                 retVal = qusrRead.ReadUsers(recQUsrs);
-                if (retVal != 0)
+                if (retVal != QRET.Success)
                     throw new System.Exception("FAILED: qusrRead.ReadUsers()");
 
                 qusrRead.Close();
@@ -390,7 +390,7 @@ namespace QDBUsers
             }
             catch (System.Exception ex)
             {
-                if (retVal == 0)
+                if (retVal == QRET.Success)
                 {
                     QH.m_log.LogMessage(LogType.logERROR, "EXCEPTION!!");
                     QH.m_log.LogMessage(LogType.logERROR, "  Message:  " + ex.Message);
@@ -427,18 +427,18 @@ namespace QDBUsers
                 QUSR_READ qusrRead = new QUSR_READ();
 
                 retVal = qusrRead.Init(dbTyp, sSQLSrv, sSQLDB, sSrvUser, sSrvPass, bWinAuth);
-                if (retVal != 0)
+                if (retVal != QRET.Success)
                     throw new System.Exception("FAILED: qusrRead.Init()");
 
                 retVal = qusrRead.ReadServers(-1, recQUsrs);
-                if (retVal != 0)
+                if (retVal != QRET.Success)
                     throw new System.Exception("FAILED: qusrRead.ReadServers()");
 
                 qusrRead.Close();
             }
             catch (System.Exception ex)
             {
-                if (retVal == 0)
+                if (retVal == QRET.Success)
                 {
                     QH.m_log.LogMessage(LogType.logERROR, "EXCEPTION!!");
                     QH.m_log.LogMessage(LogType.logERROR, "  Message:  " + ex.Message);

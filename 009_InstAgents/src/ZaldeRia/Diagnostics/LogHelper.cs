@@ -77,8 +77,8 @@ namespace ZaldeRia.Diagnostics
 
                 // Only the first line is read, because the critical signature is always written at
                 // offset 0.
-                using (StreamReader acutor = File.OpenText(m_logFile))
-                    sLine = acutor.ReadLine();
+                using (StreamReader reader = File.OpenText(m_logFile))
+                    sLine = reader.ReadLine();
 
                 // If this log file has critical entries, adjust the critical size
                 if (sLine.StartsWith(WDEV_CRITICAL_SIG, StringComparison.CurrentCultureIgnoreCase))
@@ -163,15 +163,15 @@ namespace ZaldeRia.Diagnostics
                     using (FileStream fs = File.Open(m_logFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                     {
                         // We need to put a marker at the beginning of the file!
-                        ASCIIEncoding utfEncode = new ASCIIEncoding();
+                        ASCIIEncoding asciiEncoding = new ASCIIEncoding();
                         // The marker is inserted before the existing text, which is kept; a file
                         // that another logger has marked already is left as it is.
                         byte[] oldText = new byte[fs.Length];
                         fs.Read(oldText, 0, oldText.Length);
-                        if (!utfEncode.GetString(oldText).StartsWith(WDEV_CRITICAL_SIG + "\r\n"))
+                        if (!asciiEncoding.GetString(oldText).StartsWith(WDEV_CRITICAL_SIG + "\r\n"))
                         {
                             fs.Position = 0;
-                            fs.Write(utfEncode.GetBytes(WDEV_CRITICAL_SIG + "\r\n"), 0, WDEV_CRITICAL_SIG.Length + 2);
+                            fs.Write(asciiEncoding.GetBytes(WDEV_CRITICAL_SIG + "\r\n"), 0, WDEV_CRITICAL_SIG.Length + 2);
                             fs.Write(oldText, 0, oldText.Length);
                         }
                         fs.Flush();

@@ -273,7 +273,7 @@ namespace InstAgents
         public bool GetAgent(String sIdentity, out bool bEnabled, out int iPrio, out String sFactory, out String sPath)
         {
             bool bRes = false;
-            ICollection<PSObject> iii;
+            ICollection<PSObject> results;
             PSPropertyInfo pSPI;
             bEnabled = false;
             iPrio = 0;
@@ -283,12 +283,12 @@ namespace InstAgents
             try
             {
                 m_log.LogMessage(LogType.WDEV_INF, "Begin GetAgent()");
-                iii = RunCmdlet("get-transportagent -Identity " + PsQuote(sIdentity));
+                results = RunCmdlet("get-transportagent -Identity " + PsQuote(sIdentity));
                 // The query throws when the agent does not exist. The catch below logs it and
                 // returns false, the same as an empty result.
-                if (iii == null || iii.Count <= 0) return bRes = false;  // Agent not Present
+                if (results == null || results.Count <= 0) return bRes = false;  // Agent not Present
 
-                IEnumerator<PSObject> pEnum = iii.GetEnumerator();
+                IEnumerator<PSObject> pEnum = results.GetEnumerator();
                 pEnum.Reset();
                 pEnum.MoveNext();
                 PSObject pRes = pEnum.Current;  // Agent is present
@@ -367,7 +367,7 @@ namespace InstAgents
             int iPrio = 0;
             String sFactory, sPath;
 
-            ICollection<PSObject> iii = null;
+            ICollection<PSObject> results = null;
             PSPropertyInfo pSPI = null;
 
 
@@ -383,11 +383,11 @@ namespace InstAgents
                 exchProps.bAgentOn = bEnabled;
 
                 // Read Config data
-                iii = RunCmdlet("Get-ContentFilterConfig");
-                if (iii == null || iii.Count <= 0) return;
+                results = RunCmdlet("Get-ContentFilterConfig");
+                if (results == null || results.Count <= 0) return;
 
-                m_log.LogMessage(LogType.WDEV_INF, iii.Count.ToString() + " result(s) returned");
-                IEnumerator<PSObject> pEnum = iii.GetEnumerator();
+                m_log.LogMessage(LogType.WDEV_INF, results.Count.ToString() + " result(s) returned");
+                IEnumerator<PSObject> pEnum = results.GetEnumerator();
                 pEnum.Reset();
                 pEnum.MoveNext();
                 PSObject pRes = pEnum.Current;
@@ -454,7 +454,7 @@ namespace InstAgents
         {
             bool bRes = false;
             
-            ICollection<PSObject> iii = null;
+            ICollection<PSObject> results = null;
             PSPropertyInfo pSPI = null;
             String sDomain = null;
 
@@ -462,13 +462,13 @@ namespace InstAgents
             {
                 m_log.LogMessage(LogType.WDEV_INF, "Begin ReadLocalDomains()");
 
-                iii = RunCmdlet("get-accepteddomain");
+                results = RunCmdlet("get-accepteddomain");
                 // A null result counts as success with no domains added.
-                if (iii == null) return bRes = true;  // No Local Domains
+                if (results == null) return bRes = true;  // No Local Domains
                 
-                if (iii.Count > 0)
+                if (results.Count > 0)
                 {
-                    foreach (PSObject pRes in iii)
+                    foreach (PSObject pRes in results)
                     {
                         if (pRes != null)
                         {
@@ -508,7 +508,7 @@ namespace InstAgents
         {
             bool bRes = false;
             
-            ICollection<PSObject> iii = null;
+            ICollection<PSObject> results = null;
             PSPropertyInfo pSPI = null;
 
             try
@@ -517,10 +517,10 @@ namespace InstAgents
 
                 // The transport service is looked up by the local host name, so this reads this
                 // server's settings only.
-                iii = RunCmdlet("Get-TransportService -Identity " + Dns.GetHostName());
-                if (iii == null || iii.Count <= 0) return bRes = false;  // No Transport Service
+                results = RunCmdlet("Get-TransportService -Identity " + Dns.GetHostName());
+                if (results == null || results.Count <= 0) return bRes = false;  // No Transport Service
                 
-                IEnumerator<PSObject> pEnum = iii.GetEnumerator();
+                IEnumerator<PSObject> pEnum = results.GetEnumerator();
                 pEnum.Reset();
                 pEnum.MoveNext();
                 PSObject pRes = pEnum.Current;  // Transport Service
@@ -567,7 +567,7 @@ namespace InstAgents
         {
             bool bRes = false;
 
-            ICollection<PSObject> iii = null;
+            ICollection<PSObject> results = null;
             PSPropertyInfo pSPI = null;
             bool bCFEnabled = false;
 
@@ -576,10 +576,10 @@ namespace InstAgents
                 m_log.LogMessage(LogType.WDEV_INF, "Begin ReadDNSListConfig()");
 
                 // Get Overall Config State
-                iii = RunCmdlet(bBlock ? "Get-IPBlockListProvidersConfig" : "Get-IPAllowListProvidersConfig");
-                if (iii == null || iii.Count <= 0) return bRes = false; // No Connection Filtering Config
+                results = RunCmdlet(bBlock ? "Get-IPBlockListProvidersConfig" : "Get-IPAllowListProvidersConfig");
+                if (results == null || results.Count <= 0) return bRes = false; // No Connection Filtering Config
 
-                IEnumerator<PSObject> pEnum = iii.GetEnumerator();
+                IEnumerator<PSObject> pEnum = results.GetEnumerator();
                 pEnum.Reset();
                 pEnum.MoveNext();
                 PSObject pRes = pEnum.Current;  // Connection Filtering Config
@@ -591,12 +591,12 @@ namespace InstAgents
 
 
                 // Get List Providers Config State
-                iii = RunCmdlet(bBlock ? "Get-IPBlockListProvider" : "Get-IPAllowListProvider");
+                results = RunCmdlet(bBlock ? "Get-IPBlockListProvider" : "Get-IPAllowListProvider");
                 // The global config was found but no providers are defined, so this is still
                 // success.
-                if (iii == null || iii.Count <= 0) return bRes = true; // No Connection Filtering Config
+                if (results == null || results.Count <= 0) return bRes = true; // No Connection Filtering Config
 
-                foreach (PSObject pObj in iii)
+                foreach (PSObject pObj in results)
                 {
                     if (pObj != null)
                     {
@@ -671,7 +671,7 @@ namespace InstAgents
         {
             bool bRes = false;
 
-            ICollection<PSObject> iii = null;
+            ICollection<PSObject> results = null;
             PSPropertyInfo pSPI = null;
             sPickup = "";
             sReplay = "";
@@ -680,10 +680,10 @@ namespace InstAgents
             {
                 m_log.LogMessage(LogType.WDEV_INF, "Begin ReadPickupPath()");
 
-                iii = RunCmdlet("Get-TransportService -Identity " + Dns.GetHostName());
-                if (iii == null || iii.Count <= 0) return bRes = false;  // No Transport Service
+                results = RunCmdlet("Get-TransportService -Identity " + Dns.GetHostName());
+                if (results == null || results.Count <= 0) return bRes = false;  // No Transport Service
                 
-                IEnumerator<PSObject> pEnum = iii.GetEnumerator();
+                IEnumerator<PSObject> pEnum = results.GetEnumerator();
                 pEnum.Reset();
                 pEnum.MoveNext();
                 PSObject pRes = pEnum.Current;  // Transport Service

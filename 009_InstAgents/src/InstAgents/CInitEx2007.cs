@@ -46,9 +46,7 @@ namespace InstAgents
             }
             catch (COMException e)
             {
-                // 0x80070490 is the HRESULT form of Win32 error 1168 (element not found), which is
-                // the only code treated as "no record".
-                if (e.ErrorCode == unchecked((int)0x80070490))
+                if (e.ErrorCode == WDBFileClass.WDB_E_NOT_FOUND)
                     return false;
                 throw;
             }
@@ -85,7 +83,7 @@ namespace InstAgents
 
             // Add quarantine if set
             if (exchProps.bQuarOn && 
-                    exchProps.iQuarLevel > 0 && exchProps.iQuarLevel <= 9)
+                    exchProps.iQuarLevel > 0 && exchProps.iQuarLevel <= (int)WDBSCL.WDBVAL_TRUESCL_MAX)
             {
                 // Quarantine is only imported when it takes effect below any enabled reject or
                 // delete level. For example, quarantine 5 with reject 7 is kept, but quarantine 7
@@ -109,7 +107,7 @@ namespace InstAgents
             }
 
             if (exchProps.bRejOn && 
-                    exchProps.iRejLevel > 0 && exchProps.iRejLevel <= 9)
+                    exchProps.iRejLevel > 0 && exchProps.iRejLevel <= (int)WDBSCL.WDBVAL_TRUESCL_MAX)
             {
                 // Reject is only imported when it is below an enabled delete level, for the same
                 // reason as quarantine.
@@ -125,7 +123,7 @@ namespace InstAgents
             }
 
             if (exchProps.bDelOn && 
-                    exchProps.iDelLevel > 0 && exchProps.iDelLevel <= 9)
+                    exchProps.iDelLevel > 0 && exchProps.iDelLevel <= (int)WDBSCL.WDBVAL_TRUESCL_MAX)
             {
                 rec[WDBID.WDBFLD_SCLLO_ID] = exchProps.iDelLevel;
                 rec[WDBID.WDBFLD_EMLHND_ACTION_ID] = WDBEmailAction.WDBVAL_EMAIL_DELETE;
@@ -178,21 +176,19 @@ namespace InstAgents
         {
             IWDBRecList recList = (IWDBRecList)cfgRec;
 
-            // DNS source 0 is an adapter lookup with the all-zero GUID, 1 is a named adapter, and
-            // 2 is any other case. Only source 1 stores the adapter GUID.
             if(exchProps.bAdaptorDns && exchProps.sAdaptorGUID.CompareTo("{00000000-0000-0000-0000-000000000000}") == 0)
             {
-                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)0;
+                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)WDBDnsSrc.WDBDnsSrc_AllAdapters;
                 cfgRec[WDBID.WDBFLD_DNS_NIC_ID] = "";
             }
             else if(exchProps.bAdaptorDns)
             {
-                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)1;
+                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)WDBDnsSrc.WDBDnsSrc_ThisAdapter;
                 cfgRec[WDBID.WDBFLD_DNS_NIC_ID] = exchProps.sAdaptorGUID;
             }
             else
             {
-                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)2;
+                cfgRec[WDBID.WDBFLD_DNS_SRC_ID] = (uint)WDBDnsSrc.WDBDnsSrc_Custom;
                 cfgRec[WDBID.WDBFLD_DNS_NIC_ID] = "";
             }
 

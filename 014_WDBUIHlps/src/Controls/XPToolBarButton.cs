@@ -22,7 +22,6 @@ namespace WDBUIHlps.Controls
         string m_tooltip;
         string m_text = String.Empty;
         internal Rectangle m_bounds = Rectangle.Empty;
-        Assembly m_callingassembly = null;
 
         public XPToolBarButton()
         {
@@ -47,8 +46,7 @@ namespace WDBUIHlps.Controls
         [MethodImpl(MethodImplOptions.NoInlining)]
         public XPToolBarButton(string simageresourcename, string stext, EventHandler clickhandler)
         {
-            m_callingassembly = Assembly.GetCallingAssembly();
-            Stream s = GetResourceStream(simageresourcename);
+            Stream s = GetResourceStream(Assembly.GetCallingAssembly(), simageresourcename);
             if (s == null)
                 throw new Exception("Resource not found.");
             Image = new Bitmap(s);
@@ -56,14 +54,14 @@ namespace WDBUIHlps.Controls
             this.m_buttonclickhandler = clickhandler;
         }
 
-        private Stream GetResourceStream(string sresourcename)
+        private Stream GetResourceStream(Assembly callingassembly, string sresourcename)
         {
             Stream ss;
             // Assemblies are searched in order: entry, then calling, then executing. The first
             // match is returned.
             if ((ss = GetResourceStreamFromAssembly(Assembly.GetEntryAssembly(), sresourcename)) != null)
                 return ss;
-            if ((ss = GetResourceStreamFromAssembly(m_callingassembly, sresourcename)) != null)
+            if ((ss = GetResourceStreamFromAssembly(callingassembly, sresourcename)) != null)
                 return ss;
             if ((ss = GetResourceStreamFromAssembly(Assembly.GetExecutingAssembly(), sresourcename)) != null)
                 return ss;

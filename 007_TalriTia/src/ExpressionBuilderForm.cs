@@ -467,8 +467,8 @@ namespace TalriTia
 		private void AddItems(TextBox txtbox, string sheaderid)
 		{
 			string svalid, serror;
-			// Result 0 adds the parts and clears the box. Result 1 shows the message, then does
-			// the same. Any other result shows the message and leaves the text for editing.
+			// DATA_OK adds the parts and clears the box. DATA_CORRECTED shows the message, then
+			// does the same. Any other result shows the message and leaves the text for editing.
 			switch (peltatix.wdbdefs.ValidateTextData(sheaderid, txtbox.Text, out svalid, out serror))
 			{
 				case peltatix.RETCODE.DATA_OK:

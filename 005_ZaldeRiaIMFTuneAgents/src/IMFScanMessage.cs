@@ -316,14 +316,14 @@ namespace ZaldeRia.IMFTune.Agents
             {
                 // The MIME headers are parsed only when the session does not bypass antispam. When
                 // bypassed, the else branch applies.
-                rxx.set_PropDat(WDBID.MAIL_PROPB_SCLFOUND, false);
+                rxx.set_PropDat(WDBID.MAIL_PROPB_SCLFOUND, true);
                 rxx.set_PropDat(WDBID.MAIL_PROPBYT_SCL, iSCL);
                 rxx.set_PropDat(WDBID.MAIL_PROPDWRD_OFFSET, iSCLPos);
                 rxx.set_PropDat(WDBID.MAIL_PROPSTR_HDRPATCH, sReport);
             }
             else
             {
-                rxx.set_PropDat(WDBID.MAIL_PROPB_SCLFOUND, true);
+                rxx.set_PropDat(WDBID.MAIL_PROPB_SCLFOUND, false);
                 // leave values as set in rec constructor
             }
 

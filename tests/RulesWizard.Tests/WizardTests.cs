@@ -146,6 +146,23 @@ namespace RulesWizard.Tests
         }
 
         [Fact]
+        public void ADrawnItemIsMeasuredAgainWhenItsSummaryPrefixComesOrGoes()
+        {
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(400, 20))
+            using (System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(bmp))
+            using (ClickListItem cli = new ClickListItem(new ClickListItemData("Size is %%within range%%")))
+            {
+                cli.Draw(gr, new System.Drawing.Rectangle(0, 0, 400, 20), false);
+                int iwidth = cli.GetWidth();
+                cli.SummaryPrefix = "If the email ";
+                cli.SummaryMode = true;
+                Assert.True(cli.GetWidth() > iwidth);
+                cli.SummaryMode = false;
+                Assert.Equal(iwidth, cli.GetWidth());
+            }
+        }
+
+        [Fact]
         public void WizardAndDialogsRefuseInvalidEntries()
         {
             // The wizard: a rule without a condition is not saved.

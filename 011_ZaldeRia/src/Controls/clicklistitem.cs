@@ -613,6 +613,7 @@ namespace ZaldeRia.Controls
 			set
 			{
 				m_summarymode = value;
+				CLID.Modified = true;
 			}
 		}
 		public string SummaryPrefix
@@ -624,6 +625,7 @@ namespace ZaldeRia.Controls
 			set
 			{
 				m_summaryprefix = value;
+				CLID.Modified = true;
 			}
 		}
 		public string[] TrimTextParts
